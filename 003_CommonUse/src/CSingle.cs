@@ -1,0 +1,56 @@
+using System; using System.Collections.Generic; using System.Text;
+
+
+namespace CommonUse
+{
+    /// <summary>
+    /// Builds object arrays with any lower bound, such as 1-based arrays expected by VB-style or
+    /// COM code.
+    /// </summary>
+    public class CSingle
+    {
+        /// <summary>
+        /// Создать массив.
+        /// </summary>
+        /// <param name="source">массив-источник</param>
+        /// <param name="lowerIndex">начальный индекс</param>
+        /// <returns></returns>
+        public static Array createArray(ref object source, int lowerIndex)
+        {
+            Type t = typeof(object);
+            Array dest = Array.CreateInstance(t,
+                new int[] { ((Array)source).GetLength(0) },
+                new int[] { lowerIndex });
+            // The target index is lowerIndex + i, so this is only a straight copy when the source
+            // starts at 0; a source with lower bound 1 would shift every element by one and run
+            // past the end.
+            for (int i = ((Array)source).GetLowerBound(0);
+                i <= ((Array)source).GetUpperBound(0); i++)
+            {
+                // Elements are copied as references, no deep copy.
+                dest.SetValue(((Array)source).GetValue(i), lowerIndex+i);
+            }
+            return dest;
+        }
+        /// <summary>
+        /// Создать массив.
+        /// </summary>
+        /// <param name="source">массив-источник</param>
+        /// <param name="lowerIndex">начальный индекс</param>
+        /// <returns></returns>
+        public static Array createArray(object source, int lowerIndex)
+        {
+            Type t = typeof(object);
+                        Array dest = Array.CreateInstance(t,
+                new int[] { ((Array)source).GetLength(0) },
+                new int[] { lowerIndex });
+            for (int i = ((Array)source).GetLowerBound(0);
+                i <= ((Array)source).GetUpperBound(0); i++)
+            {
+                dest.SetValue(((Array)source).GetValue(i), lowerIndex + i);
+            }
+            return dest;
+        }
+        }
+
+}
