@@ -582,7 +582,7 @@ namespace ZENNEFEN.DataSets
               if (Convert.ToBoolean(restResult, MyConfig.numberFormatInfo))
                 break;
             }
-            set = set.next;
+            set = (CommonSet)set.next;
             if (set == null)
             {
               eParam.Value = eParam.SendFail();
@@ -907,7 +907,7 @@ namespace ZENNEFEN.DataSets
         sat_node = temp.сommonSet;
         while (sat_node.next != null)
         {
-          sat_node = sat_node.next;
+          sat_node = (CommonSet)sat_node.next;
         }
         CommonSet newSet = new CommonSet();
         sat_node.SetNext(newSet);

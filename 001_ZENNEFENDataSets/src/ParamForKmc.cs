@@ -88,7 +88,7 @@ namespace ZENNEFEN.DataSets
 					return ss;
 				case TypeParam.TNodeSet :
 					return _SValue;
-				case TypeParam.TUndef :
+				case TypeParam.TAny :
 				default:
 					return null ;
 			}
@@ -167,7 +167,7 @@ namespace ZENNEFEN.DataSets
 			case TypeParam.TBool :
 			case TypeParam.TNodeSet :
 				return Value!=null;
-			case TypeParam.TUndef:
+			case TypeParam.TAny:
 			default:
 				return false;
 		}

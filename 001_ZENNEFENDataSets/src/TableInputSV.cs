@@ -559,7 +559,7 @@ namespace ZENNEFEN.DataSets
                             }
                         }
 
-                        ret = MSeeker.CalcDzeta(ProviderFlag.Default, arg, auarg, accuarg, ref values, ref names, 0);
+                        ret = MSeeker.CalcDzeta(ProviderFlag.Single, arg, auarg, accuarg, ref values, ref names, 0);
                         // A null result from MSeeker is reported as failure of this function.
                         if (ret != null)
                             return param.SendSuccess(ret);

@@ -3,10 +3,7 @@ using System.Collections;
 using System.Collections.Specialized;
 using System.Data;
 using CommonUse;
-using CommonUse.Math.Geometry;
-using DataViewer;
 using ZENNEFEN.DataSets;
-using SyncSvent;
 using PRESENTATION;
 
 namespace ZENNEFEN
@@ -380,7 +377,7 @@ namespace ZENNEFEN
         {
 			ZENNEFEN.SVent.AffectElement2 AffectElement=new ZENNEFEN.SVent.AffectElement2(ZENNEFEN.SVent.invokeSegment);
             CommonUse.MyConfig.stackVariantCount.Push(backTwoBind.number + "/" + this.CutOutCombination.Count);
-            CommonUse.CtrlUser.Instance.RaiseCountVariantsChanging(false);
+            ZENNEFEN.CtrlUser.Instance.RaiseCountVariantsChanging(false);
             int[] errorsCount = new int[]{0,0,0};
             int i = -1;
             if (ForbiddenF == null)
@@ -391,7 +388,7 @@ namespace ZENNEFEN
             {
                 CommonUse.MyConfig.stackVariantCount.Pop();
                 CommonUse.MyConfig.stackVariantCount.Push(backTwoBind.number + "/" + (this.CutOutCombination.Count - p));
-                CommonUse.CtrlUser.Instance.RaiseCountVariantsChanging(false);
+                ZENNEFEN.CtrlUser.Instance.RaiseCountVariantsChanging(false);
                 bool flagAllSucces=false;
                 bool[] flagSucces = new bool[]
                 {
@@ -441,7 +438,7 @@ labelWhile:
                             lD1["CutOut"] = cutOuts[j];
                             lD1["Succes"] = true;
                             s.DoUntilEndOfCutOut(false, "AffectCutOut2", AffectElement, ref p1);
-                            CommonUse.CtrlUser.Instance.RaiseCountVariantsChanging(false);
+                            ZENNEFEN.CtrlUser.Instance.RaiseCountVariantsChanging(false);
                             CommonUse.MyConfig.ApplicationDoEvents();
 
                             if (!AllowCutOut(s.cutOut, s.SwapBxH, s.dir3D))
@@ -551,7 +548,7 @@ lFinish:
                             CutOutCombinationPos[pass] = CutOutCombination[p];
 
                             CommonUse.MyConfig.stackVariantCount.Pop();
-                            CommonUse.CtrlUser.Instance.RaiseCountVariantsChanging(false);
+                            ZENNEFEN.CtrlUser.Instance.RaiseCountVariantsChanging(false);
                             return true;
                         }
                     }
@@ -567,11 +564,11 @@ lFinish:
                 IsDifGKnots=!object.ReferenceEquals(refLink,guiltyKnot.link);
                 if (IsDifGKnots)
                 {
-                    CommonUse.CtrlUser.Instance.RaiseStatusMessageOccur(String.Format("Расчет не продвинулся за узел спереди участка №{0}.{1}",backTwoBind.number,backTwoBind.subNumber()));
+                    ZENNEFEN.CtrlUser.Instance.RaiseStatusMessageOccur(String.Format("Расчет не продвинулся за узел спереди участка №{0}.{1}",backTwoBind.number,backTwoBind.subNumber()));
                 }
             }
             CommonUse.MyConfig.stackVariantCount.Pop();
-            CommonUse.CtrlUser.Instance.RaiseCountVariantsChanging(IsDifGKnots);
+            ZENNEFEN.CtrlUser.Instance.RaiseCountVariantsChanging(IsDifGKnots);
             return false;
         }
 

@@ -27,7 +27,7 @@ namespace ZENNEFEN
         /// CompareFlowCapability. Q is copied, so later changes by the caller do not affect the
         /// ranking.
         /// </summary>
-        public CompareCutOutComb(int id   , int Order, float[] Q)
+        public CompareCutOutComb(int id   , int Order, float[] Q = null)
         {
             this.Order = Order;
             this.PFullCp = -1;

@@ -255,7 +255,7 @@ namespace ZENNEFEN
 			// at this knot.
 			if(MyConfig.testStatusFlag(StatusFlagType.AfterCalculation|StatusFlagType.WaitingForKnotRefresh))
 			{
-				MyConfig.setStatusFlag(StatusFlagType.SVBreakCalc);
+				MyConfig.setStatusFlag(StatusFlagType.IsAlgoBreaking);
 				MyConfig.data=backTwoBind;
 				throw new SVBreakException();
 			}

@@ -4,7 +4,6 @@ using System.Xml.Schema;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Runtime.Serialization.Formatters.Soap;
-using BDSupport;
 using CommonUse;
 
 using XMLOutPut;

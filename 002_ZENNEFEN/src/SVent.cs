@@ -328,7 +328,7 @@ namespace ZENNEFEN
         /// </summary>
 		public void Subscribe()
 		{
-            CtrlUser.Instance.AddSubscriber(this, new string[] { "SelectSegment", "innerCurrentChanged" });
+            CtrlUser.Instance.AddSubscriber(this, "SelectSegment", "innerCurrentChanged");
 		}
 
         /// <summary>
@@ -457,7 +457,7 @@ namespace ZENNEFEN
         /// <param name="ExDescr">код описания или сам текст</param>
         /// <param name="args">параметры сообщения</param>
         /// <returns></returns>
-        public static System.Exception NewExConstruction(string ExDescr, object[] args)
+        public static System.Exception NewExConstruction(string ExDescr, params object[] args)
         {
             string message;
             switch (ExDescr)
@@ -2471,7 +2471,7 @@ namespace ZENNEFEN
             }
         }
 
-        public void XSelectBranch(TwoBindPointElement element, PRESENTATION.SelectVariant flag)
+        public void XSelectBranch(TwoBindPointElement element, PRESENTATION.SelectVariant flag = PRESENTATION.SelectVariant.Invert)
 		{
 			AffectElement2[] AffectElement2Array = new AffectElement2[]{
 				new AffectElement2(invokeSegment), null, null
@@ -2602,7 +2602,7 @@ namespace ZENNEFEN
 		{
 			bool isNotErrors = false;
 
-			MyConfig.setStatusFlag(StatusFlagType.Calculate);
+			MyConfig.setStatusFlag(StatusFlagType.IsCalculating);
 
 
 			TwoBindPointElement elementToCalc = null;
@@ -2644,7 +2644,7 @@ namespace ZENNEFEN
 			}
 			finally
 			{
-				MyConfig.clearStatusFlag(StatusFlagType.Calculate);
+				MyConfig.clearStatusFlag(StatusFlagType.IsCalculating);
 			}
 
 			return isNotErrors;
@@ -2674,7 +2674,7 @@ namespace ZENNEFEN
 				case 1:
 					startKnot = ventilator.pathP.forthMK;
 					elementToCalc = ventilator;
-					MyConfig.setStatusFlag(StatusFlagType.Ventilator);
+					MyConfig.setStatusFlag(StatusFlagType.IsFullBalancing);
 					break;
 				case 2:
                 if (keepCurrentElement == ventilator)
@@ -2700,7 +2700,7 @@ namespace ZENNEFEN
                     }
                         
                 }
-                MyConfig.setStatusFlag(StatusFlagType.Segment);
+                MyConfig.setStatusFlag(StatusFlagType.IsPartBalancing);
 					break;
 			}
 			PRESENTATION.Chief.IsStatusBlink = false;
@@ -2720,9 +2720,9 @@ namespace ZENNEFEN
 
                     // A break or system error raised during the section reset aborts balancing
                     // through SVBreakException.
-                    if (MyConfig.testStatusFlag(StatusFlagType.UserBreak | StatusFlagType.SystemError))
+                    if (MyConfig.testStatusFlag(StatusFlagType.IsBreaking))
                     {
-                        MyConfig.clearStatusFlag(StatusFlagType.UserBreak | StatusFlagType.SystemError);
+                        MyConfig.clearStatusFlag(StatusFlagType.IsBreaking);
                         MyConfig.setStatusFlag(StatusFlagType.SVent);
                         throw new SVBreakException();
                     }
@@ -2778,7 +2778,7 @@ namespace ZENNEFEN
                 catch (SVBreakException)
                 {
                     CtrlUser.Instance.RaiseStatusMessageOccur(MyConfig.message ?? "Расчет с увязкой прерван ...");
-                    MyConfig.clearStatusFlag(StatusFlagType.UserBreak | StatusFlagType.SystemError);
+                    MyConfig.clearStatusFlag(StatusFlagType.IsBreaking);
                     TwoBindPointElement t = MyConfig.data as TwoBindPointElement;
                     if( t!=null){
                         SelectSegmentAndFresh(t);
@@ -2792,7 +2792,7 @@ namespace ZENNEFEN
             }
 
 			SelectSegmentAndFresh(currentElement);
-			MyConfig.clearStatusFlag(StatusFlagType.Ventilator | StatusFlagType.Segment);
+			MyConfig.clearStatusFlag(StatusFlagType.IsBalancing);
 			PRESENTATION.Chief.IsStatusBlink = true;
             if (parallels[0] != null)
             {
@@ -2840,7 +2840,7 @@ namespace ZENNEFEN
 			catch (SVBreakException)
 			{
 				CtrlUser.Instance.RaiseStatusMessageOccur(MyConfig.message ?? "Расчет прерван ...");
-				MyConfig.clearStatusFlag(StatusFlagType.UserBreak | StatusFlagType.SystemError);
+				MyConfig.clearStatusFlag(StatusFlagType.IsBreaking);
 				cursorOver = MyConfig.data as TwoBindPointElement;
                 if (cursorOver != null)
                 {
@@ -2868,9 +2868,9 @@ namespace ZENNEFEN
 		public void Regulating()
         {
             SimpleCalc(BalancePassCount - 1, ventilator);
-            MyConfig.setStatusFlag(StatusFlagType.Regulate);
+            MyConfig.setStatusFlag(StatusFlagType.IsRegulating);
             SimpleCalc(BalancePassCount - 1, ventilator);
-            MyConfig.clearStatusFlag(StatusFlagType.Regulate);
+            MyConfig.clearStatusFlag(StatusFlagType.IsRegulating);
         }
 
 		#endregion различные расчеты

@@ -12,7 +12,6 @@ using CommonUse;
 
 using ZENNEFEN.DataSets;
 using PRESENTATION;
-using PRESENTATION.Model;
 
 namespace ZENNEFEN
 {
@@ -491,7 +490,7 @@ namespace ZENNEFEN
             Pen penBlue = new Pen(Color.Blue, 0f);
 
              // In suction systems the flow arrow points against the segment direction.
-             Dir3D direction = SVent.selectedSystemType == SystemType.BlowSystem ? dir3D : dir3D.opposite;
+             Dir3D direction = SVent.selectedSystemType == SystemType.InflateSystem ? dir3D : dir3D.opposite;
              
              int j;
              // Three unit steps: the first and third are plain lines; the middle one carries the

@@ -2,10 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Specialized;
 using CommonUse;
-using CommonUse.Math.Geometry;
-using DataViewer;
 using PRESENTATION;
-using SyncSvent;
 using ZENNEFEN.DataSets;
 
 namespace ZENNEFEN
@@ -103,7 +100,7 @@ namespace ZENNEFEN
             KmcDictionary.Add("Z()", sZ);
             if (!CommonUse.MyConfig.testStatusFlag(CommonUse.StatusFlagType.PRODUCTIVE_proizv))
                 if (checkZZ)
-                        CommonUse.CtrlUser.Instance.RaiseStatusMessageOccur(String.Format("Не посчиталось КМС отвода спереди участка {0}.{1}", this.backTwoBind.number, this.backTwoBind.subNumber()));
+                        ZENNEFEN.CtrlUser.Instance.RaiseStatusMessageOccur(String.Format("Не посчиталось КМС отвода спереди участка {0}.{1}", this.backTwoBind.number, this.backTwoBind.subNumber()));
             return KmcDictionary;
         }
 

@@ -191,7 +191,7 @@ namespace ZENNEFEN {
             // The ring is left unrotated when the section narrows along the flow of a blower
             // system or widens in a suction system; otherwise it is turned by pi so the block
             // faces the other way.
-            if ((SVent.selectedSystemType == SystemType.BloverSystem
+            if ((SVent.selectedSystemType == SystemType.InflateSystem
               && forthTwoBind.cutOut.Area < backTwoBind.cutOut.Area) ||
             (SVent.selectedSystemType == SystemType.SuckSystem &&
             forthTwoBind.cutOut.Area > backTwoBind.cutOut.Area))

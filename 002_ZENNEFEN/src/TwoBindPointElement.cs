@@ -59,7 +59,7 @@ namespace ZENNEFEN
         protected float     _sqrVrodiv2=0;
 		/// <summary>учёт расхода и площади поперечного сечения
 		/// </summary>
-        protected CutOut          e=null;
+        protected CutOut          e;
 		/// <summary>номер
 		/// </summary>
         protected uint _number         = 0;

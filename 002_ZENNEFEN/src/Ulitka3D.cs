@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using ZenneFen = ZENNEFEN.SVent;
 
 namespace ZENNEFEN{
 	[Serializable]

@@ -42,6 +42,27 @@ namespace CommonUse
         IsPrepareV = 1 << 7,
 
         IsRegulating = 1 << 8,
-        IsTestDelegateCall = 1 << 9
+        IsTestDelegateCall = 1 << 9,
+        AfterCalculation = 1 << 10,
+        WaitingForKnotRefresh = 1 << 11,
+        SVent = 1 << 12,
+        Simple = 1 << 13,
+        isUndead = 1 << 14,
+        GettingParam = 1 << 15,
+        Stop = 1 << 16,
+        Debug = 1 << 17,
+        Conditions = 1 << 18,
+        Updating = 1 << 19,
+        Failed = 1 << 20,
+        withoutBD = 1 << 21,
+        DebugCalculation = 1 << 22,
+        PRODUCTIVE_proizv = 1 << 23,
+        EditCQ = 1 << 24,
+        WriteDebugInformation = 1 << 25,
+        WriteXMLlite = 1 << 26,
+        FirstRunSession = 1 << 27,
+        DebugUniversal = 1 << 28,
+        saveCalcResults = 1 << 29,
+        DebugInterface = 1 << 30
     }
 }

@@ -86,13 +86,13 @@ namespace PRESENTATION
         }
 
         private string _Q;
-        public string AirFlow
+        public string Q
         {
             get { return _Q; }
             set
             {
                 _Q = value;
-                if (!OnDgBObjectChg("AirFlow"))
+                if (!OnDgBObjectChg("Q"))
                 {
                     try
                     {
@@ -105,7 +105,7 @@ namespace PRESENTATION
         }
 
         private string _R;
-        public string AddedResistance
+        public string R
         {
             get { return _R; }
             set
@@ -114,7 +114,7 @@ namespace PRESENTATION
                 // A lone minus sign is kept in the field but neither reported nor sent to the
                 // model.
                 if (value == "-") { return; }
-                if (!OnDgBObjectChg("AddedResistance"))
+                if (!OnDgBObjectChg("R"))
                 {
                     try
                     {
@@ -171,19 +171,19 @@ namespace PRESENTATION
         /// These parse the current strings. A null string gives 0. Empty, non-numeric or negative
         /// text throws, which the D/B/H setters catch and report as a status message.
         /// </summary>
-        private object DO { get { return Convert.ToUInt32(Diameter); } }
-        private object BO { get { return Convert.ToUInt32(Width); } }
-        private object HO { get { return Convert.ToUInt32(Height); } }
+        private object DO { get { return Convert.ToUInt32(D); } }
+        private object BO { get { return Convert.ToUInt32(B); } }
+        private object HO { get { return Convert.ToUInt32(H); } }
 
         private string _D;
-        public string Diameter
+        public string D
         {
             get { return _D; }
             set
             {
                 if (_D == value) { return; }    // отсекаем лишние срабатывания процедур обработки D B H параметров
                 _D = value;
-                if (!OnDgBObjectChg("Diameter"))
+                if (!OnDgBObjectChg("D"))
                 {
                     try
                     {
@@ -197,14 +197,14 @@ namespace PRESENTATION
         }
 
         private string _B;
-        public new string Width
+        public string B
         {
             get { return _B; }
             set
             {
                 if (_B == value) { return; }    // отсекаем лишние срабатывания процедур обработки D B H параметров
                 _B = value;
-                if (!OnDgBObjectChg("Width"))
+                if (!OnDgBObjectChg("B"))
                 {
                     try
                     {
@@ -216,14 +216,14 @@ namespace PRESENTATION
         }
 
         private string _H;
-        public new string Height
+        public string H
         {
             get { return _H; }
             set
             {
                 if (_H == value) { return; }    // отсекаем лишние срабатывания процедур обработки D B H параметров
                 _H = value;
-                if (!OnDgBObjectChg("Height"))
+                if (!OnDgBObjectChg("H"))
                 {
                     try
                     {
@@ -561,28 +561,28 @@ namespace PRESENTATION
 			num_ConventionLength.NumericControl.TextChanged+= num_TextChanged;
 			num_ConventionLength.NumericControl.Leave +=NumericControl_Leave;
 			// количество воздуха
-			((SvoyBinder)Tag).BindControlToBObject(num_Q.NumericControl, "Text", this, "AirFlow");
+			((SvoyBinder)Tag).BindControlToBObject(num_Q.NumericControl, "Text", this, "Q");
 			num_Q.NumericControl.TextChanged+= num_TextChanged;
 			num_Q.NumericControl.Leave +=NumericControl_Leave;
 			// дополнительное сопротивление
-			((SvoyBinder)Tag).BindControlToBObject(num_R.NumericControl, "Text", this, "AddedResistance");
+			((SvoyBinder)Tag).BindControlToBObject(num_R.NumericControl, "Text", this, "R");
 			num_R.NumericControl.TextChanged+= num_TextChanged;
 			num_R.NumericControl.Leave +=NumericControl_Leave;
 			#endregion длина участка и дополнительное сопротивление
 			((SvoyBinder)Tag).BindControlToBObject(lb_isAffectNumber, "Text", this, "isAffectNumberS");
 			#region Диаметры и стороны воздуховода для круглого/прямоугольного по типу
 			// диаметр
-			((SvoyBinder)Tag).BindControlToBObject(numList_D.NumericControl, "Text", this, "Diameter");
+			((SvoyBinder)Tag).BindControlToBObject(numList_D.NumericControl, "Text", this, "D");
 			numList_D.NumericControl.TextChanged+= num_TextChanged;
 			numList_D.NumericControl.Leave +=NumericControl_Leave;
 			numList_D.comboBox.SelectionChangeCommitted += new EventHandler(DBH_SelectionChangeCommitted);
 			// ширина воздуховода
-			((SvoyBinder)Tag).BindControlToBObject(numList_B.NumericControl, "Text", this, "Width");
+			((SvoyBinder)Tag).BindControlToBObject(numList_B.NumericControl, "Text", this, "B");
 			numList_B.NumericControl.TextChanged+= num_TextChanged;
 			numList_B.NumericControl.Leave +=NumericControl_Leave;
 			numList_B.comboBox.SelectionChangeCommitted += new EventHandler(DBH_SelectionChangeCommitted);
 			// высота воздуховода
-			((SvoyBinder)Tag).BindControlToBObject(numList_H.NumericControl, "Text", this, "Height");
+			((SvoyBinder)Tag).BindControlToBObject(numList_H.NumericControl, "Text", this, "H");
 			numList_H.NumericControl.TextChanged+= num_TextChanged;
 			numList_H.NumericControl.Leave +=NumericControl_Leave;
 			numList_H.comboBox.SelectionChangeCommitted += new EventHandler(DBH_SelectionChangeCommitted);
@@ -737,8 +737,8 @@ namespace PRESENTATION
 				vel = ((Knot)(this[0])).Vz;
 				lbVRed.Text = (vel == 0) ? "" : vel.ToString("0.00", CommonUse.MyConfig.numberFormatInfo);
 				SegmentLength = oSegment.length.ToString("0.0", CommonUse.MyConfig.numberFormatInfo);
-				AirFlow = oSegment.q.ToString("0", CommonUse.MyConfig.numberFormatInfo);
-				AddedResistance = oSegment.r.ToString("0", CommonUse.MyConfig.numberFormatInfo);
+				Q = oSegment.q.ToString("0", CommonUse.MyConfig.numberFormatInfo);
+				R = oSegment.r.ToString("0", CommonUse.MyConfig.numberFormatInfo);
 				// A zero-length element is labelled as an opening rather than a segment.
 				lb_Selected.Text = string.Format(((oSegment.length == 0) ? "Проем" : "Участок") + " №\n{0}.{1}", oSegment.number, oSegment.subNumber());
 				MaterialID = oSegment.materialID;
@@ -748,9 +748,9 @@ namespace PRESENTATION
 				currentCutOut = oSegment.cutOut;
 
 				// параметры воздуховода
-				Diameter = currentCutOut.D.ToString();
-				Width = currentCutOut.B.ToString();
-				Height = currentCutOut.H.ToString();
+				D = currentCutOut.D.ToString();
+				B = currentCutOut.B.ToString();
+				H = currentCutOut.H.ToString();
 
 			}
 			((Fragment)Fragments[i]).Number = string.Format("{0}.{1}", oSegment.number, oSegment.subNumber());
@@ -784,10 +784,10 @@ namespace PRESENTATION
 			lbV.Text = oVentilator.Vfact.ToString("0.00", CommonUse.MyConfig.numberFormatInfo);
 			// параметры воздуховода
 			currentCutOut = oVentilator.cutOut;
-			Diameter = currentCutOut.D.ToString();
-			Width = currentCutOut.B.ToString();
-			Height = currentCutOut.H.ToString();
-			AirFlow = oVentilator.q.ToString("0", CommonUse.MyConfig.numberFormatInfo);
+			D = currentCutOut.D.ToString();
+			B = currentCutOut.B.ToString();
+			H = currentCutOut.H.ToString();
+			Q = oVentilator.q.ToString("0", CommonUse.MyConfig.numberFormatInfo);
 			((Fragment)Fragments[0]).Number = string.Format("{0}.{1}", oVentilator.number, oVentilator.subNumber());
 			((Fragment)Fragments[0]).Hfull = Convert.ToSingle(oVentilator.Pfull).ToString("0", CommonUse.MyConfig.numberFormatInfo);
 			((Fragment)Fragments[0]).H = Convert.ToSingle(oVentilator.P).ToString("0.0", CommonUse.MyConfig.numberFormatInfo);
@@ -1027,7 +1027,7 @@ namespace PRESENTATION
             this.numList_H.Location = new System.Drawing.Point(6, 27);
             this.numList_H.Name = "numList_H";
             this.numList_H.NumericControlText = "";
-            this.numList_H.numericType = PRESENTATION.NumericType.Integer;
+            this.numList_H.numericType = PRESENTATION.NumericType.NumericUint;
             this.numList_H.OutputFormat = null;
             this.numList_H.Size = new System.Drawing.Size(87, 21);
             this.numList_H.TabIndex = 12;
@@ -1041,7 +1041,7 @@ namespace PRESENTATION
             this.numList_B.Location = new System.Drawing.Point(7, 3);
             this.numList_B.Name = "numList_B";
             this.numList_B.NumericControlText = "";
-            this.numList_B.numericType = PRESENTATION.NumericType.Integer;
+            this.numList_B.numericType = PRESENTATION.NumericType.NumericUint;
             this.numList_B.OutputFormat = null;
             this.numList_B.Size = new System.Drawing.Size(86, 21);
             this.numList_B.TabIndex = 12;
@@ -1136,7 +1136,7 @@ namespace PRESENTATION
             this.numList_D.Location = new System.Drawing.Point(21, 174);
             this.numList_D.Name = "numList_D";
             this.numList_D.NumericControlText = "";
-            this.numList_D.numericType = PRESENTATION.NumericType.Integer;
+            this.numList_D.numericType = PRESENTATION.NumericType.NumericUint;
             this.numList_D.OutputFormat = null;
             this.numList_D.Size = new System.Drawing.Size(88, 21);
             this.numList_D.TabIndex = 12;
@@ -1462,22 +1462,22 @@ namespace PRESENTATION
 			switch (name)
 			{
 				case "bt_ApZ":
-					oPol = PoluOs.ApZ;
+					oPol = PoluOs.pZ;
 					break;
 				case "bt_ApY":
-					oPol = PoluOs.ApY;
+					oPol = PoluOs.pY;
 					break;
 				case "bt_ApX":
-					oPol = PoluOs.ApX;
+					oPol = PoluOs.pX;
 					break;
 				case "bt_AnZ":
-					oPol = PoluOs.AnZ;
+					oPol = PoluOs.nZ;
 					break;
 				case "bt_AnY":
-					oPol = PoluOs.AnY;
+					oPol = PoluOs.nY;
 					break;
 				case "bt_AnX":
-					oPol = PoluOs.AnX;
+					oPol = PoluOs.nX;
 					break;
 				default:
 					throw new Exception("Ошибочный делегат");
@@ -1598,7 +1598,7 @@ namespace PRESENTATION
 		{
 			// Getting base direction
 			Dir3D baseDir;
-			Dir3D.GetDir3D(PoluOs.ApX, out baseDir);
+			Dir3D.GetDir3D(PoluOs.pX, out baseDir);
 			object chCIV = null;
 
 			string name = sender.GetType().GetProperty("Text").GetValue(sender, null).ToString();

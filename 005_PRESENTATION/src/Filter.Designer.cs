@@ -304,7 +304,7 @@ namespace PRESENTATION
             this.snFarto.Location = new System.Drawing.Point(209, 119);
             this.snFarto.Name = "snFarto";
             this.snFarto.NumericControlText = "";
-            this.snFarto.numericType = NumericType.Int;
+            this.snFarto.numericType = NumericType.NumericUint;
             this.snFarto.OutputFormat = null;
             this.snFarto.Size = new System.Drawing.Size(66, 20);
             this.snFarto.TabIndex = 3;
@@ -317,7 +317,7 @@ namespace PRESENTATION
             this.snQtoQto.Location = new System.Drawing.Point(209, 96);
             this.snQtoQto.Name = "snQtoQto";
             this.snQtoQto.NumericControlText = "";
-            this.snQtoQto.numericType = NumericType.Float;
+            this.snQtoQto.numericType = NumericType.NumericFloat;
             this.snQtoQto.OutputFormat = null;
             this.snQtoQto.Size = new System.Drawing.Size(66, 20);
             this.snQtoQto.TabIndex = 3;
@@ -330,7 +330,7 @@ namespace PRESENTATION
             this.snQto.Location = new System.Drawing.Point(209, 73);
             this.snQto.Name = "snQto";
             this.snQto.NumericControlText = "";
-            this.snQto.numericType = NumericType.Float;
+            this.snQto.numericType = NumericType.NumericFloat;
             this.snQto.OutputFormat = null;
             this.snQto.Size = new System.Drawing.Size(66, 20);
             this.snQto.TabIndex = 3;
@@ -343,7 +343,7 @@ namespace PRESENTATION
             this.snKnotContainText.Location = new System.Drawing.Point(209, 165);
             this.snKnotContainText.Name = "snKnotContainText";
             this.snKnotContainText.NumericControlText = "";
-            this.snKnotContainText.numericType = NumericType.Str;
+            this.snKnotContainText.numericType = NumericType.NumericStr;
             this.snKnotContainText.OutputFormat = null;
             this.snKnotContainText.Size = new System.Drawing.Size(153, 20);
             this.snKnotContainText.TabIndex = 3;
@@ -356,7 +356,7 @@ namespace PRESENTATION
             this.snFixedCutOut.Location = new System.Drawing.Point(180, 142);
             this.snFixedCutOut.Name = "snFixedCutOut";
             this.snFixedCutOut.NumericControlText = "";
-            this.snFixedCutOut.numericType = NumericType.Int;
+            this.snFixedCutOut.numericType = NumericType.NumericUint;
             this.snFixedCutOut.OutputFormat = null;
             this.snFixedCutOut.Size = new System.Drawing.Size(66, 20);
             this.snFixedCutOut.TabIndex = 3;
@@ -370,7 +370,7 @@ namespace PRESENTATION
             this.snFarfrom.Location = new System.Drawing.Point(139, 119);
             this.snFarfrom.Name = "snFarfrom";
             this.snFarfrom.NumericControlText = "";
-            this.snFarfrom.numericType = NumericType.Int;
+            this.snFarfrom.numericType = NumericType.NumericUint;
             this.snFarfrom.OutputFormat = null;
             this.snFarfrom.Size = new System.Drawing.Size(66, 20);
             this.snFarfrom.TabIndex = 3;
@@ -383,7 +383,7 @@ namespace PRESENTATION
             this.snQtoQfrom.Location = new System.Drawing.Point(139, 96);
             this.snQtoQfrom.Name = "snQtoQfrom";
             this.snQtoQfrom.NumericControlText = "";
-            this.snQtoQfrom.numericType = NumericType.Float;
+            this.snQtoQfrom.numericType = NumericType.NumericFloat;
             this.snQtoQfrom.OutputFormat = null;
             this.snQtoQfrom.Size = new System.Drawing.Size(66, 20);
             this.snQtoQfrom.TabIndex = 3;
@@ -396,7 +396,7 @@ namespace PRESENTATION
             this.snQfrom.Location = new System.Drawing.Point(139, 73);
             this.snQfrom.Name = "snQfrom";
             this.snQfrom.NumericControlText = "";
-            this.snQfrom.numericType = NumericType.Float;
+            this.snQfrom.numericType = NumericType.NumericFloat;
             this.snQfrom.OutputFormat = null;
             this.snQfrom.Size = new System.Drawing.Size(66, 20);
             this.snQfrom.TabIndex = 3;

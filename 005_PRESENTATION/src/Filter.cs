@@ -201,13 +201,13 @@ namespace PRESENTATION
                                 {
                                     switch (sn[2 * i + j].numericType)
                                     {
-                                        case NumericType.Int:
+                                        case NumericType.NumericUint:
                                             param[namesForSelected[2 * i + j]] = Convert.ToInt32(pfk[2 * i + j].Value);
                                             break;
-                                        case NumericType.Float:
+                                        case NumericType.NumericFloat:
                                             param[namesForSelected[2 * i + j]] = Convert.ToSingle(pfk[2 * i + j].Value);
                                             break;
-                                        case NumericType.Str:
+                                        case NumericType.NumericStr:
                                             param[namesForSelected[2 * i + j]] = Convert.ToString(pfk[2 * i + j].Value);
                                             break;
                                     }

@@ -4,6 +4,7 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using ZENNEFEN;
 using CommonUse;
+using Operations = ZENNEFEN.B;
 
 namespace PRESENTATION
 {
@@ -313,13 +314,13 @@ namespace PRESENTATION
 						{
 							if ((ShiftCaptured && CtrlCaptured))
 							{
-								sVent.XSelectBranch(twoBindPointElement, SelectVariant.onlyDownBranch);
+								sVent.XSelectBranch(twoBindPointElement, SelectVariant.Select);
 
 								break;
 							}
 							if (CtrlCaptured)
 							{
-								sVent.XSelectTwoBind(twoBindPointElement, SelectVariant.onlyDownBranch);
+								sVent.XSelectTwoBind(twoBindPointElement, SelectVariant.Select);
 
 								break;
 							}

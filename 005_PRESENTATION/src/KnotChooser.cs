@@ -326,10 +326,10 @@ namespace PRESENTATION
             // Excluded rows are always hidden, and any other system type throws.
             switch (SVent.selectedSystemType)
             {
-                case ZENNEFEN.SystemType.FlowForward:
+                case ZENNEFEN.SystemType.InflateSystem:
                     SystemType = "(Exclude<>true) AND (Flow<>'Suck')";
                     break;
-                case ZENNEFEN.SystemType.FlowReverse:
+                case ZENNEFEN.SystemType.SuckSystem:
                     SystemType = "(Exclude<>true) AND (Flow<>'Inflate')";
                     break;
                 default: throw new Exception("Не определен тип системы");

@@ -392,7 +392,7 @@ namespace PRESENTATION {
 			this.snVentilatorTo.Location = new System.Drawing.Point(80, 72);
 			this.snVentilatorTo.Name = "snVentilatorTo";
 			this.snVentilatorTo.NumericControlText = "";
-			this.snVentilatorTo.numericType = PRESENTATION.NumericType.Float;
+			this.snVentilatorTo.numericType = PRESENTATION.NumericType.NumericFloat;
 			this.snVentilatorTo.OutputFormat = "0.0";
 			this.snVentilatorTo.Size = new System.Drawing.Size(72, 20);
 			this.snVentilatorTo.TabIndex = 4;
@@ -414,7 +414,7 @@ namespace PRESENTATION {
 			this.snVentilatorFrom.Location = new System.Drawing.Point(8, 72);
 			this.snVentilatorFrom.Name = "snVentilatorFrom";
 			this.snVentilatorFrom.NumericControlText = "";
-			this.snVentilatorFrom.numericType = PRESENTATION.NumericType.Float;
+			this.snVentilatorFrom.numericType = PRESENTATION.NumericType.NumericFloat;
 			this.snVentilatorFrom.OutputFormat = "0.0";
 			this.snVentilatorFrom.Size = new System.Drawing.Size(72, 20);
 			this.snVentilatorFrom.TabIndex = 3;
@@ -427,7 +427,7 @@ namespace PRESENTATION {
 			this.snGateFrom.Location = new System.Drawing.Point(8, 32);
 			this.snGateFrom.Name = "snGateFrom";
 			this.snGateFrom.NumericControlText = "";
-			this.snGateFrom.numericType = PRESENTATION.NumericType.Float;
+			this.snGateFrom.numericType = PRESENTATION.NumericType.NumericFloat;
 			this.snGateFrom.OutputFormat = "0.0";
 			this.snGateFrom.Size = new System.Drawing.Size(72, 20);
 			this.snGateFrom.TabIndex = 3;
@@ -449,7 +449,7 @@ namespace PRESENTATION {
 			this.snGateTo.Location = new System.Drawing.Point(80, 32);
 			this.snGateTo.Name = "snGateTo";
 			this.snGateTo.NumericControlText = "";
-			this.snGateTo.numericType = PRESENTATION.NumericType.Float;
+			this.snGateTo.numericType = PRESENTATION.NumericType.NumericFloat;
 			this.snGateTo.OutputFormat = "0.0";
 			this.snGateTo.Size = new System.Drawing.Size(72, 20);
 			this.snGateTo.TabIndex = 4;
@@ -473,7 +473,7 @@ namespace PRESENTATION {
 			this.snHBBH.Location = new System.Drawing.Point(104, 16);
 			this.snHBBH.Name = "snHBBH";
 			this.snHBBH.NumericControlText = "";
-			this.snHBBH.numericType = PRESENTATION.NumericType.Float;
+			this.snHBBH.numericType = PRESENTATION.NumericType.NumericFloat;
 			this.snHBBH.OutputFormat = "0.0";
 			this.snHBBH.Size = new System.Drawing.Size(96, 40);
 			this.snHBBH.TabIndex = 4;
@@ -486,7 +486,7 @@ namespace PRESENTATION {
 			this.snH.Location = new System.Drawing.Point(8, 16);
 			this.snH.Name = "snH";
 			this.snH.NumericControlText = "";
-			this.snH.numericType = PRESENTATION.NumericType.Int32;
+			this.snH.numericType = PRESENTATION.NumericType.NumericUint;
 			this.snH.OutputFormat = "0";
 			this.snH.Size = new System.Drawing.Size(80, 40);
 			this.snH.TabIndex = 4;
@@ -613,7 +613,7 @@ namespace PRESENTATION {
 			this.snHBTo.Location = new System.Drawing.Point(130, 16);
 			this.snHBTo.Name = "snHBTo";
 			this.snHBTo.NumericControlText = "";
-			this.snHBTo.numericType = PRESENTATION.NumericType.Float;
+			this.snHBTo.numericType = PRESENTATION.NumericType.NumericFloat;
 			this.snHBTo.OutputFormat = "0.0";
 			this.snHBTo.Size = new System.Drawing.Size(72, 40);
 			this.snHBTo.TabIndex = 4;
@@ -627,7 +627,7 @@ namespace PRESENTATION {
 			this.snHTo.Location = new System.Drawing.Point(34, 16);
 			this.snHTo.Name = "snHTo";
 			this.snHTo.NumericControlText = "";
-			this.snHTo.numericType = PRESENTATION.NumericType.Int32;
+			this.snHTo.numericType = PRESENTATION.NumericType.NumericUint;
 			this.snHTo.OutputFormat = "0";
 			this.snHTo.Size = new System.Drawing.Size(64, 40);
 			this.snHTo.TabIndex = 4;
@@ -692,7 +692,7 @@ namespace PRESENTATION {
 			this.snUchFrom.Location = new System.Drawing.Point(29, 18);
 			this.snUchFrom.Name = "snUchFrom";
 			this.snUchFrom.NumericControlText = "";
-			this.snUchFrom.numericType = PRESENTATION.NumericType.Float;
+			this.snUchFrom.numericType = PRESENTATION.NumericType.NumericFloat;
 			this.snUchFrom.OutputFormat = "0.0";
 			this.snUchFrom.Size = new System.Drawing.Size(64, 40);
 			this.snUchFrom.TabIndex = 3;
@@ -705,7 +705,7 @@ namespace PRESENTATION {
 			this.snUchTo.Location = new System.Drawing.Point(125, 18);
 			this.snUchTo.Name = "snUchTo";
 			this.snUchTo.NumericControlText = "";
-			this.snUchTo.numericType = PRESENTATION.NumericType.Float;
+			this.snUchTo.numericType = PRESENTATION.NumericType.NumericFloat;
 			this.snUchTo.OutputFormat = "0.0";
 			this.snUchTo.Size = new System.Drawing.Size(72, 40);
 			this.snUchTo.TabIndex = 4;
@@ -719,7 +719,7 @@ namespace PRESENTATION {
 			this.snUnFixedCutOut.Location = new System.Drawing.Point(301, 43);
 			this.snUnFixedCutOut.Name = "snUnFixedCutOut";
 			this.snUnFixedCutOut.NumericControlText = "";
-			this.snUnFixedCutOut.numericType = PRESENTATION.NumericType.Int32;
+			this.snUnFixedCutOut.numericType = PRESENTATION.NumericType.NumericUint;
 			this.snUnFixedCutOut.OutputFormat = "0";
 			this.snUnFixedCutOut.Size = new System.Drawing.Size(64, 20);
 			this.snUnFixedCutOut.TabIndex = 4;
@@ -844,7 +844,7 @@ namespace PRESENTATION {
 			this.snPass.Location = new System.Drawing.Point(328, 300);
 			this.snPass.Name = "snPass";
 			this.snPass.NumericControlText = "";
-			this.snPass.numericType = PRESENTATION.NumericType.Int32;
+			this.snPass.numericType = PRESENTATION.NumericType.NumericUint;
 			this.snPass.OutputFormat = "0";
 			this.snPass.Size = new System.Drawing.Size(44, 20);
 			this.snPass.TabIndex = 4;

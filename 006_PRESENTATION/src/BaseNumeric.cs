@@ -19,7 +19,9 @@ namespace PRESENTATION
             NumericUndef,
             NumericFloat,
             NumericUint,
-            NumericStr
+            NumericStr,
+            FloatOrVoid,
+            StringDotInt
         };
 
     /// <summary>
@@ -283,7 +285,7 @@ namespace PRESENTATION
         public BaseNumeric()
         {
             InitializeComponent();
-            EProgramType pt;
+            bool pt;
             pt = CommonUse.MyConfig.RunTime;
         }
 

@@ -1285,22 +1285,22 @@ namespace PRESENTATION
 			switch ( sender.GetType().GetProperty("Name").GetValue(sender, null).ToString())
 			{
 				case "bt_pZ":
-					sVent.RotateAbout(PoluOs.pz);
+					sVent.RotateAbout(PoluOs.pZ);
 					return;
 				case "bt_pY":
-					sVent.RotateAbout(PoluOs.py);
+					sVent.RotateAbout(PoluOs.pY);
 					return;
 				case "bt_pX":
-					sVent.RotateAbout(PoluOs.px);
+					sVent.RotateAbout(PoluOs.pX);
 					return;
 				case "bt_nZ":
-					sVent.RotateAbout(PoluOs.nz);
+					sVent.RotateAbout(PoluOs.nZ);
 					return;
 				case "bt_nY":
-					sVent.RotateAbout(PoluOs.ny);
+					sVent.RotateAbout(PoluOs.nY);
 					return;
 				case "bt_nX":
-					sVent.RotateAbout(PoluOs.nx);
+					sVent.RotateAbout(PoluOs.nX);
 					return;
 			}
 		}
@@ -1388,10 +1388,10 @@ namespace PRESENTATION
 				string s=sVent.IsChangedForSave?"* ":"";
 				switch (SVent.selectedSystemType)
 				{
-					case SystemType.Inflate:
+					case SystemType.InflateSystem:
 						this.Text = s + sVent.description + ": Нагнетающая часть : "+PrgName;
 						break;
-					case SystemType.Suck:
+					case SystemType.SuckSystem:
 						this.Text = s + sVent.description + ": Всасывающая часть : "+PrgName;
 						break;
 					default:
@@ -1408,11 +1408,11 @@ namespace PRESENTATION
 
 				switch (SVent.selectedSystemType)
 				{
-					case SystemType.Inflate:
+					case SystemType.InflateSystem:
 						mn_Suck.Checked=false;
 						mn_Inflate.Checked = true;
 						break;
-					case SystemType.Suck:
+					case SystemType.SuckSystem:
 						mn_Suck.Checked = true;
 						mn_Inflate.Checked = false;
 						break;
@@ -1506,9 +1506,9 @@ namespace PRESENTATION
 				// never swallowed, so it still reaches the control.
 				if (m.WParam.ToInt64() == (long)System.Windows.Forms.Keys.Escape)
 				{
-					if (MyConfig.testStatusFlag(StatusFlagType.CancelWaiting))
+					if (MyConfig.testStatusFlag(StatusFlagType.IsBalancing))
 					{
-						MyConfig.setStatusFlag(StatusFlagType.CancelActual);
+						MyConfig.setStatusFlag(StatusFlagType.IsUserBreaking);
                         ZENNEFEN.CtrlUser.Instance.RaiseStatusMessageOccur("Отмена расчета пользователем...");
 					}
 				}
@@ -1581,12 +1581,12 @@ namespace PRESENTATION
         #region Команды меню
 		private void mn_Inflate_Click(object sender, System.EventArgs e)
 		{
-			sVent.systemType = SystemType.Inflate;
+			sVent.systemType = SystemType.InflateSystem;
 		}
 
 		private void mn_Suck_Click(object sender, System.EventArgs e)
 		{
-			sVent.systemType = SystemType.Suck;
+			sVent.systemType = SystemType.SuckSystem;
 		}
 		private void miSave_Click(object sender, System.EventArgs e)
 		{

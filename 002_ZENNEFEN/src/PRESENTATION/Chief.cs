@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using XMLOutPut;
 using ZENNEFEN;
-using SVENT.BD;
 using CommonUse;
 using System.Collections;
 using System.Collections.Specialized;

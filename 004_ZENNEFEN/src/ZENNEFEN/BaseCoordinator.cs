@@ -70,7 +70,7 @@ namespace ZENNEFEN
         }
 
         // -------------------------------------------------------
-        public void Subscribe(Object[] dgs)
+        public void Subscribe(params Object[] dgs)
         {
             System.Type type = this.GetType();
             EventInfo[] Events = type.GetEvents();

@@ -1,14 +1,5 @@
 using System;
 using System.Drawing;
-using SVENT.SVPresentation;
-using M = SVENT.Model;
-using MP = SVENT.ModelPattern;
-using MD = SVENT.ModelDependency;
-using V = SVENT.View;
-using VP = SVENT.ViewPattern;
-using S = SVENT.Selection;
-using D = SVENT.Draw;
-using B = SVENT.Browser;
 
 //
 // Контроллер, координирующий вычерчивание на экране и интерактивные диалоги с пользователем

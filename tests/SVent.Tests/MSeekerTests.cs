@@ -1,0 +1,51 @@
+using System;
+using TableSeeker;
+using Xunit;
+using ZENNEFEN.DataSets;
+
+namespace SVent.Tests
+{
+	/// <summary>
+	/// Табличные коэффициенты местных сопротивлений: линейная интерполяция MSeeker
+	/// по сетке InSet и значениям OutSet, разобранным так же, как ComplectsHolder разбирает базу узлов.
+	/// </summary>
+	public class MSeekerTests
+	{
+		static Array Row(string csv) { return ComplectsHolder.createArray(csv.Split(','), 0); }
+
+		static object Calc(Array ind, Array table, params double[] x)
+		{
+			object[] lp = new object[x.Length], rp = new object[x.Length], xv = new object[x.Length];
+			for (int i = 0; i < x.Length; i++) { lp[i] = 0.1; rp[i] = 0.1; xv[i] = x[i]; }
+			return MSeeker.CalcDzeta(ProviderFlag.Single, lp, rp, xv, ref ind, ref table, 0);
+		}
+
+		[Fact]
+		public void OneDimension_InsideOnNodeAtEdgeAndBeyond()
+		{
+			Array ind = new Array[] { Row("100,200,400,800") };
+			Array table = Row("0.35,0.30,0.25,0.21");
+
+			Assert.Equal(0.30, Convert.ToDouble(Calc(ind, table, 200)), 6);
+			Assert.Equal(0.325, Convert.ToDouble(Calc(ind, table, 150)), 6);
+			// до 0.1 крайней ячейки таблица продолжается линейно
+			Assert.Equal(0.355, Convert.ToDouble(Calc(ind, table, 90)), 6);
+			// дальше значения нет
+			object beyond = Calc(ind, table, 10);
+			Assert.True(beyond == null || double.IsNaN(Convert.ToDouble(beyond)));
+		}
+
+		[Fact]
+		public void TwoDimensions_Bilinear()
+		{
+			Array ind = new Array[] { Row("0.2,0.5,0.8"), Row("0.2,0.5,1.0") };
+			Array table = new Array[] { Row("1.2,0.9,0.7"), Row("1.0,0.8,0.6"), Row("0.9,0.7,0.5") };
+
+			Assert.Equal(0.8, Convert.ToDouble(Calc(ind, table, 0.5, 0.5)), 6);
+			// середина между узлами по обеим осям: (1.2+0.9+1.0+0.8)/4
+			Assert.Equal(0.975, Convert.ToDouble(Calc(ind, table, 0.35, 0.35)), 6);
+			object beyond = Calc(ind, table, 0.5, 3.0);
+			Assert.True(beyond == null || double.IsNaN(Convert.ToDouble(beyond)));
+		}
+	}
+}
