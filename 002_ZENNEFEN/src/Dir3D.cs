@@ -28,7 +28,7 @@ namespace ZENNEFEN
 
         public override bool Equals(object o)
         {
-            if (o.GetType().FullName == "SVENT.Dir3D" && x == ((Dir3D)o).x && y == ((Dir3D)o).y && z == ((Dir3D)o).z)
+            if (o.GetType().FullName == "ZENNEFEN.Dir3D" && x == ((Dir3D)o).x && y == ((Dir3D)o).y && z == ((Dir3D)o).z)
                 return true;
             else
                 return false;

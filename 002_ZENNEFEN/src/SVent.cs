@@ -999,7 +999,7 @@ namespace ZENNEFEN
                     catch (ExConstruction ec)
                     {
                         SelectSegmentAndFresh(twoBindPointElement);
-                        if (twoBindPointElement.GetType().FullName == "SVENT.Segment")
+                        if (twoBindPointElement.GetType().FullName == "ZENNEFEN.Segment")
                         {
                             throw NewExConstruction("AddErrorSource", new object[] { ec.Message + " спереди участка ", twoBindPointElement.number, twoBindPointElement.subNumber() });
                         }
@@ -1017,7 +1017,7 @@ namespace ZENNEFEN
         /// <param name="materialID"></param>
         public void SetMaterialID(ref object materialID)
         {
-            if (currentElement.GetType().FullName == "SVENT.Segment")
+            if (currentElement.GetType().FullName == "ZENNEFEN.Segment")
             {
                 ((Segment)currentElement).materialID = (int)materialID;
                 AffectElement2 affectElement2 = new AffectElement2(invokeSegment);
@@ -1189,7 +1189,7 @@ namespace ZENNEFEN
         /// <param name="newIsAffectNumber"></param>
         public void ChangeIsAffectNumber(bool newIsAffectNumber)
         {
-            if (currentElement.GetType().FullName == "SVENT.Segment")
+            if (currentElement.GetType().FullName == "ZENNEFEN.Segment")
             {
                 // The number-affecting flag of the knot in front of the current segment is
                 // toggled. Nothing more happens when setIsAffectNumber returns true.
@@ -1239,7 +1239,7 @@ namespace ZENNEFEN
         /// <param name="dir3D">новое направление или null</param>
         public void SetSegmentLengthOrDir3D(object length, object dir3D)
         {
-            if (currentElement.GetType().FullName == "SVENT.Segment")
+            if (currentElement.GetType().FullName == "ZENNEFEN.Segment")
             {
                 // Suppresses the per-crossing redraw requests of UpdateOverlapInfo while geometry
                 // changes. One full repaint follows at the end.
@@ -1262,7 +1262,7 @@ namespace ZENNEFEN
                     ((Segment)currentElement).SetDir3D((Dir3D)dir3D);
                     // A segment directly after the ventilator drags the ventilator's direction
                     // with it.
-                    if (currentElement.backPath.backTwoBind.GetType().FullName == "SVENT.Ventilator")
+                    if (currentElement.backPath.backTwoBind.GetType().FullName == "ZENNEFEN.Ventilator")
                     {
                         currentElement.backPath.backTwoBind.dir3D = (Dir3D)dir3D;
                     }
@@ -1306,7 +1306,7 @@ namespace ZENNEFEN
             for (int i = 0; i < Elements.Count; i++)
             {
                 twoBind = (TwoBindPointElement)Elements[i];
-                if (twoBind.GetType().FullName == "SVENT.Segment")
+                if (twoBind.GetType().FullName == "ZENNEFEN.Segment")
                 {
                     ((IVector3D)(object)twoBind).axonoVector.RemoveAllIntersectPoints();
                     // OR then XOR clears both bits unconditionally.
@@ -1317,7 +1317,7 @@ namespace ZENNEFEN
             for (int i = 0; i < Elements.Count - 1; i++)
             {
                 twoBind = (TwoBindPointElement)Elements[i];
-                if (twoBind.GetType().FullName == "SVENT.Segment")
+                if (twoBind.GetType().FullName == "ZENNEFEN.Segment")
                 {
                     UpdateOverlapInfo((IVector3D)(object)twoBind, i + 1, true);
                 }
@@ -1863,7 +1863,7 @@ namespace ZENNEFEN
 			flag = true;
 			while (enumerator.MoveNext())
 			{
-				if (enumerator.Current.GetType().FullName == "SVENT.Segment")
+				if (enumerator.Current.GetType().FullName == "ZENNEFEN.Segment")
 				{
 					Segment segment = (Segment)enumerator.Current;
 					// The double comparison is a plain equality test.
@@ -2119,7 +2119,7 @@ namespace ZENNEFEN
             {
                 twoBind = (TwoBindPointElement)iE.Current;
 
-                if (!ReferenceEquals(element, twoBind) && twoBind.GetType().FullName == "SVENT.Segment")
+                if (!ReferenceEquals(element, twoBind) && twoBind.GetType().FullName == "ZENNEFEN.Segment")
                 {
                     saledEnumerator.Reset();
                     bool flagNeib = false;
@@ -2429,7 +2429,7 @@ namespace ZENNEFEN
 			}
 			else if (updateWhat == "Update")
 			{
-                if (currentElement.GetType().FullName == "SVENT.Segment")
+                if (currentElement.GetType().FullName == "ZENNEFEN.Segment")
                 {
                     ((Segment)currentElement).DoUntilEndOfCutOut(true, "UpdateProp", AffectElement2Array[0], ref o);
                     ((Segment)currentElement).DoUntilEndOfCutOut(false, "UpdateProp", AffectElement2Array[0], ref o);
@@ -2458,8 +2458,8 @@ namespace ZENNEFEN
             }
             else if (testWhat == "Test")
             {
-                if (currentElement.GetType().FullName == "SVENT.Segment" ||
-                    currentElement.GetType().FullName == "SVENT.Ventilator")
+                if (currentElement.GetType().FullName == "ZENNEFEN.Segment" ||
+                    currentElement.GetType().FullName == "ZENNEFEN.Ventilator")
                 {
                     currentElement.TestProp(ref o);
                 }

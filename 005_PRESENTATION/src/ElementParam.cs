@@ -823,7 +823,7 @@ namespace PRESENTATION
 			string elem = o.GetType().FullName.ToString();
 			switch (elem)
 			{
-				case "SVENT.Segment":
+				case "ZENNEFEN.Segment":
 					num_Length.Visible = true;
 					num_R.Visible = true;
 					btRedKnot.Visible = true;
@@ -833,7 +833,7 @@ namespace PRESENTATION
 					lb_Material.Visible = cb_Material.Visible;
 					num_Q.Enabled = true;
 					break;
-				case "SVENT.Ventilator":
+				case "ZENNEFEN.Ventilator":
 					btRedKnot.Visible = false;
 					lbZRed.Visible = false;
 					lbVRed.Visible = false;
@@ -868,10 +868,10 @@ namespace PRESENTATION
 				string type = _tTwoBindPoint[i].GetType().FullName.ToString();
 				switch (type)
 				{
-					case "SVENT.Segment":
+					case "ZENNEFEN.Segment":
 						CurrentTuned((Segment)_tTwoBindPoint[i], i);
 						break;
-					case "SVENT.Ventilator":
+					case "ZENNEFEN.Ventilator":
 						CurrentTuned((Ventilator)_tTwoBindPoint[i]);
 						break;
 				}

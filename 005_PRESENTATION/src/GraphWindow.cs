@@ -128,6 +128,8 @@ namespace PRESENTATION
 		}
 		public void Subscribe()
 		{
+			// Окно создано в конструкторе без родителя (CreateGraphics); Mono само не переносит его в панель.
+			Parent.HandleCreated += delegate { RecreateHandle(); };
 			KeyDown += dgKeyDownListener;
 			KeyUp += dgKeyUpListener;
 			CtrlUser.Instance.Subscribe(

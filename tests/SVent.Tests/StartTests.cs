@@ -1,0 +1,30 @@
+using System.IO;
+using CommonUse;
+using PRESENTATION;
+using Xunit;
+using ZENNEFEN;
+
+namespace SVent.Tests
+{
+	[Collection("App")]
+	public class StartTests
+	{
+		[Fact]
+		public void MainWindow_NewSystem_ThenExitSavesIni()
+		{
+			using (MainForm form = App.Start())
+			{
+				App.Call(form, "menuItemNewSVent_Click");
+
+				ZENNEFEN.SVent s = Chief.sVent;
+				Assert.NotNull(s);
+				Assert.Same(s.ventilator, s.currentElement);
+				ElementParam panel = App.Field<ElementParam>(form, "elementParam");
+				Assert.Equal(s.ventilator.q.ToString("0", MyConfig.numberFormatInfo), panel.Q);
+			}
+			File.Delete(MyConfig.Instance.configFilename);
+			Chief.SaveIni();
+			Assert.True(File.Exists(MyConfig.Instance.configFilename));
+		}
+	}
+}
