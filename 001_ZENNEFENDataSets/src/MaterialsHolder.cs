@@ -165,41 +165,43 @@ namespace ZENNEFEN.DataSets
 		
 		public CurrencyManager BindMaterialList(Control control, ListControl listControl)
 		{
-			listControl.DataSource = materialsDVM;
-			listControl.DisplayMember = "Material.Description";
-			listControl.ValueMember = "Material.MaterialID";
-			return (CurrencyManager)control.BindingContext[materialsDVM,"Material"];
+			// Список задается таблицей, а не путем "Material.xxx" от DataViewManager: такой путь
+			// ListControl в Mono не разбирает.
+			listControl.DataSource = ((CurrencyManager)control.BindingContext[materialsDVM,"Material"]).List;
+			listControl.DisplayMember = "Description";
+			listControl.ValueMember = "MaterialID";
+			return (CurrencyManager)control.BindingContext[listControl.DataSource];
 		}
 		
+		private object CurrentMaterial(Control control)
+		{
+			return control.BindingContext[((CurrencyManager)control.BindingContext[materialsDVM,"Material"]).List].Current;
+		}
+
 		public CurrencyManager BindDList(Control control, ListControl listControl)
 		{
-			listControl.DataSource = materialsDVM;
-			// The path goes through the Material_CutOutD relation, so the list follows the current
-			// material of the same BindingContext.
-			listControl.DisplayMember = "Material.Material_CutOutD.D";
-			listControl.ValueMember = "Material.Material_CutOutD.D";
-			return (CurrencyManager)control.BindingContext[materialsDVM,"Material.Material_CutOutD"];
+			// Строки связи Material_CutOutD текущего материала; при смене материала список
+			// привязывается заново.
+			return ReBindHList(control, listControl, CurrentMaterial(control), "", "Material_CutOutD", "D");
 		}
 		
 		public CurrencyManager BindBList(Control control, ListControl listControl)
 		{
-			listControl.DataSource = materialsDVM;
-			listControl.DisplayMember = "Material.Material_CutOutBxH.B";
-			listControl.ValueMember = "Material.Material_CutOutBxH.B";
-			return (CurrencyManager)control.BindingContext[materialsDVM,"Material.Material_CutOutBxH"];
+			return ReBindHList(control, listControl, CurrentMaterial(control), "", "Material_CutOutBxH", "B");
 		}
 		
 		/// <summary>
 		/// parentRowView must be a DataRowView of a Material row. filter is applied as the
 		/// RowFilter of that material's BxH rows.
 		/// </summary>
-		public CurrencyManager ReBindHList(Control control, ListControl listControl, object parentRowView, string filter)
+		public CurrencyManager ReBindHList(Control control, ListControl listControl, object parentRowView, string filter, string relation = "Material_CutOutBxH", string member = "H")
 		{
-			HView = ((DataRowView)parentRowView).CreateChildView("Material_CutOutBxH");
-			HView.RowFilter = filter;
-			listControl.DataSource = HView;
-			listControl.DisplayMember = "H";
-			return (CurrencyManager)control.BindingContext[HView,""];
+			DataView view = ((DataRowView)parentRowView).CreateChildView(relation);
+			view.RowFilter = filter;
+			if (member == "H") HView = view;
+			listControl.DataSource = view;
+			listControl.DisplayMember = member;
+			return (CurrencyManager)control.BindingContext[view,""];
 		}
 
 		public DataRow GetMaterial(int MaterialID)

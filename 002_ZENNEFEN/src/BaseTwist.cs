@@ -572,6 +572,16 @@ lFinish:
             return false;
         }
 
+        public override void TestForGood(object p)
+        {
+            for (int j = 1; j < paths.Length; j++)
+            {
+                Segment seg = paths[j].forthTwoBind as Segment;
+                if (seg != null && !AllowCutOut(seg.cutOut, seg.SwapBxH, seg.dir3D))
+                    ((ListDictionary)p)["TestForGood"] = false;
+            }
+        }
+
         /// <summary>
         /// Rule for whether an outlet section fits the upstream one. An outlet going the same way
         /// as the upstream segment always fits. Otherwise the matching side must not exceed the

@@ -925,6 +925,13 @@ namespace ZENNEFEN
 			forthRL=maxRL;
 		}
 
+		/// <summary>
+		/// Проверка сечения участков у узла для SVent.GetSubCutOutList: узел, который сечение
+		/// не принимает, ставит p["TestForGood"] = false.
+		/// </summary>
+		public virtual void TestForGood(object p)
+		{}
+
 		public void ResetCutOutCombination(object p)
 		{
 			if(KnotID=="0")

@@ -637,6 +637,8 @@ namespace PRESENTATION
 		}
 		private void CMaterial_PositionChanged(object sender, EventArgs e)
 		{
+			cMD = materialsHolder.BindDList(this, numList_D.comboBox);
+			cMBxH = materialsHolder.BindBList(this, numList_B.comboBox);
 		}
 		private void Material_SelectionChangeCommitted(object sender, EventArgs e)
 		{

@@ -13,8 +13,12 @@ namespace SVent.Tests
 	/// </summary>
 	public static class App
 	{
+		static MainForm form;
+
+		/// <summary>Главное окно одно на процесс, как в программе (KnotChooser и др. — одиночки).</summary>
 		public static MainForm Start()
 		{
+			if (form != null) return form;
 			// Программа читает данные рядом со своим exe; здесь exe — это testhost.
 			string exeDir = CommonUse.MyConfig.Instance.prgPath;
 			foreach (string f in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory))
@@ -22,7 +26,15 @@ namespace SVent.Tests
 					File.Copy(f, Path.Combine(exeDir, Path.GetFileName(f)), true);
 			CommonUse.MyConfig.RunTime = true;
 			Chief.LoadIni();
-			return new MainForm();
+			form = new MainForm();
+			return form;
+		}
+
+		/// <summary>Файл → Новая система; прежняя схема считается сохраненной, чтобы не было вопроса.</summary>
+		public static void NewSystem(MainForm form)
+		{
+			if (Chief.sVent != null) Chief.sVent.IsChangedForSave = false;
+			Call(form, "menuItemNewSVent_Click");
 		}
 
 		public static object Call(object target, string handler, params object[] args)
@@ -31,6 +43,25 @@ namespace SVent.Tests
 			try { return m.Invoke(target, args.Length == 0 ? new object[] { null, EventArgs.Empty } : args); }
 			catch (TargetInvocationException e) { throw e.InnerException; }
 		}
+
+		/// <summary>Кнопка панели направлений (bt_ApX, bt_AnY, ...): добавляет или поворачивает участок.</summary>
+		public static void Direction(ElementParam panel, string button)
+		{
+			Call(panel, "bt_AddChg_Dirs_Click", new Button { Name = button }, EventArgs.Empty);
+		}
+
+		/// <summary>Ввод в числовое поле панели так, как его передает программа: правка, затем простой цикла.</summary>
+		public static void Type(ElementParam panel, string field, string text)
+		{
+			TextBox box = (TextBox)Field<BaseNumeric>(panel, field).NumericControl;
+			box.Text = text;
+			box.Modified = true;
+			Call(panel, "num_TextChanged", box, EventArgs.Empty);
+			Call(panel, "beforeIdle", null, EventArgs.Empty);
+			Call(panel, "beforeIdle", null, EventArgs.Empty);
+		}
+
+		public static MenuItem Menu(MainForm form, string name) { return Field<MenuItem>(form, name); }
 
 		public static T Field<T>(object target, string name)
 		{

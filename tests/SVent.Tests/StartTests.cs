@@ -12,9 +12,9 @@ namespace SVent.Tests
 		[Fact]
 		public void MainWindow_NewSystem_ThenExitSavesIni()
 		{
-			using (MainForm form = App.Start())
+			MainForm form = App.Start();
 			{
-				App.Call(form, "menuItemNewSVent_Click");
+				App.NewSystem(form);
 
 				ZENNEFEN.SVent s = Chief.sVent;
 				Assert.NotNull(s);

@@ -1,0 +1,164 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+using PRESENTATION;
+using Xunit;
+using ZENNEFEN;
+
+namespace SVent.Tests
+{
+	/// <summary>Построение, выбор и правка схемы через обработчики, которые подключает программа.</summary>
+	[Collection("App")]
+	public class DrawingTests : IDisposable
+	{
+		readonly MainForm form = App.Start();
+		readonly ElementParam panel;
+		readonly List<string> status = new List<string>();
+		readonly ZENNEFEN.B.StatusMessageOccur listen;
+		ZENNEFEN.SVent s { get { return Chief.sVent; } }
+
+		public DrawingTests()
+		{
+			panel = App.Field<ElementParam>(form, "elementParam");
+			listen = m => status.Add(m);
+			CtrlUser.Instance.statusMessageOccur += listen;
+			App.NewSystem(form);
+			panel.mn_ChgMode_AddChg_Dirs_Click(App.Menu(form, "mn_AddDir"), EventArgs.Empty);
+			// вентилятор → 1.1 X → 1.2 X → 1.3 Y → 1.4 X
+			foreach (string b in new[] { "bt_ApX", "bt_ApX", "bt_ApY", "bt_ApX" }) App.Direction(panel, b);
+		}
+
+		public void Dispose()
+		{
+			CtrlUser.Instance.statusMessageOccur -= listen;
+		}
+
+		Segment Seg(int n, int sub) { return (Segment)s.FindSegmentByNum(n, sub); }
+
+		[Fact]
+		public void Draw_AddInsertAndRedirect()
+		{
+			Assert.Equal(5, s.Elements.Count);
+			Assert.Equal(1f, Seg(1, 3).dir3D.y);
+			Assert.Same(Seg(1, 4), s.currentElement);
+
+			panel.menuItem7_Click(App.Menu(form, "menuItem7"), EventArgs.Empty);   // Участок → Вставить новый → Перед текущим
+			Assert.Equal(6, s.Elements.Count);
+
+			panel.mn_ChgMode_AddChg_Dirs_Click(App.Menu(form, "mn_ChgDir"), EventArgs.Empty);
+			App.Direction(panel, "bt_ApZ");
+			Assert.Equal(6, s.Elements.Count);
+			Assert.Equal(1f, ((Segment)s.currentElement).dir3D.z);
+		}
+
+		[Fact]
+		public void Select_GraphClickAndGoToNumber()
+		{
+			GraphWindow graph = App.Field<GraphWindow>(form, "graphWindow");
+			graph.ViewAll();
+			Segment target = Seg(1, 2);
+			// середина участка 1.2 в пикселях окна
+			PointF a = Seg(1, 1).outPoint, b = target.outPoint;
+			PointF mid = new PointF((a.X + b.X) / 2 * graph.scale + graph.origin.X, (a.Y + b.Y) / 2 * graph.scale + graph.origin.Y);
+			App.Call(graph, "graphWindow_MouseDown", graph, new MouseEventArgs(MouseButtons.Left, 1, (int)mid.X, (int)mid.Y, 0));
+			Assert.Same(target, s.currentElement);
+			Assert.True((target.conditionType & ConditionType.Current) != 0);
+			Assert.Equal(target.length.ToString("0.0", CommonUse.MyConfig.numberFormatInfo), panel.SegmentLength);
+
+			BaseNumeric number = App.Field<BaseNumeric>(form, "tbUchNumber");
+			number.NumericControl.Text = "1.3";
+			App.Call(form, "mnGoUch_Click");
+			Assert.Same(Seg(1, 3), s.currentElement);
+			number.NumericControl.Text = "9";
+			App.Call(form, "mnGoUch_Click");
+			Assert.Contains("Не найден участок с № <9>", status);
+			Assert.Same(Seg(1, 3), s.currentElement);
+		}
+
+		[Fact]
+		public void Edit_LengthFlowSectionMaterial()
+		{
+			App.Type(panel, "num_Length", "7.5");
+			App.Type(panel, "num_Q", "500");
+			App.Type(panel, "numList_D", "250");
+			Segment cur = (Segment)s.currentElement;
+			Assert.Equal(7.5f, cur.length);
+			Assert.Equal(500f, cur.q);
+			// сечение меняется на всем участке одного сечения, расход суммируется к вентилятору
+			Assert.Equal(250u, Seg(1, 1).cutOut.D);
+			Assert.Equal(500f, Seg(1, 1).q);
+
+			App.Type(panel, "num_Length", "");
+			Assert.Equal(7.5f, cur.length);
+
+			App.Call(form, "mn_KruglKvadr_Click", App.Menu(form, "mn_MakeKvadr"), EventArgs.Empty);
+			App.Type(panel, "numList_B", "300");
+			App.Type(panel, "numList_H", "200");
+			Assert.False(cur.cutOut.isCircle);
+			Assert.Equal(300u, cur.cutOut.B);
+			Assert.Equal(200u, cur.cutOut.H);
+		}
+
+		[Fact]
+		public void SegmentMenu_DamperRotateShapeDelete()
+		{
+			App.Call(form, "mnInsKD");
+			Assert.Equal(6, s.Elements.Count);
+			Assert.IsType<Shiber>(((Segment)s.currentElement).pathP.forthMK);
+			App.Call(form, "mnRemoveKD_Click");
+			Assert.Equal(5, s.Elements.Count);
+
+			s.SelectSegmentAndFresh(Seg(1, 3));
+			App.Call(form, "mnRotateAll_Click");
+			Assert.NotEqual(1f, Seg(1, 3).dir3D.y);
+
+			panel.menuItem10_Click(App.Menu(form, "mnDeleteYes"), EventArgs.Empty);
+			Assert.Equal(4, s.Elements.Count);
+		}
+
+		[Fact]
+		public void BranchMenu_TeeCopyPasteSameKnotsDelete()
+		{
+			s.SelectSegmentAndFresh(Seg(1, 2));
+			Assert.True(panel.AffectNumber());               // пробел: узел впереди меняет номер
+			Assert.Equal(2u, Seg(2, 1).number);
+			App.Direction(panel, "bt_AnY");                  // ответвление от поворота — тройник
+			Assert.IsType<TBranch>(Seg(1, 2).pathP.forthMK);
+			Assert.Equal(3u, ((Segment)s.currentElement).number);
+
+			App.Call(form, "copyBranch_Click");
+			int count = s.Elements.Count;
+			App.Call(form, "mnBranchToSquare_Click");
+			Assert.False(((Segment)s.currentElement).cutOut.isCircle);
+			App.Call(form, "mnRemoveBranch_Click");
+			Assert.Equal(count - 1, s.Elements.Count);
+			Assert.IsNotType<TBranch>(Seg(1, 2).pathP.forthMK);
+		}
+
+		[Fact]
+		public void SystemPart_SuckIsDrawnApart()
+		{
+			App.Call(form, "mn_Suck_Click");
+			Assert.Equal(ZENNEFEN.SystemType.SuckSystem, ZENNEFEN.SVent.selectedSystemType);
+			App.Direction(panel, "bt_ApX");
+			Assert.Equal(2, s.Elements.Count);
+			App.Call(form, "mn_Inflate_Click");
+			Assert.Equal(5, s.Elements.Count);
+		}
+
+		[Fact]
+		public void AllowedSections_OnlyThoseTheKnotsAccept()
+		{
+			App.Type(panel, "numList_D", "250");
+			s.SelectSegmentAndFresh(Seg(1, 2));
+			panel.AffectNumber();
+			App.Direction(panel, "bt_AnY");
+			// ответвление тройника не может быть шире ствола
+			List<uint> offered = new List<uint>();
+			foreach (CutOut c in s.SubCutOutList) offered.Add(c.D);
+			Assert.Contains(250u, offered);
+			Assert.DoesNotContain(315u, offered);
+		}
+	}
+}
