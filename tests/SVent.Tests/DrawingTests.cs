@@ -115,6 +115,27 @@ namespace SVent.Tests
 
 			panel.menuItem10_Click(App.Menu(form, "mnDeleteYes"), EventArgs.Empty);
 			Assert.Equal(4, s.Elements.Count);
+			// после удаления узел надо подтвердить: до того сохранение и расчет закрыты
+			Assert.False(App.Menu(form, "mn_SytemType").Enabled);
+			App.Call(form, "button1_Click");
+			Assert.True(App.Menu(form, "mn_SytemType").Enabled);
+		}
+
+		[Fact]
+		public void View_AllAndZoom()
+		{
+			GraphWindow graph = App.Field<GraphWindow>(form, "graphWindow");
+			graph.ViewAll();
+			foreach (TwoBindPointElement e in s.Elements)
+			{
+				float x = e.outPoint.X * graph.scale + graph.origin.X, y = e.outPoint.Y * graph.scale + graph.origin.Y;
+				Assert.InRange(x, 0, graph.Width);
+				Assert.InRange(y, 0, graph.Height);
+			}
+			float before = graph.scale;
+			NumericUpDown zoom = App.Field<NumericUpDown>(form, "numericUpDown1");
+			zoom.Value = zoom.Value * 2;
+			Assert.Equal(before / 2, graph.scale, 2);
 		}
 
 		[Fact]
