@@ -109,23 +109,25 @@ namespace PRESENTATION
             lbKnotType.DataBindings.Clear();
             Binding b = new Binding("Text", knotsDVM, "Group.Description");
             lbKnotType.DataBindings.Add(b);
-            b = new Binding("t1", knotsDVM, "Group.GroupKnot.KnotBook.Title");
+            b = new Binding("t1", knotsDVM, "Knot.KnotBook.Title");
             DataBindings.Add(b);
-            b = new Binding("t2", knotsDVM, "Group.GroupKnot.KnotBook.Chapter");
+            b = new Binding("t2", knotsDVM, "Knot.KnotBook.Chapter");
             DataBindings.Add(b);
-            b = new Binding("t2_", knotsDVM, "Group.GroupKnot.BookAdv");
+            b = new Binding("t2_", knotsDVM, "Knot.BookAdv");
             DataBindings.Add(b);
-            b = new Binding("t3", knotsDVM, "Group.GroupKnot.KnotBook.Publish");
+            b = new Binding("t3", knotsDVM, "Knot.KnotBook.Publish");
             DataBindings.Add(b);
-            b = new Binding("t4", knotsDVM, "Group.GroupKnot.KnotBook.Author");
+            b = new Binding("t4", knotsDVM, "Knot.KnotBook.Author");
             DataBindings.Add(b);
             //получаем связанные курсоры
             this.cMGroup = (CurrencyManager)this.BindingContext[knotsDVM, "Group"];
             this.cMKnot = null;
-            this.cMKnot = (CurrencyManager)this.BindingContext[knotsDVM, "Group.GroupKnot"];
-            cMParam = (CurrencyManager)this.BindingContext[knotsDVM, "Group.GroupKnot.Knot_Param"];
+            this.cMKnot = (CurrencyManager)this.BindingContext[knotsDVM, "Knot"];
+            cMParam = (CurrencyManager)this.BindingContext[knotsDVM, "Knot.Knot_Param"];
             // Only raises a flag; the rows are rebuilt in beforeIdle.
             cMParam.CurrentChanged += new EventHandler(cMParamCurrent_Changed);
+            // Под Mono пустой список параметров не дает CurrentChanged, поэтому флаг ставит и смена узла.
+            cMKnot.CurrentChanged += new EventHandler(cMParamCurrent_Changed);
 
             // FillParamList, DoFoolish and OnDefaultCheckedChanged cast this Tag to SvoyBinder.
             this.gbExtraParam.Tag = new SvoyBinder();
@@ -697,8 +699,10 @@ namespace PRESENTATION
             lbKnotList.BeginUpdate();
             lbKnotList.Items.Clear();
             dv = (DataView)cMKnot.List;
-            // cMKnot follows the chosen group through the relation. The last row whose KnotID
-            // matches the point's becomes current.
+            // Курсор узлов идет по общему списку Knot (под Mono связанный курсор третьего уровня
+            // Group.GroupKnot.* падает при смене группы), группа отбирается фильтром. The last row
+            // whose KnotID matches the point's becomes current.
+            dv.RowFilter = knotsDVM.DataViewSettings["Knot"].RowFilter + " AND (Group='" + Father[currentKnot, "Convention"] + "')";
             for (int j = 0; j < dv.Count; j++)
             {
                 lbKnotList.Items.Add(dv[j]["Description"]); //загрузихм в lbKnot

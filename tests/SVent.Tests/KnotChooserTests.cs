@@ -1,0 +1,77 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using PRESENTATION;
+using Xunit;
+using ZENNEFEN;
+
+namespace SVent.Tests
+{
+	/// <summary>Окно выбора узла, открытое красной кнопкой панели элемента.</summary>
+	[Collection("App")]
+	public class KnotChooserTests
+	{
+		readonly MainForm form = App.Start();
+		readonly ElementParam panel;
+		readonly KnotChooser chooser = KnotChooser.Instance;
+		ListBox list { get { return App.Field<ListBox>(chooser, "lbKnotList"); } }
+
+		public KnotChooserTests()
+		{
+			panel = App.Field<ElementParam>(form, "elementParam");
+			App.NewSystem(form);
+		}
+
+		/// <summary>вентилятор → 1.1 X → 1.2 Z: перед 1.2 поворот; открыть выбор его узла.</summary>
+		string[] OpenForBend()
+		{
+			App.Direction(panel, "bt_ApX");
+			App.Direction(panel, "bt_ApZ");
+			App.Call(panel, "btRedKnot_Click");
+			App.Call(chooser, "beforeIdle", null, EventArgs.Empty);   // простой: параметры и предпросмотр
+			return list.Items.Cast<object>().Select(o => o.ToString()).ToArray();
+		}
+
+		[Fact]
+		public void Bend_ShowsParamsAndBook_AcceptChangesKnotAndItsLoss()
+		{
+			string[] listed = OpenForBend();
+			App.Type(panel, "num_Q", "3000");
+			Segment seg = (Segment)Chief.sVent.currentElement;
+			App.Call(form, "miSimpleCalc_Click");
+			float z = seg.Z;
+
+			Assert.Equal(new[] { "4.Отвод 90 круглый", "42.Отвод 90 круглый сварной, нагнетание" }, listed);
+			Control[] rd = App.Field<GroupBox>(chooser, "gbExtraParam").Controls.Find("tbR_D", false);
+			Assert.Equal("1", rd.Single().Text);
+			Assert.Equal("Справочник по отводам", chooser.t1);
+
+			list.SelectedIndex = 1;
+			App.Call(chooser, "beforeIdle", null, EventArgs.Empty);
+			Assert.Equal("Справочник проектировщика", chooser.t1);
+			Assert.StartsWith("№1.2: Z= 2.1 Па", App.Field<Label>(chooser, "lbTest").Text);
+			App.Call(chooser, "btAcceptKnot_Click");
+			Assert.Equal("42", panel[0, "KnotID"]);
+			App.Call(form, "miSimpleCalc_Click");
+			Assert.True(seg.Z > z + 1, seg.Z + " после " + z);   // Kmc 0.5 вместо 0.24 по таблице
+		}
+
+		[Fact]
+		public void List_FollowsSystemPartAndSectionShape()
+		{
+			App.Call(form, "mn_Suck_Click");
+			try
+			{
+				Assert.Equal(new[] { "4.Отвод 90 круглый", "43.Отвод 90 круглый, всасывание" }, OpenForBend());
+				App.Call(form, "mn_KruglKvadr_Click", App.Menu(form, "mn_MakeKvadr"), EventArgs.Empty);
+				App.Call(panel, "btRedKnot_Click");
+				Assert.Equal(new object[] { "41.Отвод 90 прямоугольный" }, list.Items.Cast<object>());
+			}
+			finally
+			{
+				App.Call(chooser, "btCancel_Click");
+				App.Call(form, "mn_Inflate_Click");
+			}
+		}
+	}
+}
