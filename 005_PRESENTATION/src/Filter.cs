@@ -213,12 +213,12 @@ namespace PRESENTATION
                                     }
                                 }
                             }
-                            catch (InvalidCastException)
+                            catch (FormatException)
                             {
                                 // A value that cannot be converted aborts the whole filter before
                                 // ApplyFilter_ is called.
                                 CtrlUser.Instance.RaiseStatusMessageOccur(string.Format("Не распознается значение '{1}' для <{0}>",
-                                                               cb[i].Text, sn[2 * i + j].lbLeft));
+                                                               cb[i].Text, sn[2 * i + j].NumericControlText));
                                 return;
                             }
                     }
