@@ -1717,11 +1717,12 @@ namespace PRESENTATION
 		{
 			TextBox tb = sender as TextBox;
 			if (tb == null) return;
-			// Setting Text from code clears TextBox.Modified, so only typing by the user marks a
-			// field. Values filled in by CurrentTuned are never queued for the idle push.
+			// Only typing by the user marks a field. Mono does not clear Modified when Text is set
+			// from code, so it is cleared here; values filled in by CurrentTuned are never queued.
 			if (tb.Modified)
 			{
 				lastModified = tb;
+				tb.Modified = false;
 			}
 		}
 		private void numList_B_TextChanged(object sender, EventArgs e)
