@@ -249,11 +249,11 @@ namespace ZENNEFEN
 		public ListDictionary dzetaShot()
 		{
 			ListDictionary res=dzetaShot(KnotID,false);
-			// The coefficients are fetched first. Then, if the calculation is in the
-			// after-calculation or waiting-for-refresh state, the break flag is set and the back
+			// The coefficients are fetched first. Then, if the user has broken the calculation
+			// (Esc) or it is waiting for a knot refresh, the break flag is set and the back
 			// segment is recorded before throwing. That lets the caller stop the whole calculation
 			// at this knot.
-			if(MyConfig.testStatusFlag(StatusFlagType.AfterCalculation|StatusFlagType.WaitingForKnotRefresh))
+			if(MyConfig.testStatusFlag(StatusFlagType.IsUserBreaking|StatusFlagType.WaitingForKnotRefresh))
 			{
 				MyConfig.setStatusFlag(StatusFlagType.IsAlgoBreaking);
 				MyConfig.data=backTwoBind;
@@ -942,7 +942,7 @@ namespace ZENNEFEN
 			}
 			// Prepares a new balancing round. The pass counter goes back to -1, and the per-pass
 			// positions are emptied, one slot for each balance pass. An undefined knot (id "0")
-			// also sets the waiting-for-refresh flag, so the next dzetaShot stops the calculation.
+			// also sets the waiting-for-refresh flag, so the balancing stops after the reset.
 			pass=-1;
 			if(CutOutCombination==null)
 				CutOutCombination=new ArrayList();

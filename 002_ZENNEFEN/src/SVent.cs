@@ -2718,11 +2718,11 @@ namespace ZENNEFEN
                     object o = null;
                     startKnot.DoUntilEnd(new string[] { "ResetCutOutCombination", null, null }, AffectElement2Array, ref o);
 
-                    // A break or system error raised during the section reset aborts balancing
-                    // through SVBreakException.
-                    if (MyConfig.testStatusFlag(StatusFlagType.IsBreaking))
+                    // A break raised during the section reset, or an undefined knot it found,
+                    // aborts balancing through SVBreakException.
+                    if (MyConfig.testStatusFlag(StatusFlagType.IsBreaking | StatusFlagType.WaitingForKnotRefresh))
                     {
-                        MyConfig.clearStatusFlag(StatusFlagType.IsBreaking);
+                        MyConfig.clearStatusFlag(StatusFlagType.IsBreaking | StatusFlagType.WaitingForKnotRefresh);
                         MyConfig.setStatusFlag(StatusFlagType.SVent);
                         throw new SVBreakException();
                     }
@@ -2778,6 +2778,7 @@ namespace ZENNEFEN
                 catch (SVBreakException)
                 {
                     CtrlUser.Instance.RaiseStatusMessageOccur(MyConfig.message ?? "Расчет с увязкой прерван ...");
+                    MyConfig.message = null;
                     MyConfig.clearStatusFlag(StatusFlagType.IsBreaking);
                     TwoBindPointElement t = MyConfig.data as TwoBindPointElement;
                     if( t!=null){

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Windows.Forms;
 using CommonUse;
 using PRESENTATION;
@@ -20,11 +21,15 @@ namespace SVent.Tests
 		readonly ElementParam panel;
 		readonly List<string> status = new List<string>();
 		readonly ZENNEFEN.B.StatusMessageOccur listen;
+		readonly byte[] ini;
 		ZENNEFEN.SVent s { get { return Chief.sVent; } }
 
 		public CalculationTests()
 		{
 			panel = App.Field<ElementParam>(form, "elementParam");
+			// настройки скоростей меняются тестами увязки и возвращаются в конце
+			Chief.SaveIni();
+			ini = File.ReadAllBytes(MyConfig.Instance.configFilename);
 			App.NewSystem(form);
 			panel.mn_ChgMode_AddChg_Dirs_Click(App.Menu(form, "mn_AddDir"), EventArgs.Empty);
 			Draw("bt_ApX", "bt_ApX", "bt_ApX", "bt_ApY", "bt_ApY");
@@ -40,6 +45,8 @@ namespace SVent.Tests
 		public void Dispose()
 		{
 			CtrlUser.Instance.statusMessageOccur -= listen;
+			File.WriteAllBytes(MyConfig.Instance.configFilename, ini);
+			Chief.LoadIni();
 		}
 
 		void Draw(params string[] buttons) { foreach (string b in buttons) App.Direction(panel, b); }
@@ -55,6 +62,23 @@ namespace SVent.Tests
 			form.PreFilterMessage(ref m);
 		}
 		Segment Seg(int n, int sub) { return (Segment)s.FindSegmentByNum(n, sub); }
+		static float Disbalance(float a, float b) { return Math.Abs(a - b) / Math.Max(a, b); }
+
+		/// <summary>Окно ограничений: «Другое», скорости 2-8 м/с у выхода и 4-14 м/с у вентилятора; «Выполнить расчет».</summary>
+		void Balance(string menuHandler)
+		{
+			App.Call(form, menuHandler);
+			Setttings st = App.Field<Setttings>(form, "setttings");
+			App.Field<RadioButton>(st, "rbOther").Checked = true;
+			string[] fields = { "snGateFrom", "2", "snGateTo", "8", "snVentilatorFrom", "4", "snVentilatorTo", "14" };
+			for (int i = 0; i < fields.Length; i += 2)
+			{
+				SomeNumeric field = App.Field<SomeNumeric>(st, fields[i]);
+				field.NumericControlText = fields[i + 1];
+				field.DataBindings[0].WriteValue();
+			}
+			App.Call(st, "btAccept_Click");
+		}
 
 		[Fact]
 		public void WithoutBalancing_FlowsVelocitiesLossesAndTotalPressure()
@@ -82,5 +106,57 @@ namespace SVent.Tests
 			Assert.Equal(1.8591, s.ventilator.Pfull, 4);
 		}
 
+		[Fact]
+		public void WithBalancing_FromFanThenFromCurrentSegment_TeesWithinLimit()
+		{
+			Balance("miCalc_Click");
+
+			Assert.Contains("Условная общая невязка: 8, оценочная невязка: 7, количество неувязанных тройников: 0", status);
+			Assert.Equal("Расчет закончен успешно", status[status.Count - 1]);
+			Assert.False(App.Field<Setttings>(form, "setttings").Visible);
+			Assert.Equal(new uint[] { 315, 200, 200, 160, 160 }, new[] { Seg(1, 1).cutOut.D, Seg(2, 1).cutOut.D, Seg(3, 1).cutOut.D, Seg(4, 1).cutOut.D, Seg(5, 1).cutOut.D });
+			Assert.Equal(143.6, s.ventilator.Pfull, 1);
+			// невязка тройников не больше 15 %, как считает статистика
+			Assert.InRange(Disbalance(Seg(2, 1).Pfull, Seg(3, 1).Pfull), 0f, 0.15f);
+			Assert.InRange(Disbalance(Seg(4, 1).Pfull, Seg(5, 1).Pfull), 0f, 0.15f);
+
+			Go("2.1");
+			status.Clear();
+			Balance("mnBalanceFromCur_Click");
+			App.Call(panel, "beforeIdle", null, EventArgs.Empty);      // простой: поля панели не уходят в модель
+			Assert.Contains("Условная общая невязка: 8, оценочная невязка: 7, количество неувязанных тройников: 0", status);
+			Assert.Equal("Расчет закончен успешно", status[status.Count - 1]);
+			Assert.Equal(200u, Seg(2, 1).cutOut.D);
+			Assert.Equal(0, (int)(MyConfig.StatusFlag & (StatusFlagType.IsBalancing | StatusFlagType.IsBreaking)));
+		}
+
+		[Fact]
+		public void Breaks_UndefinedKnotAndEscStopBalancing()
+		{
+			// неопределенный узел в конце 3.2 останавливает увязку своим сообщением
+			Knot outlet = Seg(3, 2).pathP.forthMK;
+			outlet.KnotID = "0";
+			try
+			{
+				Balance("miCalc_Click");
+				Assert.Equal("Узел не определен спереди участка 3.2. Для продолжения расчета требуется задать узел.", status[status.Count - 1]);
+				Assert.Same(Seg(3, 2), s.currentElement);
+			}
+			finally { outlet.KnotID = "1"; }
+			// после задания узла расчет идет: флаг ожидания снят
+			App.Call(form, "miSimpleCalc_Click");
+			Assert.Equal("Расчет закончен успешно.", status[status.Count - 1]);
+
+			// Esc приходит в фильтр сообщений во время перебора вариантов (DoEvents)
+			int variants = 0;
+			ZENNEFEN.B.SomeChanged3 esc = o => { if (++variants == 3) Key(Keys.Escape); };
+			CtrlUser.Instance.countVariantsChanging += esc;
+			try { Balance("miCalc_Click"); }
+			finally { CtrlUser.Instance.countVariantsChanging -= esc; }
+			int cancel = status.IndexOf("Отмена расчета пользователем...");
+			Assert.True(cancel >= 0);
+			Assert.Equal(new[] { "Расчет с увязкой прерван ..." }, status.GetRange(cancel + 1, status.Count - cancel - 1).ToArray());
+			Assert.Equal(0, (int)(MyConfig.StatusFlag & (StatusFlagType.IsBalancing | StatusFlagType.IsBreaking | StatusFlagType.WaitingForKnotRefresh)));
+		}
 	}
 }
