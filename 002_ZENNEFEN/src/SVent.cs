@@ -2864,14 +2864,15 @@ namespace ZENNEFEN
 				float.IsNaN(p) ? ", не все удалось посчитать." : " успешно."));
 		}
 		/// <summary>
-		/// Runs the final pass twice: once normally, then with the Regulate flag set.
+		/// Runs the final pass twice: once normally, then with the regulating flags set, so that the
+		/// knots store their regulator values.
 		/// </summary>
 		public void Regulating()
         {
             SimpleCalc(BalancePassCount - 1, ventilator);
-            MyConfig.setStatusFlag(StatusFlagType.IsRegulating);
+            MyConfig.setStatusFlag(StatusFlagType.IsRegulating | StatusFlagType.saveCalcResults | StatusFlagType.DebugInterface);
             SimpleCalc(BalancePassCount - 1, ventilator);
-            MyConfig.clearStatusFlag(StatusFlagType.IsRegulating);
+            MyConfig.clearStatusFlag(StatusFlagType.IsRegulating | StatusFlagType.saveCalcResults | StatusFlagType.DebugInterface);
         }
 
 		#endregion различные расчеты

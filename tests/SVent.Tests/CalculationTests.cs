@@ -131,6 +131,29 @@ namespace SVent.Tests
 		}
 
 		[Fact]
+		public void Regulating_SetsTheDamperToTheDeficitOfItsTee()
+		{
+			// 5.1 → 5.2: дроссель-клапан вместо стыка
+			Knot damper = Seg(5, 1).pathP.forthMK;
+			damper.KnotID = "51";
+			try
+			{
+				App.Call(form, "mnRegalating_Click");
+
+				// без регулирования у тройника 4.1 давит 0.168777 Па, 5.1 — 0.162098 Па (Kmc дросселя 0.05);
+				// недостача 0.006678 Па при ρV²/2 = 0.076230 Па дает Kmc регулирования 0.08761
+				Assert.Equal(0.08761, Convert.ToDouble(damper["Kreg"], MyConfig.numberFormatInfo), 4);
+				Assert.Equal(Seg(4, 1).Pfull, Seg(5, 1).Pfull, 5);
+				Assert.Equal("Расчет закончен успешно.", status[status.Count - 1]);
+				Assert.Equal(0, (int)(MyConfig.StatusFlag & StatusFlagType.IsRegulating));
+			}
+			finally
+			{
+				damper.KnotID = "5";      // узел по умолчанию для группы — снова стык
+			}
+		}
+
+		[Fact]
 		public void Breaks_UndefinedKnotAndEscStopBalancing()
 		{
 			// неопределенный узел в конце 3.2 останавливает увязку своим сообщением
