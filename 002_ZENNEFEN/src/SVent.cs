@@ -3091,16 +3091,23 @@ namespace ZENNEFEN
 		#region чтение сохранений
 
 		/// <summary>
+		/// Вид (масштаб, начало координат X, Y), прочитанный LoadFullXml из CurrentView.
+		/// </summary>
+		[NonSerialized]
+		public object[] currentView;
+
+		/// <summary>
 		/// Rebuilds both systems from saved XML. Knots attach after the last element read and
 		/// segments after the last knot. A Branch-type knot is pushed so a later Gate can return to
-		/// it.
+		/// it. The system part selected before the load stays selected, as after GenerateResult.
 		/// </summary>
 		public void LoadFullXml(XmlTextReader xmlReader)
 		{
+			SystemType systemType = selectedSystemType;
 			TwoBindPointElement twoBindPointElement = null;
 			TwoBindPointElement twoBindPointElementused = null;
 			int num  = 0, num2 = 0;
-            float f, f2;
+            float f, f2, scale_ = 0f;
 			bool flagVentilatorInfo = false;
 			PointF pointF;
 			Knot knotLast = null;
@@ -3148,7 +3155,7 @@ namespace ZENNEFEN
                                 {
                                     if (xmlReader.MoveToAttribute("Scale"))
                                     {
-                                        float scale_ = Convert.ToSingle(xmlReader.Value, PRESENTATION.Chief.numberFormatInfo);
+                                        scale_ = Convert.ToSingle(xmlReader.Value, PRESENTATION.Chief.numberFormatInfo);
                                     }
                                     if (xmlReader.MoveToAttribute("OriginX"))
                                     {
@@ -3159,6 +3166,7 @@ namespace ZENNEFEN
                                         f2 = Convert.ToSingle(xmlReader.Value, PRESENTATION.Chief.numberFormatInfo);
                                     }
                                     pointF = new PointF(f, f2);
+                                    currentView = new object[] { scale_, f, f2 };
                                 }
                                 catch
                                 {
@@ -3274,6 +3282,7 @@ namespace ZENNEFEN
 						break;
 				}
 			}
+			selectedSystemType = systemType;
 		}
 		#endregion
 

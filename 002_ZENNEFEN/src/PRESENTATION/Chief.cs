@@ -252,6 +252,8 @@ namespace PRESENTATION
                 sVent.LoadFullXml(xmlReader);
                 sVent.description = filename;
                 Chief.sVent = sVent;
+                // После смены схемы окно показывает ее целиком; затем восстанавливается сохраненный вид.
+                CtrlUser.Instance.RaiseRestoreView(sVent.currentView);
                 loaded = true;
                 sVent.IsChangedForSave = false;
             }

@@ -1,0 +1,135 @@
+using System.Collections.Generic;
+using System.Drawing;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Windows.Forms;
+using System.Xml;
+using CommonUse;
+using PRESENTATION;
+using Xunit;
+using ZENNEFEN;
+
+namespace SVent.Tests
+{
+	/// <summary>
+	/// Файл → Сохранить / Открыть (.datb, .dat), Сохранить / Открыть xdat, экспорт DXF и скриптов
+	/// AutoCAD, Debug → Открыть DXF. Диалоги не показываются: вызывается код, который обработчик
+	/// выполняет после выбора файла.
+	/// </summary>
+	[Collection("App")]
+	public class FilesTests
+	{
+		readonly MainForm form = App.Start();
+
+		[Fact]
+		public void SaveThenOpen_GivesBackTheScheme()
+		{
+			ZENNEFEN.SVent s = Scheme.TwoBranches(form);
+			string drawn = Scheme.Signature(s);
+			string file = Path.Combine(Scheme.Dir(), "two.datb");
+			// Схема уже сохранялась в этот файл: Сохранить пишет в него без диалога.
+			File.WriteAllText(file, "");
+			App.Field<SaveFileDialog>(form, "saveFileDialog1").FileName = file;
+			MyConfig.Instance.InitialDirectory = file;
+			App.Call(form, "miSave_Click");
+
+			Assert.True(Chief.LoadSVent(file));
+			Assert.NotSame(s, Chief.sVent);
+			Assert.Equal(drawn, Scheme.Signature(Chief.sVent));
+
+			// .dat (SOAP) программа только читает; пишет его Chief.SaveSVentNew.
+			string dat = Path.ChangeExtension(file, ".dat");
+			Assert.True(Chief.SaveSVentNew(dat));
+			Assert.True(Chief.LoadSVent(dat));
+			Assert.Equal(drawn, Scheme.Signature(Chief.sVent));
+		}
+
+		[Fact]
+		public void Xdat_GivesBackTheSchemeItsPartAndView()
+		{
+			ZENNEFEN.SVent s = Scheme.TwoBranches(form);
+			string drawn = Scheme.Signature(s);
+			GraphWindow graph = App.Field<GraphWindow>(form, "graphWindow");
+			graph.scale = 12.5f;
+			graph.origin = new PointF(40, 70);
+			string file = Path.Combine(Scheme.Dir(), "two.xdat");
+			XmlTextWriter writer = (XmlTextWriter)App.Call(form, "StartXmlFull", new FileStream(file, FileMode.Create));
+			s.GenerateResult(writer, graph.scale, graph.origin);
+			App.Call(form, "EndXmlFull", writer);
+
+			Assert.True(Chief.LoadSVent2(file));
+			Assert.Equal(SystemType.InflateSystem, ZENNEFEN.SVent.selectedSystemType);
+			Assert.Equal(drawn, Scheme.Signature(Chief.sVent));
+			Assert.Equal(12.5f, graph.scale, 3);
+			Assert.Equal(new PointF(40, 70), graph.origin);
+		}
+
+		[Fact]
+		public void OpenNotAScheme_GivesTheMessageAndKeepsTheScheme()
+		{
+			ZENNEFEN.SVent s = Scheme.TwoBranches(form);
+			foreach (string ext in new[] { ".datb", ".dat", ".xdat", ".dxf" })
+			{
+				string file = Path.Combine(Scheme.Dir(), "text" + ext);
+				File.WriteAllText(file, "not a scheme");
+				bool loaded = true;
+				List<string> status = Scheme.Status(() => loaded = ext == ".xdat" ? Chief.LoadSVent2(file)
+					: ext == ".dxf" ? Chief.LoadDxfDocument(file) : Chief.LoadSVent(file));
+				Assert.False(loaded);
+				Assert.StartsWith("Файл НЕ УДАЛОСЬ ОТКРЫТЬ", status.Last());
+			}
+			Assert.Same(s, Chief.sVent);
+		}
+
+		[Fact]
+		public void ExportDxf_OnePolylinePerSegment_OpensThroughNetDxf()
+		{
+			ZENNEFEN.SVent s = Scheme.TwoBranches(form);
+			string file = Path.Combine(Scheme.Dir(), "two.dxf");
+			s.GenerateDXF(file);
+
+			// Пары «код группы — значение»: вершины полилинии (VERTEX) с координатами 10/20.
+			string[] lines = File.ReadAllLines(file);
+			List<string> polylines = new List<string>();
+			bool vertex = false;
+			for (int i = 0; i + 1 < lines.Length; i += 2)
+			{
+				string code = lines[i].Trim('\uFEFF'), value = lines[i + 1];
+				if (code == "0") vertex = value == "VERTEX";
+				if (code == "0" && value == "POLYLINE") polylines.Add("");
+				if (vertex && (code == "10" || code == "20"))
+					polylines[polylines.Count - 1] += float.Parse(value, CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture) + (code == "10" ? "," : " ");
+			}
+			Assert.Equal(new[] { "0,0 5000,0 ", "5000,0 10000,0 ", "10000,0 10000,5000 ", "5000,0 5000,-5000 " }, polylines);
+
+			Assert.True(Chief.LoadDxfDocument(file));   // Debug → Открыть DXF
+		}
+
+		[Fact]
+		public void AutoCadScripts_HoldTheScheme()
+		{
+			ZENNEFEN.SVent s = Scheme.TwoBranches(form);
+			string scr = Path.Combine(Scheme.Dir(), "axo.scr");
+			string load = "(load \"" + MyConfig.Instance.lspGenFilename + "\") ";
+
+			s.GenerateLSPSCR(scr);
+			Assert.Equal(load, File.ReadAllText(scr));
+			string lsp = File.ReadAllText(MyConfig.Instance.lspGenFilename);
+			Assert.Equal(new[] { "1.1", "2.1", "2.2", "3.1" }, Matches(lsp, "\"Number\"\\)\\(1000 \\. \"(\\d+)\"\\)\\(1000 \\. \"subNumber\"\\)\\(1000 \\. \"(\\d+)\"", "."));
+			Assert.Equal(new[] { "5000 0", "10000 0", "10000 5000", "5000 -5000" }, Matches(lsp, "AxFinList \\(list '\\((-?\\d+)\\.0+ (-?\\d+)\\.0+\\)", " "));
+
+			s.GeneratePlanLSPSCR(scr);
+			Assert.Equal(load, File.ReadAllText(scr));
+			lsp = File.ReadAllText(MyConfig.Instance.lspGenFilename);
+			Assert.Equal(new[] { "0 0 5000 0", "5000 0 10000 0" }, Matches(lsp, "sv-2lineAndAxes \"[^\"]*\" '\\((.+?)\\) '\\((.+?)\\)", " "));
+		}
+
+		static string[] Matches(string text, string pattern, string join)
+		{
+			return Regex.Matches(text, pattern).Cast<Match>()
+				.Select(m => string.Join(join, m.Groups.Cast<Group>().Skip(1).Select(g => g.Value))).ToArray();
+		}
+	}
+}
