@@ -187,8 +187,8 @@ namespace PRESENTATION
 			Graphics g = CreateGraphics();
 			g.TranslateTransform(origin.X, origin.Y);
 			g.ScaleTransform(scale, scale);
-			// VisibleClipBounds under the transform is the view rectangle in model units.
-			RectangleF r = g.VisibleClipBounds;
+			// Прямоугольник окна в единицах модели; VisibleClipBounds в libgdiplus округляется до целых.
+			RectangleF r = new RectangleF(-origin.X / scale, -origin.Y / scale, Width / scale, Height / scale);
 			float dx = outPoint.X - r.Right;
 			float dy = outPoint.Y - r.Top;
 			float dx2 = outPoint.X - r.Left;

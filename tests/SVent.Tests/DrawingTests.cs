@@ -136,6 +136,16 @@ namespace SVent.Tests
 			NumericUpDown zoom = App.Field<NumericUpDown>(form, "numericUpDown1");
 			zoom.Value = zoom.Value * 2;
 			Assert.Equal(before / 2, graph.scale, 2);
+
+			// новый участок за краем окна: вид сдвигается за ним
+			graph.scale = graph.scale * 4;
+			for (int i = 0; i < 3; i++)
+			{
+				App.Direction(panel, "bt_AnY");
+				PointF p = s.currentElement.outPoint;
+				Assert.InRange(p.X * graph.scale + graph.origin.X, 0, graph.Width);
+				Assert.InRange(p.Y * graph.scale + graph.origin.Y, 0, graph.Height);
+			}
 		}
 
 		[Fact]
