@@ -26,5 +26,16 @@ namespace SVent.Tests
 			Chief.SaveIni();
 			Assert.True(File.Exists(MyConfig.Instance.configFilename));
 		}
+
+		[Fact]
+		public void StatusHistory_NewestFirst()
+		{
+			MainForm form = App.Start();
+			CtrlUser.Instance.RaiseStatusMessageOccur("первое");
+			CtrlUser.Instance.RaiseStatusMessageOccur("второе");
+			App.Call(form, "lb_StatusText_Click");
+			Assert.StartsWith("второе\r\nпервое\r\n", App.Field<System.Windows.Forms.TextBox>(form, "_tbStatus").Text);
+			App.Field<System.Windows.Forms.Form>(form, "_statusTextForm").Close();
+		}
 	}
 }
