@@ -192,16 +192,15 @@ namespace ZENNEFEN.DataSets
 		
 		/// <summary>
 		/// parentRowView must be a DataRowView of a Material row. filter is applied as the
-		/// RowFilter of that material's BxH rows.
+		/// RowFilter of that material's rows of relation (BxH by default), shown by member.
 		/// </summary>
 		public CurrencyManager ReBindHList(Control control, ListControl listControl, object parentRowView, string filter, string relation = "Material_CutOutBxH", string member = "H")
 		{
-			DataView view = ((DataRowView)parentRowView).CreateChildView(relation);
-			view.RowFilter = filter;
-			if (member == "H") HView = view;
-			listControl.DataSource = view;
+			HView = ((DataRowView)parentRowView).CreateChildView(relation);
+			HView.RowFilter = filter;
+			listControl.DataSource = HView;
 			listControl.DisplayMember = member;
-			return (CurrencyManager)control.BindingContext[view,""];
+			return (CurrencyManager)control.BindingContext[HView,""];
 		}
 
 		public DataRow GetMaterial(int MaterialID)

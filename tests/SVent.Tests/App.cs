@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
@@ -15,6 +16,9 @@ namespace SVent.Tests
 	{
 		static MainForm form;
 
+		/// <summary>Сообщения строки состояния с последней очистки.</summary>
+		public static readonly List<string> Messages = new List<string>();
+
 		/// <summary>Главное окно одно на процесс, как в программе (KnotChooser и др. — одиночки).</summary>
 		public static MainForm Start()
 		{
@@ -27,6 +31,7 @@ namespace SVent.Tests
 			CommonUse.MyConfig.RunTime = true;
 			Chief.LoadIni();
 			form = new MainForm();
+			ZENNEFEN.CtrlUser.Instance.statusMessageOccur += Messages.Add;
 			return form;
 		}
 

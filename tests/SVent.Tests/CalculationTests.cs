@@ -19,8 +19,7 @@ namespace SVent.Tests
 	{
 		readonly MainForm form = App.Start();
 		readonly ElementParam panel;
-		readonly List<string> status = new List<string>();
-		readonly ZENNEFEN.B.StatusMessageOccur listen;
+		List<string> status { get { return App.Messages; } }
 		readonly byte[] ini;
 		ZENNEFEN.SVent s { get { return Chief.sVent; } }
 
@@ -38,13 +37,11 @@ namespace SVent.Tests
 			App.Type(panel, "num_Q", "900");
 			Go("2.1"); Key(Keys.Space); Draw("bt_ApX", "bt_ApX");
 			App.Type(panel, "num_Q", "400");
-			listen = m => status.Add(m);
-			CtrlUser.Instance.statusMessageOccur += listen;
+			App.Messages.Clear();
 		}
 
 		public void Dispose()
 		{
-			CtrlUser.Instance.statusMessageOccur -= listen;
 			File.WriteAllBytes(MyConfig.Instance.configFilename, ini);
 			Chief.LoadIni();
 		}

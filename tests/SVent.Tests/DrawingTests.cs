@@ -10,28 +10,21 @@ namespace SVent.Tests
 {
 	/// <summary>Построение, выбор и правка схемы через обработчики, которые подключает программа.</summary>
 	[Collection("App")]
-	public class DrawingTests : IDisposable
+	public class DrawingTests
 	{
 		readonly MainForm form = App.Start();
 		readonly ElementParam panel;
-		readonly List<string> status = new List<string>();
-		readonly ZENNEFEN.B.StatusMessageOccur listen;
+		List<string> status { get { return App.Messages; } }
 		ZENNEFEN.SVent s { get { return Chief.sVent; } }
 
 		public DrawingTests()
 		{
 			panel = App.Field<ElementParam>(form, "elementParam");
-			listen = m => status.Add(m);
-			CtrlUser.Instance.statusMessageOccur += listen;
+			App.Messages.Clear();
 			App.NewSystem(form);
 			panel.mn_ChgMode_AddChg_Dirs_Click(App.Menu(form, "mn_AddDir"), EventArgs.Empty);
 			// вентилятор → 1.1 X → 1.2 X → 1.3 Y → 1.4 X
 			foreach (string b in new[] { "bt_ApX", "bt_ApX", "bt_ApY", "bt_ApX" }) App.Direction(panel, b);
-		}
-
-		public void Dispose()
-		{
-			CtrlUser.Instance.statusMessageOccur -= listen;
 		}
 
 		Segment Seg(int n, int sub) { return (Segment)s.FindSegmentByNum(n, sub); }

@@ -13,14 +13,12 @@ namespace SVent.Tests
 	{
 		readonly MainForm form = App.Start();
 		readonly Filter filter;
-		readonly List<string> status = new List<string>();
-		readonly ZENNEFEN.B.StatusMessageOccur listen;
+		List<string> status { get { return App.Messages; } }
 
 		public FilterTests()
 		{
 			ElementParam panel = App.Field<ElementParam>(form, "elementParam");
-			listen = m => status.Add(m);
-			CtrlUser.Instance.statusMessageOccur += listen;
+			App.Messages.Clear();
 			App.NewSystem(form);
 			// вентилятор → 1.1 X → 2.1 Z и тройником 3.1 X от конца 1.1: Q 800, 300, 500
 			App.Direction(panel, "bt_ApX");
@@ -39,7 +37,6 @@ namespace SVent.Tests
 
 		public void Dispose()
 		{
-			CtrlUser.Instance.statusMessageOccur -= listen;
 			filter.Hide();
 		}
 

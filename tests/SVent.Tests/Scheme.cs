@@ -61,12 +61,9 @@ namespace SVent.Tests
 		/// <summary>Сообщения строки состояния, выданные за время action.</summary>
 		public static List<string> Status(Action action)
 		{
-			List<string> status = new List<string>();
-			ZENNEFEN.B.StatusMessageOccur listen = status.Add;
-			CtrlUser.Instance.statusMessageOccur += listen;
-			try { action(); }
-			finally { CtrlUser.Instance.statusMessageOccur -= listen; }
-			return status;
+			App.Messages.Clear();
+			action();
+			return new List<string>(App.Messages);
 		}
 
 		/// <summary>
