@@ -1,15 +1,17 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
+using System.Xml;
 using PRESENTATION;
 using Xunit;
 using ZENNEFEN;
+using ZENNEFEN.DataSets;
 
 namespace SVent.Tests
 {
 	/// <summary>Окно выбора узла, открытое красной кнопкой панели элемента.</summary>
 	[Collection("App")]
-	public class KnotChooserTests
+	public class KnotChooserTests : IDisposable
 	{
 		readonly MainForm form = App.Start();
 		readonly ElementParam panel;
@@ -21,6 +23,9 @@ namespace SVent.Tests
 			panel = App.Field<ElementParam>(form, "elementParam");
 			App.NewSystem(form);
 		}
+
+		/// <summary>Простой после закрытия окна, как в программе, пока узел окна еще тот же.</summary>
+		public void Dispose() { App.Call(chooser, "beforeIdle", null, EventArgs.Empty); }
 
 		/// <summary>вентилятор → 1.1 X → 1.2 Z: перед 1.2 поворот; открыть выбор его узла.</summary>
 		string[] OpenForBend()
@@ -54,6 +59,31 @@ namespace SVent.Tests
 			Assert.Equal("42", panel[0, "KnotID"]);
 			App.Call(form, "miSimpleCalc_Click");
 			Assert.True(seg.Z > z + 1, seg.Z + " после " + z);   // Kmc 0.5 вместо 0.24 по таблице
+		}
+
+		/// <summary>Отвод 42, затем ветка прямоугольная: список короче прежнего, окно открывается на 41.</summary>
+		[Fact]
+		public void ShorterList_OpensOnItsKnot_AcceptSetsIt()
+		{
+			OpenForBend();
+			// выбранный узел становится узлом группы по умолчанию: для других тестов вернем прежний
+			XmlElement group = (XmlElement)((ComplectsHolder)Chief.Instance.knotsHolder).root.SelectSingleNode("Group[@Type='" + panel[0, "Convention"] + "']");
+			string byDefault = group.GetAttribute("DefaultKnotID");
+			try
+			{
+				list.SelectedIndex = 1;
+				App.Call(chooser, "btAcceptKnot_Click");
+				Chief.sVent.SelectSegmentAndFresh(Chief.sVent.FindSegmentByNum(1, 1));
+				App.Call(form, "mnBranchToSquare_Click");
+				App.Call(panel, "btBlackKnot_Click");
+				App.Call(chooser, "beforeIdle", null, EventArgs.Empty);
+
+				Assert.Equal(new object[] { "41.Отвод 90 прямоугольный" }, list.Items.Cast<object>());
+				Assert.Equal(0, list.SelectedIndex);
+				App.Call(chooser, "btAcceptKnot_Click");
+				Assert.Equal("41", panel[4, "KnotID"]);
+			}
+			finally { group.SetAttribute("DefaultKnotID", byDefault); }
 		}
 
 		[Fact]
