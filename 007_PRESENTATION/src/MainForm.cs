@@ -1493,6 +1493,8 @@ namespace PRESENTATION
 
 		#region Отказ от механизма сообщений Win
 
+		private bool isSpaceSwallowed;
+
 		/// <summary>
 		/// This filter sees every message in the application before any control does. Returning
 		/// true swallows the message, so a Space, Up or Down taken here never reaches the focused
@@ -1518,10 +1520,16 @@ namespace PRESENTATION
 			{
 				if (m.WParam.ToInt64() == (long)System.Windows.Forms.Keys.Space)
 				{
-					// Whether Space is swallowed is left to elementParam.AffectNumber.
-					return elementParam.AffectNumber();
+					// Whether Space is swallowed is left to elementParam.AffectNumber. Its key-up can
+					// arrive while AffectNumber runs (DoEvents) and goes the same way.
+					isSpaceSwallowed = true;
+					return isSpaceSwallowed = elementParam.AffectNumber();
 				}
 			}
+
+			// Mono's Button clicks on the key-up of Space alone.
+			if (m.Msg == 0x101 && m.WParam.ToInt64() == (long)System.Windows.Forms.Keys.Space) //WM_KEYUP
+				return isSpaceSwallowed;
 
 			if (m.Msg == 0x100) //WM_KEYDOWN
 			{

@@ -66,6 +66,26 @@ namespace SVent.Tests
 			Call(panel, "beforeIdle", null, EventArgs.Empty);
 		}
 
+		/// <summary>Окно на экране, как его видит пользователь; после action оно снова скрыто.</summary>
+		public static void Shown(MainForm form, Action action)
+		{
+			form.Show();
+			Application.DoEvents();
+			try { action(); }
+			finally { form.Hide(); }
+		}
+
+		/// <summary>Настоящее нажатие клавиши в X (xdotool) над окном, затем обработка сообщений.</summary>
+		public static void Key(Form form, string key)
+		{
+			System.Drawing.Point p = form.PointToScreen(new System.Drawing.Point(form.ClientSize.Width / 2, 10));
+			foreach (string command in new[] { "mousemove " + p.X + " " + p.Y, "key " + key })
+			{
+				System.Diagnostics.Process.Start("xdotool", command).WaitForExit();
+				for (int i = 0; i < 10; i++) { System.Threading.Thread.Sleep(50); Application.DoEvents(); }
+			}
+		}
+
 		public static MenuItem Menu(MainForm form, string name) { return Field<MenuItem>(form, name); }
 
 		public static T Field<T>(object target, string name)

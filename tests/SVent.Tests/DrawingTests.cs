@@ -160,6 +160,21 @@ namespace SVent.Tests
 			Assert.IsNotType<TBranch>(Seg(1, 2).pathP.forthMK);
 		}
 
+		/// <summary>Пробел нажат, когда фокус у кнопки направления: узел меняет номер, кнопка не срабатывает.</summary>
+		[Fact]
+		public void Space_WithPadButtonFocused_OnlyMarksTheKnot()
+		{
+			App.Shown(form, () =>
+			{
+				App.Field<Control>(App.Field<Control>(panel, "uc_Directions1"), "bt_ApY").Focus();
+				s.SelectSegmentAndFresh(Seg(1, 1));
+				App.Key(form, "space");
+				Assert.Equal(5, s.Elements.Count);
+				Assert.Same(Seg(1, 1), s.currentElement);
+				Assert.Equal(2u, Seg(2, 1).number);
+			});
+		}
+
 		[Fact]
 		public void SystemPart_SuckIsDrawnApart()
 		{
