@@ -187,7 +187,7 @@ namespace ZENNEFEN.DataSets
 		
 		public CurrencyManager BindBList(Control control, ListControl listControl)
 		{
-			return ReBindHList(control, listControl, CurrentMaterial(control), "", "Material_CutOutBxH", "B");
+			return ReBindHList(control, listControl, CurrentMaterial(control), "IncludeFlag=true", "Material_CutOutBxH", "B");
 		}
 		
 		/// <summary>

@@ -1068,6 +1068,8 @@ namespace ZENNEFEN
             // RemoveBranch.
             conventionQ = Q;
             CtrlUser.Instance.RaiseCurrentChanged(currentElement);
+            // Расход подписан у конца участка в графическом окне.
+            CtrlUser.Instance.RaiseRepaint();
         }
 
         public void SetR(float R)

@@ -1054,7 +1054,7 @@ namespace PRESENTATION
             // 
             this.cb_Material.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
             this.cb_Material.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.cb_Material.ItemHeight = 13;
+            // ItemHeight не задается: Mono с заданной высотой рисует строки списка без текста.
             this.cb_Material.Items.AddRange(new object[] {
             "Сталь",
             "Кирпич",

@@ -465,6 +465,8 @@ namespace PRESENTATION
             // 
             this.NumericControl.Size = new System.Drawing.Size(128, 20);
             this.NumericControl.MouseDown += new System.Windows.Forms.MouseEventHandler(this.NumericControl_MouseDown);
+            // Правая кнопка открывает список; свое меню поля (его показывает Mono) перекрыло бы список.
+            this.NumericControl.ContextMenu = new System.Windows.Forms.ContextMenu();
             this.NumericControl.SizeChanged += new System.EventHandler(this.NumericControl_SizeChanged);
             this.NumericControl.LocationChanged += new System.EventHandler(this.NumericControl_LocationChanged);
             this.NumericControl.MouseLeave += new System.EventHandler(this.NumericControl_MouseLeave);
@@ -523,6 +525,10 @@ namespace PRESENTATION
 
         private void NumericList_Load(object sender, EventArgs e)
         {
+            // Под Mono окно списка, созданное после текстового поля, ложится поверх него;
+            // заново показанное поле встает над списком.
+            NumericControl.Hide();
+            NumericControl.Show();
         }
         private void NumericList_LocationChanged(object sender, EventArgs e)
         {

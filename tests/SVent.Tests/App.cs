@@ -86,6 +86,22 @@ namespace SVent.Tests
 			}
 		}
 
+		/// <summary>Точки экрана в rect, которые удовлетворяют test (то, что видно на экране).</summary>
+		public static int Pixels(System.Drawing.Rectangle rect, Func<System.Drawing.Color, bool> test)
+		{
+			Application.DoEvents();
+			using (System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(rect.Width, rect.Height))
+			{
+				using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(bmp))
+					g.CopyFromScreen(rect.Location, System.Drawing.Point.Empty, rect.Size);
+				int n = 0;
+				for (int x = 0; x < rect.Width; x++)
+					for (int y = 0; y < rect.Height; y++)
+						if (test(bmp.GetPixel(x, y))) n++;
+				return n;
+			}
+		}
+
 		public static MenuItem Menu(MainForm form, string name) { return Field<MenuItem>(form, name); }
 
 		public static T Field<T>(object target, string name)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using PRESENTATION;
 using Xunit;
@@ -73,7 +74,12 @@ namespace SVent.Tests
 		public void Edit_LengthFlowSectionMaterial()
 		{
 			App.Type(panel, "num_Length", "7.5");
+			int repaints = 0;
+			ZENNEFEN.B.SomeChanged repainted = () => repaints++;
+			CtrlUser.Instance.repaint += repainted;
 			App.Type(panel, "num_Q", "500");
+			CtrlUser.Instance.repaint -= repainted;
+			Assert.True(repaints > 0);   // расход у конца участка в графическом окне обновляется сразу
 			App.Type(panel, "numList_D", "250");
 			Segment cur = (Segment)s.currentElement;
 			Assert.Equal(7.5f, cur.length);
@@ -91,6 +97,50 @@ namespace SVent.Tests
 			Assert.False(cur.cutOut.isCircle);
 			Assert.Equal(300u, cur.cutOut.B);
 			Assert.Equal(200u, cur.cutOut.H);
+		}
+
+		/// <summary>
+		/// Поля D, B, H на экране — текстовые поля со значением участка (список лежит под ними и
+		/// открывается правой кнопкой); список материалов показывает их названия.
+		/// </summary>
+		[Fact]
+		public void SectionFieldsAndMaterials_AsTheUserSeesThem()
+		{
+			App.Shown(form, () =>
+			{
+				NumericList d = App.Field<NumericList>(panel, "numList_D");
+				// справа в поле — фон текстового поля, а не кнопка списка
+				Func<NumericList, bool> fieldOnTop = n => 0 == App.Pixels(
+					n.NumericControl.RectangleToScreen(new Rectangle(n.NumericControl.Width - 12, 4, 6, n.NumericControl.Height - 8)),
+					c => c.ToArgb() != n.NumericControl.BackColor.ToArgb());
+				Assert.Equal("630", d.NumericControl.Text);
+				Assert.True(fieldOnTop(d));
+
+				App.Call(form, "mn_KruglKvadr_Click", App.Menu(form, "mn_MakeKvadr"), EventArgs.Empty);
+				NumericList b = App.Field<NumericList>(panel, "numList_B"), h = App.Field<NumericList>(panel, "numList_H");
+				Assert.True(fieldOnTop(b) && fieldOnTop(h));
+				// в списке B каждая ширина один раз; выбор из него доходит до участка и до поля
+				Assert.Equal(new[] { "100", "150", "200", "250", "300", "400", "500", "600" },
+					b.comboBox.Items.Cast<object>().Select(b.comboBox.GetItemText));
+				b.comboBox.SelectedIndex = 4;
+				App.Call(panel, "DBH_SelectionChangeCommitted", b.comboBox, EventArgs.Empty);
+				Assert.Equal(300u, ((Segment)s.currentElement).cutOut.B);
+				Assert.Equal("300x" + ((Segment)s.currentElement).cutOut.H, b.NumericControl.Text + "x" + h.NumericControl.Text);
+
+				ComboBox material = App.Field<ComboBox>(panel, "cb_Material");
+				Assert.Equal(new[] { "Асбоцемент", "Винипласт", "Кирпич", "Пено/глина", "Сталь", "Шлако/гипс" },
+					material.Items.Cast<object>().Select(material.GetItemText));
+				material.DroppedDown = true;
+				// первые строки открытого списка (не выбранные): текст — темные точки, а не пустые строки
+				Rectangle rows = material.RectangleToScreen(new Rectangle(4, material.Height + 3, material.Width / 2, 24));
+				int dark = App.Pixels(rows, c => c.R < 80 && c.G < 80 && c.B < 80);
+				material.DroppedDown = false;
+				Assert.True(dark > 20, dark.ToString());
+
+				material.SelectedIndex = 1;
+				App.Call(panel, "Material_SelectionChangeCommitted", material, EventArgs.Empty);
+				Assert.Equal(2, ((Segment)s.currentElement).materialID);
+			});
 		}
 
 		[Fact]
