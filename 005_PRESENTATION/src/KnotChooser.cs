@@ -699,12 +699,12 @@ namespace PRESENTATION
             lbKnotList.BeginUpdate();
             lbKnotList.Items.Clear();
             dv = (DataView)cMKnot.List;
-            // Курсор узлов идет по общему списку Knot (под Mono связанный курсор третьего уровня
-            // Group.GroupKnot.* падает при смене группы), группа отбирается фильтром. The last row
-            // whose KnotID matches the point's becomes current.
             // Как связанный курсор при смене группы, курсор встает на первую строку, пока прежний
             // список еще цел: иначе позиция могла бы остаться за концом нового, более короткого.
             cMKnot.Position = 0;
+            // Курсор узлов идет по общему списку Knot (под Mono связанный курсор третьего уровня
+            // Group.GroupKnot.* падает при смене группы), группа отбирается фильтром. The last row
+            // whose KnotID matches the point's becomes current.
             dv.RowFilter = knotsDVM.DataViewSettings["Knot"].RowFilter + " AND (Group='" + Father[currentKnot, "Convention"] + "')";
             for (int j = 0; j < dv.Count; j++)
             {
