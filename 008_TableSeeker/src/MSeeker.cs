@@ -320,7 +320,9 @@ namespace TableSeeker
                             }
                             else if ((double)extStruct.SlopeRight < 0)
                             {
-                                _resSelect = ((double)extStruct.SlopeRight - (double)extStruct.SlopeLeft) / (double)extStruct.SlopeLeft;
+                                // Справа зеркально: расстояние от дальнего узла, деленное на
+                                // отрицательный выход за край.
+                                _resSelect = ((double)extStruct.SlopeLeft - (double)extStruct.SlopeRight) / (double)extStruct.SlopeRight;
                             }
                             else if ((double)extStruct.SlopeLeft > 0 && (double)extStruct.SlopeRight > 0)
                             {
@@ -409,6 +411,10 @@ namespace TableSeeker
                                 tableTemp = (System.Array)tableSo.GetValue(j0 + 1);
                                 tmrb_R = (System.Array)CalcDzeta(ProviderFlag.Bounds, LPValues, RPValues, xValues, ref indSo,
                                                                                 ref tableTemp, deepCount + 1);
+                                // Края есть только у последнего измерения; в более глубокой
+                                // таблице пропуск не заполняется и ниже отбрасывается.
+                                if (tmrb_L == null || tmrb_R == null)
+                                    continue;
 
                                 // For l = 0 and l = 1, the pair below compares the first-node edge
                                 // and then the last-node edge of both neighbours.

@@ -47,5 +47,35 @@ namespace SVent.Tests
 			object beyond = Calc(ind, table, 0.5, 3.0);
 			Assert.True(beyond == null || double.IsNaN(Convert.ToDouble(beyond)));
 		}
+
+		/// <summary>
+		/// Строка 0.5 короче сетки (нет значения при 1.0), поэтому за правым краем по первой оси
+		/// смешиваются две соседние строки. Значения зависят только от первой оси (−1 на единицу):
+		/// 0.82 — это 0.8 плюс 0.02 (меньше 0.1 ячейки), значит 0.7 − 0.02.
+		/// </summary>
+		[Fact]
+		public void TwoDimensions_BeyondRightEdgeWithOneSliceShort()
+		{
+			Array ind = new Array[] { Row("0.2,0.5,0.8"), Row("0.2,0.5,1.0") };
+			Array table = new Array[] { Row("1.3,1.3,1.3"), Row("1.0,1.0"), Row("0.7,0.7,0.7") };
+
+			Assert.Equal(0.68, Convert.ToDouble(Calc(ind, table, 0.82, 0.9)), 6);
+		}
+
+		/// <summary>
+		/// Четыре измерения: в первом срезе средний подсрез не считается (строки короче сетки),
+		/// соседние с ним считаются. Срезы постоянны (1 и 2), середина между ними — 1.5.
+		/// </summary>
+		[Fact]
+		public void FourDimensions_SubSlicesAlternateComputable()
+		{
+			Array ind = new Array[] { Row("1,2"), Row("1,2,3"), Row("1,2"), Row("1,2,3") };
+			Func<string, Array> sub = csv => new Array[] { Row(csv), Row(csv) };
+			Array table = new Array[] {
+				new Array[] { sub("1,1,1"), sub("1,1"), sub("1,1,1") },
+				new Array[] { sub("2,2,2"), sub("2,2,2"), sub("2,2,2") } };
+
+			Assert.Equal(1.5, Convert.ToDouble(Calc(ind, table, 1.5, 1.5, 1.5, 2.5)), 6);
+		}
 	}
 }
