@@ -121,11 +121,11 @@ namespace ZENNEFEN.DataSets
             case TypeParam.TSingle:
               if (localParam.TestSuccess())
               { //определение max разрядности для Single
-                float ValueOfKeySnum = System.Convert.ToSingle(localParam.Value, MyConfig.numberFormatInfo);
+                float ValueOfKeySnum = Math.Abs(System.Convert.ToSingle(localParam.Value, MyConfig.numberFormatInfo));
                 int r = 0;
                 if (!FSingle.F1EqualF2(ValueOfKeySnum, 0))
                 {
-                  // Scales the value up until it reaches 100, counting decimal places: 0.0345
+                  // Scales the magnitude up until it reaches 100, counting decimal places: 0.0345
                   // needs four multiplications (345), so it is shown with F4; values of 100 or
                   // more get F0. Zero is skipped, since it would never reach 100.
                   while (ValueOfKeySnum < 100)
@@ -435,7 +435,7 @@ namespace ZENNEFEN.DataSets
 
                   if (MyConfig.testStatusFlag(StatusFlagType.Debug) || !MyConfig.testStatusFlag(StatusFlagType.Stop) || MyConfig.deb != "1" ||
                     zapros[n] == "Kmc" || zapros[n] == "KmcPass" || zapros[n] == "KmcBend" || zapros[n] == "KmcCollect" ||
-                    zapros[n] == "Z" || zapros[n] != "Vz" || zapros[n].IndexOf("NextIteration") != -1 || zapros[n] == "t" ||
+                    zapros[n] == "Z" || zapros[n] == "Vz" || zapros[n].IndexOf("NextIteration") != -1 || zapros[n] == "t" ||
                     zapros[n] == "ro" || zapros[n] == "R" || zapros[n] == "n" || zapros[n] == "Lambda" || zapros[n] == "DBHConnectID")
                   {
                     string resultKey = zapros[n];

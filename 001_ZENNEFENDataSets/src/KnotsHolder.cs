@@ -18,24 +18,21 @@ namespace ZENNEFEN.DataSets
 		private bool hasFinalized = false;
 
 		/// <summary>
-		/// Runs its cleanup only once. It releases the data of the current singleton, makes this
-		/// object the singleton again and re-registers it, so the next finalization finds
-		/// hasFinalized set and skips the cleanup.
+		/// Runs its cleanup only once and releases the data of this object, not of the current
+		/// singleton: the Instance setter drops the old holder while a new one may already be in use.
 		/// </summary>
 		~KnotsHolder()
 		{
 			if (!hasFinalized) {
-				_Instance.xmlDataDocument.DataSet.AcceptChanges();
-				_Instance.knotsDVM.Dispose();
-				_Instance.xPathNavigator = null;
-				_Instance.xmlDataDocument.RemoveAll();
-				_Instance.xmlDataDocument = null;
-				_Instance.GroupTable = null;
-				_Instance._Dictionaries.Clear();
+				xmlDataDocument.DataSet.AcceptChanges();
+				knotsDVM.Dispose();
+				xPathNavigator = null;
+				xmlDataDocument.RemoveAll();
+				xmlDataDocument = null;
+				GroupTable = null;
+				_Dictionaries.Clear();
 				
-				_Instance = this;
 				hasFinalized = true;
-				GC.ReRegisterForFinalize(this);
 			}
 		}
 		
@@ -84,8 +81,8 @@ namespace ZENNEFEN.DataSets
 
 				XmlTextReader reader = new XmlTextReader(filename + ".xml");	//file name
 				xmlDataDocument.PreserveWhitespace = false;	// сейчас обходимся без pretty print
-				xmlDataDocument.Load(reader);
-				reader.Close();
+				try { xmlDataDocument.Load(reader); }
+				finally { reader.Close(); }
 
 				foreach (DataRow loRow in xmlDataDocument.DataSet.Tables["Knot"].Rows )
 				{
@@ -100,7 +97,7 @@ namespace ZENNEFEN.DataSets
 				
 				foreach(DataRow loRow in xmlDataDocument.DataSet.Tables["Book"].Rows )
 				{
-					loRow["Publish"]= String.Format(loRow["Publish"].ToString().Replace("\\n","\n"));
+					loRow["Publish"]= loRow["Publish"].ToString().Replace("\\n","\n");
 				};
 				
 			}

@@ -54,14 +54,15 @@ namespace ZENNEFEN.DataSets
 				materialsXmlDoc.DataSet.Clear();
 				materialsXmlDoc.Load(reader);
 				reader.Close();
-				// Расставим признаки IncludeFlag в таблице CutOutBxH
+				// Расставим признаки IncludeFlag в таблице CutOutBxH: первое сечение каждой ширины B,
+				// как и при обновлении материала 4
 				foreach (DataRow dr in materialsXmlDoc.DataSet.Tables["Material"].Rows)
 				{	object H = ""; 
 					DataRow[] childHs = dr.GetChildRows("Material_CutOutBxH");
 					foreach (DataRow drH in childHs)
-					{	if (!drH["H"].Equals(H)) {
+					{	if (!drH["B"].Equals(H)) {
 							drH["IncludeFlag"] = true;
-							H = drH["H"];
+							H = drH["B"];
 						}
 						else
 							drH["IncludeFlag"] = false;
@@ -108,6 +109,8 @@ namespace ZENNEFEN.DataSets
 				return;
 
 			ctrlMater4.Attributes["KnotID"].Value = userKnotID.ToString();
+			// Сечения материала 4 меняются: прежний ответ GetD_Or_BH больше не годится
+			isGetD_Or_BH = false;
 			if (sourceDBH.Attributes["Description"] != null)
 				ctrlMater4.Attributes["Description"].Value = sourceDBH.Attributes["Description"].Value;
 			// Обновляем список сечений
@@ -158,7 +161,8 @@ namespace ZENNEFEN.DataSets
 			}
 			catch(Exception xe)
 			{
-				// Any failure is silent and can leave material 4 partly replaced.
+				// A failure can leave material 4 partly replaced; it is reported in the status line.
+				CtrlUser.Instance.RaiseStatusMessageOccur("Ошибка в базе материалов для MaterialID=4 "+xe.Message);
 				return;
 			}
 		}

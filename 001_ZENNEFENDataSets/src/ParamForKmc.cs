@@ -159,9 +159,9 @@ namespace ZENNEFEN.DataSets
 		switch(typeParam)
 		{
 			case TypeParam.TSingle :
-				// Value may still be an unparsed string here, and Convert.ToSingle can throw on
-				// it.
-				return !Single.IsNaN(Convert.ToSingle(Value,MyConfig.numberFormatInfo));
+				// Text that did not parse as a number stays in Value as a string (see the Value
+				// setter); it is a failure, not a FormatException.
+				return !(Value is string) && !Single.IsNaN(Convert.ToSingle(Value,MyConfig.numberFormatInfo));
 			case TypeParam.TString :
 				return "NaN"!=Convert.ToString(Value,MyConfig.numberFormatInfo);
 			case TypeParam.TBool :

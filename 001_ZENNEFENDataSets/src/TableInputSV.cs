@@ -156,7 +156,7 @@ namespace ZENNEFEN.DataSets
                 // Iterate(name, need, min, max, appr) searches the calling parameter's value in
                 // [min, max] so that the expression of parameter name evaluates to need. The
                 // search bisects with at most 100 steps. Convergence is relative: the search stops
-                // when |f - need| / |need| < appr.
+                // when |f - need| < appr * |need|; for need = 0 it is absolute, |f| < appr.
                 case "Iterate":
                     {
                         typeParam = TypeParam.TSingle;
@@ -240,7 +240,7 @@ namespace ZENNEFEN.DataSets
                                             ret = currentParam.SendFail();
                                             goto done;
                                         }
-                                        if (Math.Abs((fmiddle - need) / need) < appr)
+                                        if (Math.Abs(fmiddle - need) < appr * (need == 0 ? 1 : Math.Abs(need)))
                                         {
                                             ret = currentParam.SendSuccess();
                                             goto done;
@@ -386,6 +386,7 @@ namespace ZENNEFEN.DataSets
                                 {
                                     // The loop is left here with the calling parameter's value
                                     // already set to this description.
+                                    ret = currentParam.SendSuccess();
                                     goto doneokstart; //в этом случае первое значение принимается бесповоротно
                                 }
                             }
@@ -591,18 +592,21 @@ namespace ZENNEFEN.DataSets
                         throw new SVException("Для данной функции допустимо ровно 1 аргумент: число1 по модулю=Abs(число1)");
 
                 case "ArcTangens":
+                    typeParam = TypeParam.TSingle;
                     if (args.Length == 1)
                         return param.SendSuccess(Math.Atan(Convert.ToSingle(args[0], CommonUse.MyConfig.numberFormatInfo)));
                     else
                         throw new SVException("Для данной функции допустимо ровно 1 аргумент: Арктангенс числа1=ArcTangens(число1)");
 
                 case "ArcCosinus":
+                    typeParam = TypeParam.TSingle;
                     if (args.Length == 1)
                         return param.SendSuccess(Math.Acos(Convert.ToSingle(args[0], CommonUse.MyConfig.numberFormatInfo)));
                     else
                         throw new SVException("Для данной функции допустимо ровно 1 аргумент: Арккосинус числа1=ArcCosinus(число1)");
 
                 case "ArcSinus":
+                    typeParam = TypeParam.TSingle;
                     if (args.Length == 1)
                         return param.SendSuccess(Math.Asin(Convert.ToSingle(args[0], CommonUse.MyConfig.numberFormatInfo)));
                     else

@@ -86,6 +86,25 @@ namespace SVent.Tests
 			finally { group.SetAttribute("DefaultKnotID", byDefault); }
 		}
 
+		/// <summary>Текст вместо числа в параметре узла: предпросмотр сообщает о параметре, а не об ошибке формата.</summary>
+		[Fact]
+		public void TextInNumericParam_ReportedAsStoppedParam()
+		{
+			OpenForBend();
+			GroupBox extra = App.Field<GroupBox>(chooser, "gbExtraParam");
+			CheckBox byDefault = (CheckBox)extra.Controls.Find("cbR_D", false).Single();
+			App.Messages.Clear();
+			byDefault.Checked = false;
+			try
+			{
+				extra.Controls.Find("tbR_D", false).Single().Text = "abc";
+				App.Call(chooser, "beforeIdle", null, EventArgs.Empty);
+
+				Assert.Contains(App.Messages, m => m.StartsWith("Остановлено вычисление R_D"));
+			}
+			finally { byDefault.Checked = true; }
+		}
+
 		[Fact]
 		public void List_FollowsSystemPartAndSectionShape()
 		{
