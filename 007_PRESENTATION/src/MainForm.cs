@@ -1028,6 +1028,7 @@ namespace PRESENTATION
 			this.lb_StatusText.Name = "lb_StatusText";
 			this.lb_StatusText.Size = new System.Drawing.Size(492, 24);
 			this.lb_StatusText.TabIndex = 4;
+			this.lb_StatusText.Tag = -1;
 			this.lb_StatusText.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
 			this.lb_StatusText.Click += new System.EventHandler(this.lb_StatusText_Click);
 			// 
@@ -1364,7 +1365,7 @@ namespace PRESENTATION
 			}
 			catch (ArgumentException)
 			{
-				numericUpDown1.Value = (decimal)graphWindow.scale > (decimal)_adpt / numericUpDown1.Maximum ? numericUpDown1.Maximum : numericUpDown1.Minimum;
+				numericUpDown1.Value = (decimal)graphWindow.scale < (decimal)_adpt / numericUpDown1.Maximum ? numericUpDown1.Maximum : numericUpDown1.Minimum;
                 graphWindow.scale = (float)((float)_adpt / (float)numericUpDown1.Value);
 
 			}
@@ -1555,9 +1556,9 @@ namespace PRESENTATION
 				{
 					if (sVent == null) return false;
 					int i = sVent.Elements.IndexOf(sVent.currentElement);
-					// Down selects the previous element only while the new index stays above zero.
+					// Down selects the previous element, down to the first one (the fan).
 					if (i != -1)
-						if (--i > 0)
+						if (--i >= 0)
 						{
 							sVent.SelectSegmentAndFresh(sVent.Elements[i]);
 							return true;
@@ -1851,6 +1852,7 @@ namespace PRESENTATION
                     ZENNEFEN.CtrlUser.Instance.RaiseStatusMessageOccur(
                         "Ошибка при формировании данных для сохранения <" +
                         curFuncForErrMess + ">\n" + ex.Message);
+                    return;
                 }
                 finally
                 {

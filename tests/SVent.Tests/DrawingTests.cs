@@ -180,6 +180,11 @@ namespace SVent.Tests
 			zoom.Value = zoom.Value * 2;
 			Assert.Equal(before / 2, graph.scale, 2);
 
+			// увеличение за предел поля: поле встает на наименьшее значение, вид — на наибольшее увеличение
+			graph.scale = 3300 / (float)zoom.Minimum * 2;
+			Assert.Equal(zoom.Minimum, zoom.Value);
+			Assert.Equal(3300 / (float)zoom.Minimum, graph.scale, 2);
+
 			// новый участок за краем окна: вид сдвигается за ним
 			graph.scale = graph.scale * 4;
 			for (int i = 0; i < 3; i++)
