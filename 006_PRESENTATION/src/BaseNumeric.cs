@@ -107,7 +107,7 @@ namespace PRESENTATION
                 case NumericType.NumericFloat:
                     try
                     {
-                        cevent.Value = ((float)cevent.Value).ToString(OutputFormat, numberFormatInfo);
+                        cevent.Value = ((float)cevent.Value / multiplier).ToString(OutputFormat, numberFormatInfo);
                     }
                     catch(Exception e)
                     {
@@ -120,10 +120,9 @@ namespace PRESENTATION
                 case NumericType.NumericUint:
                     try
                     {
-                        // Integer division drops the fraction: stored 12345 with multiplier 100
-                        // shows as 123. A multiplier of 0 throws here, and the catch below turns
-                        // that into a status message.
-                        cevent.Value = ((UInt32)cevent.Value / (UInt32)multiplier).ToString(OutputFormat, numberFormatInfo);
+                        // The division keeps the fraction: stored 12345 with multiplier 100
+                        // shows as 123.45.
+                        cevent.Value = ((UInt32)cevent.Value / (double)multiplier).ToString(OutputFormat, numberFormatInfo);
                     }
                     catch (Exception e)
                     {
@@ -214,7 +213,7 @@ namespace PRESENTATION
                             f = Convert.ToSingle(stringValue == "." ? "0." : stringValue, numberFormatInfo);
 
                             // умножать надо на... при записи в базу
-                            ui = (UInt32)(f * multiplier);
+                            ui = checked((UInt32)(f * multiplier));
                             objectValue = ui;
                         }
                         catch (Exception e)
@@ -222,6 +221,9 @@ namespace PRESENTATION
                             ZENNEFEN.CtrlUser.Instance.RaiseStatusMessageOccur("Недопустимый ввод: требуется число.\n" +
                                 "Источник: " + "<" + description + ">" + "\n" + e.Message);
                         }
+                    break;
+                case NumericType.NumericStr:
+                    objectValue = stringValue;
                     break;
                 default:
                     throw new ZENNEFEN.ExProgrammer("Не задан тип числового значения");
