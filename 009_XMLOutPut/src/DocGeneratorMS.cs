@@ -151,7 +151,9 @@ namespace XMLOutPut
 						// summ must parse as a boolean, otherwise the whole fill is aborted and
 						// reported in a message box.
 						bool summ = Convert.ToBoolean(xanode.Current.GetAttribute("summ", ""));
-						string addPath = (summ) ? "" : String.Format("@Description='{0}' and ", groupName);
+						// concat() puts each apostrophe of the description in its own "'" literal,
+						// so the XPath stays well formed.
+						string addPath = (summ) ? "" : String.Format("@Description=concat('{0}', '') and ", groupName.Replace("'", "', \"'\", '"));
 
 						string[] arTables = { 
 												String.Format("//table[{0} @name9='InflateSystem' and @Group='Gate']", addPath), 
@@ -200,7 +202,7 @@ namespace XMLOutPut
 													ssPositions += tdNodes.Current.GetAttribute("countDescr", "");
 													// Pos is a 1-based column index into the new row.
 													int cPos = Convert.ToInt32(tdNodes.Current.GetAttribute("Pos", ""));
-													string text = tdNodes.Current.InnerXml;
+													string text = tdNodes.Current.Value;
 
 													RowIns.Cells[cPos].Select();
 													// Moves to the end of the cell's text, so text from

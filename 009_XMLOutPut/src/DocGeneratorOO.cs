@@ -338,10 +338,10 @@ namespace XMLOutPut
 					Object xDocument = Invoke(Desktop, "loadComponentFromUrl", BindingFlags.InvokeMethod, doc_params);
 					ZENNEFEN.CtrlUser.Instance.RaiseStatusMessageOccur(xDocument != null ? xDocument.ToString() : "doc+InteractionHandler не удалось");
 
-					// Target name is prgPath2 + "spec_" + hour ("hh", 12-hour clock) + minutes +
+					// Target name is prgPath2 + "spec_" + hour ("HH", 24-hour clock) + minutes +
 					// [day.month], with the template's extension. Runs within the same minute
 					// produce the same name, and Overwrite=true replaces the earlier file.
-					string fileSaveName = String.Format("{0}{1}_{2:hh}ч.{2:mm}мин.[{2:dd}.{2:MM}]{3}",
+					string fileSaveName = String.Format("{0}{1}_{2:HH}ч.{2:mm}мин.[{2:dd}.{2:MM}]{3}",
 						MyConfig.Instance.prgPath2, "spec", now, MyConfig.Instance.getExt(MyConfig.Instance.OOShablonFilename));
 
 					object[] save_params = new object[2];
@@ -407,11 +407,12 @@ namespace XMLOutPut
 						// The summ attribute must be "True" or "False". An empty or missing value
 						// throws, which aborts the whole fill.
 						bool summ = Convert.ToBoolean(xanode.Current.GetAttribute("summ", ""));
-						// When summ is false, tables are filtered by Description, and a quote
-						// inside the description breaks the XPath. When summ is true there is no
+						// When summ is false, tables are filtered by Description; concat() puts
+						// each apostrophe of the description in its own "'" literal, so the XPath
+						// stays well formed. When summ is true there is no
 						// filter, and SelectSingleNode takes the first matching table in document
 						// order.
-						string addPath = (summ) ? "" : String.Format("@Description='{0}' and ", groupName);
+						string addPath = (summ) ? "" : String.Format("@Description=concat('{0}', '') and ", groupName.Replace("'", "', \"'\", '"));
 
 						// The order of this array sets the order of the sections in the output
 						// table.
@@ -479,7 +480,7 @@ namespace XMLOutPut
 													// each time.
 													int cPos = Convert.ToInt32(tdNodes.Current.GetAttribute("Pos", ""));
 													string spliter = tdNodes.Current.GetAttribute("Spliter", "");
-													string text = tdNodes.Current.InnerXml;
+													string text = tdNodes.Current.Value;
 
 													// The separator is typed before the cell text.
 													object propS = MakeProps(new object[] { "Text" }, new object[] { tdNodes.Current.GetAttribute("Spliter", "") });
@@ -534,7 +535,9 @@ namespace XMLOutPut
 					}//while  //"//hidden" 
 
 					//окончилось построение таблиц
-					Invoke(xDocument, "storeAsUrl", BindingFlags.InvokeMethod, save_params);
+					// Called directly, not through Invoke, so a failed store reaches the catch
+					// below and its message instead of being swallowed.
+					xDocument.GetType().InvokeMember("storeAsUrl", BindingFlags.InvokeMethod, null, xDocument, save_params);
 
 				}//try
 
