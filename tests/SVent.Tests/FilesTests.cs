@@ -83,6 +83,49 @@ namespace SVent.Tests
 			Assert.Same(s, Chief.sVent);
 		}
 
+		/// <summary>
+		/// Файл схемы, в котором записан тип не из программы и не из тех, что держит схема, не
+		/// открывается: сообщение об ошибке, схема прежняя.
+		/// </summary>
+		[Fact]
+		public void OpenWithForeignType_GivesTheMessageAndKeepsTheScheme()
+		{
+			ZENNEFEN.SVent s = Scheme.TwoBranches(form);
+			s.FindSegmentByNum(1, 1).pathP.forthMK["Заметка"] = new Foreign();
+			foreach (string ext in new[] { ".datb", ".dat" })
+			{
+				string file = Path.Combine(Scheme.Dir(), "foreign" + ext);
+				Assert.True(ext == ".datb" ? Chief.SaveSVent(file) : Chief.SaveSVentNew(file));
+				bool loaded = true;
+				List<string> status = Scheme.Status(() => loaded = Chief.LoadSVent(file));
+				Assert.False(loaded);
+				Assert.StartsWith("Файл НЕ УДАЛОСЬ ОТКРЫТЬ", status.Last());
+			}
+			Assert.Same(s, Chief.sVent);
+		}
+
+		[System.Serializable]
+		public class Foreign { }
+		public class NotSerializable { }
+
+		/// <summary>Сохранение не удалось (данные не сериализуются): схема остается несохраненной.</summary>
+		[Fact]
+		public void SaveFails_SchemeStaysUnsaved()
+		{
+			ZENNEFEN.SVent s = Scheme.TwoBranches(form);
+			s.FindSegmentByNum(1, 1).pathP.forthMK["Заметка"] = new NotSerializable();
+			foreach (string ext in new[] { ".datb", ".dat" })
+			{
+				s.IsChangedForSave = true;
+				string file = Path.Combine(Scheme.Dir(), "unsaved" + ext);
+				bool saved = true;
+				List<string> status = Scheme.Status(() => saved = ext == ".datb" ? Chief.SaveSVent(file) : Chief.SaveSVentNew(file));
+				Assert.False(saved);
+				Assert.StartsWith("Файл НЕ СОХРАНЕН", status.Last());
+				Assert.True(s.IsChangedForSave);
+			}
+		}
+
 		[Fact]
 		public void ExportDxf_OnePolylinePerSegment_OpensThroughNetDxf()
 		{

@@ -168,7 +168,7 @@ namespace PRESENTATION
             fs.Close();
             PRESENTATION.CtrlPresent.Instance.RaiseSVentSaved();
             CtrlUser.Instance.RaiseStatusMessageOccur(messge);
-            sVent.IsChangedForSave = false;
+            if (b) sVent.IsChangedForSave = false;
             return b;
         }
 
@@ -192,7 +192,7 @@ namespace PRESENTATION
             fs.Close();
             PRESENTATION.CtrlPresent.Instance.RaiseSVentSaved();
             CtrlUser.Instance.RaiseStatusMessageOccur(messge);
-            sVent.IsChangedForSave = false;
+            if (b) sVent.IsChangedForSave = false;
             return b;
         }
 
@@ -287,6 +287,7 @@ namespace PRESENTATION
                 if (Path.GetExtension(filename).ToUpper() == ".DAT")
                 {
                     System.Runtime.Serialization.Formatters.Soap.SoapFormatter bf = new System.Runtime.Serialization.Formatters.Soap.SoapFormatter();
+                    bf.Binder = new SchemeBinder();
 
                     fs.Position = 0;
                     SVent sVent = (SVent)bf.Deserialize(fs);
@@ -300,6 +301,7 @@ namespace PRESENTATION
                     if (Path.GetExtension(filename).ToUpper() == ".DATB")
                     {
                         System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+                        bf.Binder = new SchemeBinder();
 
                         fs.Position = 0;
 
@@ -358,6 +360,7 @@ namespace PRESENTATION
             string messge = string.Format("Файл {0} успешно открыт.", filename);
             FileStream fs = File.OpenRead(filename);
             System.Runtime.Serialization.Formatters.Soap.SoapFormatter bf = new System.Runtime.Serialization.Formatters.Soap.SoapFormatter();
+            bf.Binder = new SchemeBinder();
             try
             {
                 SVent sVent = (SVent)bf.Deserialize(fs);
@@ -422,6 +425,28 @@ namespace PRESENTATION
 
 
         public static bool IsStatusBlink = true;
+
+        /// <summary>
+        /// Файл схемы (.datb, .dat) читается только с теми типами, которые схема содержит: типы
+        /// самой программы и перечисленные типы библиотек. Любой другой тип в файле отклоняется
+        /// исключением, и файл не открывается.
+        /// </summary>
+        class SchemeBinder : System.Runtime.Serialization.SerializationBinder
+        {
+            static readonly string[] libraryTypes = {
+                "mscorlib:System.Collections.ArrayList", "mscorlib:System.Version",
+                "System:System.Collections.Specialized.ListDictionary", "System:System.Collections.Specialized.ListDictionary+DictionaryNode",
+                "System.Data:System.Data.DataSet", "System.Drawing:System.Drawing.PointF" };
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                string assembly = new System.Reflection.AssemblyName(assemblyName).Name;
+                string type = typeName.TrimEnd('[', ']');
+                if (assembly == typeof(SVent).Assembly.GetName().Name && !type.Contains("[") || Array.IndexOf(libraryTypes, assembly + ":" + type) >= 0)
+                    return null;
+                throw new System.Runtime.Serialization.SerializationException(String.Format("Тип {0} ({1}) не входит в схему", typeName, assemblyName));
+            }
+        }
 
 	}
 
