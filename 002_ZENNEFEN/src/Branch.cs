@@ -655,14 +655,15 @@ namespace ZENNEFEN
         protected override IConnect TransformBranch(Dir3D[] dirs3D)
         {
             // When neither outlet continues the trunk direction, the tee becomes a T-tee.
-            // Otherwise it stays an ordinary tee.
+            // Otherwise it stays an ordinary tee: null keeps this one while its pass path still
+            // continues the trunk, and a new tee puts the outlets back in order.
             if (dirs3D[0] != dirs3D[1] && dirs3D[0] != dirs3D[2])
             {
                 return new TBranch();
             }
             else
             {
-                return new Branch();
+                return dirs3D[0] == dirs3D[1] ? null : new Branch();
             }            
         }
         #endregion
@@ -926,13 +927,15 @@ namespace ZENNEFEN
         protected override IConnect TransformBranch(Dir3D[] dirs3D)
         {
             // A T-tee whose outlet continues the trunk direction becomes an ordinary tee.
+            // Otherwise null keeps this T-tee while pathO still holds the greater direction, and a
+            // new T-tee puts the outlets back in order.
             if (dirs3D[0] == dirs3D[1] || dirs3D[0] == dirs3D[2])
             {
                 return new Branch();
             }
             else
             {
-                return new TBranch();
+                return dirs3D[1] > dirs3D[2] ? null : new TBranch();
             }
         }
     }

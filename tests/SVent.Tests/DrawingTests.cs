@@ -210,6 +210,34 @@ namespace SVent.Tests
 			Assert.IsNotType<TBranch>(Seg(1, 2).pathP.forthMK);
 		}
 
+		/// <summary>
+		/// Направление выходов тройника и Т-тройника задано заново и подтверждено кнопкой: узлы
+		/// остаются прежними, со своими данными.
+		/// </summary>
+		[Fact]
+		public void TeeOutletRedirected_Confirmed_KnotsStay()
+		{
+			Segment s12 = Seg(1, 2), s11 = Seg(1, 1);
+			s.SelectSegmentAndFresh(s12);
+			panel.AffectNumber();
+			App.Direction(panel, "bt_AnY");                  // Т-тройник: 1.3 Y и ветка -Y
+			Segment tOutlet = (Segment)s.currentElement;
+			s.SelectSegmentAndFresh(s11);
+			panel.AffectNumber();
+			App.Direction(panel, "bt_AnZ");                  // тройник: 1.2 X и ветка -Z
+			Knot tee = s11.pathP.forthMK, tTee = s12.pathP.forthMK;
+			Assert.IsType<Branch>(tee);
+			Assert.IsType<TBranch>(tTee);
+
+			panel.mn_ChgMode_AddChg_Dirs_Click(App.Menu(form, "mn_ChgDir"), EventArgs.Empty);
+			App.Direction(panel, "bt_ApZ");                  // ветка тройника вверх
+			s.SelectSegmentAndFresh(tOutlet);
+			App.Direction(panel, "bt_AnY");                  // ветка Т-тройника в ту же сторону
+			App.Call(form, "button1_Click");
+			Assert.Same(tee, s11.pathP.forthMK);
+			Assert.Same(tTee, s12.pathP.forthMK);
+		}
+
 		/// <summary>Пробел нажат, когда фокус у кнопки направления: узел меняет номер, кнопка не срабатывает.</summary>
 		[Fact]
 		public void Space_WithPadButtonFocused_OnlyMarksTheKnot()
