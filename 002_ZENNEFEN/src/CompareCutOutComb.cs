@@ -76,12 +76,12 @@ namespace ZENNEFEN
 
             this.Order = -1;
            
-            this.evCompare = new dgCompare(this.CompareDelta3); // если надо посчитать коэффициенты перебрать все сочетания
+            this.evCompare = (x, y) => this.CompareDelta3(x, y, true); // если надо посчитать коэффициенты перебрать все сочетания
         }
 
         /// <summary>
-        /// The qq argument only separates this overload from the one bound as the comparer; it is
-        /// not reached through Compare.
+        /// The qq argument only separates this overload from the UdivF3 one; the Area constructor
+        /// binds it as the comparer.
         /// </summary>
         public int CompareDelta3(CutOut[] cutOutsX, CutOut[] cutOutsY, bool qq)
         {
@@ -113,9 +113,9 @@ namespace ZENNEFEN
             {
                 // When branch 1 cannot be interpolated, only combinations that keep the min
                 // cut-out on branch 1 take part in the ranking; any other combination sorts after
-                // them. The test compares with != as CutOut defines it, which may not mean
-                // reference identity.
-                if (cutOutsX[1] != minCutOut[1]) return 1;
+                // them, and two such combinations are equal. The test compares with != as CutOut
+                // defines it, which may not mean reference identity.
+                if (cutOutsX[1] != minCutOut[1]) return cutOutsY[1] != minCutOut[1] ? 0 : 1;
                 if (cutOutsY[1] != minCutOut[1]) return -1;
                 var deltaX = Math.Abs(PFullCp - Px[2]);
                 var deltaY = Math.Abs(PFullCp - Py[2]);
@@ -131,7 +131,7 @@ namespace ZENNEFEN
 
             if (C0Flag[1] && !C0Flag[2])
             {
-                if (cutOutsX[2] != minCutOut[2]) return 1;
+                if (cutOutsX[2] != minCutOut[2]) return cutOutsY[2] != minCutOut[2] ? 0 : 1;
                 if (cutOutsY[2] != minCutOut[2]) return -1;
                 var deltaX = Math.Abs(PFullCp - Px[1]);
                 var deltaY = Math.Abs(PFullCp - Py[1]);
@@ -195,7 +195,7 @@ namespace ZENNEFEN
         public int CompareDelta3(CutOut[] cutOutsX, CutOut[] cutOutsY)
         {
             // This matches the Area overload but uses UdivF3, and it is the method that Compare
-            // actually calls in this mode.
+            // calls in the UdivF3 mode.
             float[] Px = new float[] {0, C0Flag[1] ? (A[1] + cutOutsX[1].UdivF3 * B[1]) / C[1] : 0, C0Flag[2] ? (A[2] + cutOutsX[2].UdivF3 * B[2]) / C[2] : 0 };
             float[] Py = new float[] { 0, C0Flag[1] ? (A[1] + cutOutsY[1].UdivF3 * B[1]) / C[1] : 0, C0Flag[2] ? (A[2] + cutOutsY[2].UdivF3 * B[2]) / C[2] : 0 };
 
@@ -224,7 +224,7 @@ namespace ZENNEFEN
 
             if (!C0Flag[1] && C0Flag[2])
             {
-                if (cutOutsX[1] != minCutOut[1]) return 1;
+                if (cutOutsX[1] != minCutOut[1]) return cutOutsY[1] != minCutOut[1] ? 0 : 1;
                 if (cutOutsY[1] != minCutOut[1]) return -1;
                 var deltaX = Math.Abs(PFullCp - Px[2]);
                 var deltaY = Math.Abs(PFullCp - Py[2]);
@@ -246,7 +246,7 @@ namespace ZENNEFEN
 
             if (C0Flag[1] && !C0Flag[2])
             {
-                if (cutOutsX[2] != minCutOut[2]) return 1;
+                if (cutOutsX[2] != minCutOut[2]) return cutOutsY[2] != minCutOut[2] ? 0 : 1;
                 if (cutOutsY[2] != minCutOut[2]) return -1;
                 var deltaX = Math.Abs(PFullCp - Px[1]);
                 var deltaY = Math.Abs(PFullCp - Py[1]);
@@ -332,9 +332,9 @@ namespace ZENNEFEN
 
         public int CompareFlowCapability(CutOut[] cutOutsX, CutOut[] cutOutsY)
         {
-            // Only X is checked for roundness. When it is round, the larger Dg wins outright and
-            // no flow calculation is done.
-            if (cutOutsX[1].isCircle)
+            // When both are round, the larger Dg wins outright and no flow calculation is done.
+            // A round one against a rectangular one is compared by resistance below.
+            if (cutOutsX[1].isCircle && cutOutsY[1].isCircle)
             {
                 if (FSingle.F1EqualF2(cutOutsX[1].Dg(), cutOutsY[1].Dg()))
                     return 0;

@@ -127,6 +127,27 @@ namespace SVent.Tests
 			Assert.Equal(0, (int)(MyConfig.StatusFlag & (StatusFlagType.IsBalancing | StatusFlagType.IsBreaking)));
 		}
 
+		/// <summary>
+		/// Порядок вариантов сечений тройника при увязке со второго прохода: на ветке, где два
+		/// последних варианта одного размера, два варианта без этого сечения равны в любом порядке.
+		/// </summary>
+		[Fact]
+		public void BalancingOrder_BranchOfOneSize_SameBothWays()
+		{
+			CutOut d160 = new CutOut(0, 0, 160, true), d200 = new CutOut(0, 0, 200, true), d250 = new CutOut(0, 0, 250, true);
+			foreach (int same in new[] { 1, 2 })
+			{
+				CutOut[] min = new CutOut[3], max = new CutOut[3], x = new CutOut[3], y = new CutOut[3];
+				min[same] = max[same] = d200;
+				min[3 - same] = d160; max[3 - same] = d250;
+				x[same] = y[same] = d250;
+				x[3 - same] = d160; y[3 - same] = d200;
+				CompareCutOutComb order = new CompareCutOutComb(new float[] { 0, 10, 14 }, new float[] { 0, 12, 11 }, min, max);
+				Assert.Equal(0, order.Compare(x, x));
+				Assert.Equal(-order.Compare(y, x), order.Compare(x, y));
+			}
+		}
+
 		[Fact]
 		public void Regulating_SetsTheDamperToTheDeficitOfItsTee()
 		{
