@@ -343,12 +343,11 @@ namespace ZENNEFEN
                                 found = true;
                                 break;
                             }
-                            // Second try with B and H swapped. The swap is undone before the
-                            // section is stored, so the segment keeps the catalogue orientation.
+                            // Second try with B and H swapped. The section is stored as it
+                            // fitted, turned.
                             cO.SwapBxH();
                             if (AllowCutOut(cO, seg.SwapBxH, seg.dir3D))
                             {
-                                cO.SwapBxH();
                                 seg.cutOut = cO;
                                 found = true;
                                 break;

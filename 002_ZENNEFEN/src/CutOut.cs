@@ -164,7 +164,8 @@ namespace ZENNEFEN
             }
             else
             {
-                _UdivF3 = Convert.ToSingle((_B + _H) * Math.Pow(_B * _H, 3));
+                // (B·H)^3/(B+H), as in Dq: 200x200 gives 1.6e11.
+                _UdivF3 = Convert.ToSingle(Math.Pow(_B * _H, 3) / (_B + _H));
             }
         }
         /// <summary>
