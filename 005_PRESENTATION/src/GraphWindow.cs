@@ -148,9 +148,11 @@ namespace PRESENTATION
 			try
 			{
 				// 10-pixel margin on each side. An empty or flat extent divides by zero; float
-				// division yields infinity or NaN rather than throwing, so the catch seldom runs.
+				// division yields infinity or NaN rather than throwing.
 				float w = (Width - 20) / (xmax - xmin);
 				float h = (Height - 20) / (ymax - ymin);
+				// Пустая схема или точка (нулевой размах по обеим осям): в catch, к масштабу 1.
+				if (float.IsInfinity(w) && float.IsInfinity(h)) throw new DivideByZeroException();
 				scale = w < h ? w : h;
 			}
 			catch (Exception) { scale = 1; }
@@ -365,8 +367,9 @@ namespace PRESENTATION
 		private void MainForm_KeyDown(object sender, KeyEventArgs e)
 		{
 			Point p;
-			// Ctrl+Alt+Shift: first press centres the cursor and pans to match; repeats zoom by 5%
-			// per pixel of (dx - dy), after a 10-pixel dead zone.
+			// Ctrl+Alt+Shift: first press centres the cursor and pans to match; repeats zoom by about
+			// 5% per pixel of (dx - dy), compounded, so the scale stays above zero, after a 10-pixel
+			// dead zone.
 			if (e.Alt && e.Control && e.Shift)
 			{/*	scale*/
 				_Fake = true;
@@ -378,7 +381,7 @@ namespace PRESENTATION
 					dy = p.Y - LastCursorPos.Y;
 					if (Math.Abs(dx - dy) < 10) return;
 					float dt = ((dx - dy)) * 5;
-					scale += dt / 100;
+					scale *= (float)Math.Exp(dt / 100);
 					LastCursorPos = new Point(p.X, p.Y);
 				}
 				else
@@ -447,7 +450,7 @@ namespace PRESENTATION
 		}
 		/// <summary>
 		/// The first call only captures and changes the cursor; later calls pan by cursor movement,
-		/// ignoring moves where dx - dy is under 10.
+		/// ignoring moves under 10 pixels along both axes.
 		/// </summary>
 		void ShiftKeyOrMiddleButton(ref bool someCaptured)
 		{
@@ -456,7 +459,7 @@ namespace PRESENTATION
 			{
 				float dx = p.X - LastCursorPos.X,
 					  dy = p.Y - LastCursorPos.Y;
-				if (Math.Abs(dx - dy) < 10) return;
+				if (Math.Abs(dx) < 10 && Math.Abs(dy) < 10) return;
 				origin = new PointF((origin.X + dx), (origin.Y + dy));
 			}
 			else

@@ -41,6 +41,7 @@ namespace PRESENTATION
 					Pen pen = new Pen(Color.Blue, 4.5f / scale);
 					pen.EndCap = System.Drawing.Drawing2D.LineCap.ArrowAnchor;
 					arrow.Draw(g, pen);
+					pen.Dispose();
 					break;
 				}
 		}

@@ -121,7 +121,7 @@ namespace PRESENTATION
             this.bt_ApX.Name = "bt_ApX";
             this.bt_ApX.Size = new System.Drawing.Size(50, 23);
             this.bt_ApX.TabIndex = 0;
-            this.bt_ApX.MouseClick += new System.Windows.Forms.MouseEventHandler(this.bt_ApX_MouseClick);
+            this.bt_ApX.Click += new System.EventHandler(this.btnAddXXX_Click);
             // 
             // bt_AnX
             // 
@@ -193,8 +193,8 @@ namespace PRESENTATION
         }
 
         /// <summary>
-        /// bt_ApX is wired through MouseClick rather than Click, so here the event arguments are
-        /// MouseEventArgs.
+        /// Передает MouseClick в btnAddXXX_Click. Ни к одной кнопке не подключен: bt_ApX, как и
+        /// остальные пять, идет через Click, который дает и мышь, и клавиатура (Enter).
         /// </summary>
         private void bt_ApX_MouseClick(object sender, MouseEventArgs e)
         {
