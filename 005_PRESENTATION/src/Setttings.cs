@@ -927,11 +927,12 @@ namespace PRESENTATION {
 				subscribeCountVariants(true);
 				// Close raises Closing, so Form_Cancel hides the form and drops the selection
 				// subscriptions.
-				if(cbClose.Checked && Chief.sVent.GeneralCalc (CalcType)){//calculate *
+				// Расчет идет всегда; флажок cbClose решает только, закрывать ли окно после успеха.
+				if(Chief.sVent.GeneralCalc (CalcType) && cbClose.Checked){//calculate *
 					CalcType=0;
 					this.Close();
 				}else {subscribe(true);
-					UpdateSettingsView();//Update visualisation only at all failed
+					UpdateSettingsView();//Update visualisation: failed, or the form stays open
 				}
 				subscribeCountVariants(false);
 				btOk.Enabled=true;btAccept.Enabled=true;button1.Enabled=true;//nothing if calculated
@@ -949,6 +950,7 @@ namespace PRESENTATION {
 				}else {
 					ZENNEFEN.CtrlUser.Instance.RaiseStatusMessageOccur(String.Format("Допустимые значения от {0} до {1}", 0,ZENNEFEN.SVent.BalancePassCount));
 				}
+				btOk.Enabled=true;btAccept.Enabled=true;button1.Enabled=true;
 			}
 		}
 		/// <summary>

@@ -127,6 +127,27 @@ namespace SVent.Tests
 			Assert.Equal(0, (int)(MyConfig.StatusFlag & (StatusFlagType.IsBalancing | StatusFlagType.IsBreaking)));
 		}
 
+		/// <summary>Флажок «Закрыть это окно при успешном расчете» снят: расчет идет, окно остается открытым.</summary>
+		[Fact]
+		public void WithBalancing_WindowKeptOpen_StillCalculates()
+		{
+			Setttings st = App.Field<Setttings>(form, "setttings");
+			CheckBox close = App.Field<CheckBox>(st, "cbClose");
+			close.Checked = false;
+			try
+			{
+				Balance("miCalc_Click");
+				Assert.Contains("Расчет закончен успешно", status);
+				Assert.True(st.Visible);
+				Assert.Equal(315u, Seg(1, 1).cutOut.D);
+			}
+			finally
+			{
+				close.Checked = true;
+				App.Call(st, "btCancel_Click");
+			}
+		}
+
 		[Fact]
 		public void Regulating_SetsTheDamperToTheDeficitOfItsTee()
 		{
