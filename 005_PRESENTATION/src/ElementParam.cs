@@ -810,8 +810,8 @@ namespace PRESENTATION
 		{
 			// Setters check this flag so that the values CurrentTuned assigns are shown without
 			// being written back to sVent. It is cleared only at the end of the method.
-			isCurrentTuned = true;
 			if (!(o is TwoBindPointElement)) { return; }
+			isCurrentTuned = true;
 			TwoBindPointElement oCurrent = o as TwoBindPointElement;
 			Array current_ar;
 			oCurrent.GetGroup(out current_ar);
@@ -909,6 +909,9 @@ namespace PRESENTATION
 			if (disposing && (components != null))
 			{
 				components.Dispose();
+				// Фильтр сообщений (конструктор) и обработчик простоя (Subscribe) иначе держат панель.
+				Application.RemoveMessageFilter(this);
+				Application.Idle -= new EventHandler(beforeIdle);
 			}
 			base.Dispose(disposing);
 		}

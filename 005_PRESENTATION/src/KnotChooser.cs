@@ -47,17 +47,18 @@ namespace PRESENTATION
         {
             if (!hasFinalized)
             {
-                Application.Idle -= new EventHandler(_Instance.beforeIdle);
-                ((BaseCoordinator)CtrlUser.Instance).RemoveSubscriber((object)_Instance, "SVentChanged", "sVentChanged");
-                ((BaseCoordinator)CtrlPresent.Instance).RemoveSubscriber((object)_Instance, "CutOutTypeChanged", "cutOutTypeChanged");
-                _Instance.DataBindings.Clear();
-                _Instance.gbExtraParam.Tag = null;
-                _Instance.cMParam.CurrentChanged -= new EventHandler(_Instance.cMParamCurrent_Changed);
-                _Instance.cMParam = null;
-                _Instance.cMGroup = null;
-                _Instance.cMKnot = null;
+                // Отписывается сам собираемый экземпляр (прежний, после Instance = null), а не живой
+                // одиночка из _Instance, и одиночкой снова не становится.
+                Application.Idle -= new EventHandler(this.beforeIdle);
+                ((BaseCoordinator)CtrlUser.Instance).RemoveSubscriber((object)this, "SVentChanged", "sVentChanged");
+                ((BaseCoordinator)CtrlPresent.Instance).RemoveSubscriber((object)this, "CutOutTypeChanged", "cutOutTypeChanged");
+                this.DataBindings.Clear();
+                this.gbExtraParam.Tag = null;
+                this.cMParam.CurrentChanged -= new EventHandler(this.cMParamCurrent_Changed);
+                this.cMParam = null;
+                this.cMGroup = null;
+                this.cMKnot = null;
                 hasFinalized = true;
-                _Instance = this;
                 GC.ReRegisterForFinalize(this);
             };
         }
@@ -428,7 +429,8 @@ namespace PRESENTATION
 
                      for (int l = ExtraParamCtrls.GetLowerBound(0); l <= ExtraParamCtrls.GetUpperBound(0); l++)
                      {
-                         if (calcPropociy == ExtraParamCtrls[l].paramName) {
+                         // Строки после сбоя FillParamList остаются пустыми (null).
+                         if (ExtraParamCtrls[l] != null && calcPropociy == ExtraParamCtrls[l].paramName) {
                             //enabled conditions
                              if (ExtraParamCtrls[i].tb.Text.IndexOf("E") != -1 && ExtraParamCtrls[i].tb.Text.IndexOf("e") == -1) {
                                  ExtraParamCtrls[l].tb.Enabled = true;

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
 using PRESENTATION;
@@ -84,6 +85,29 @@ namespace SVent.Tests
 				Assert.Equal("41", panel[4, "KnotID"]);
 			}
 			finally { group.SetAttribute("DefaultKnotID", byDefault); }
+		}
+
+		/// <summary>
+		/// Shift + красная кнопка строит новое окно выбора; когда сборщик мусора доходит до прежнего,
+		/// одиночкой остается новое, и оно работает.
+		/// </summary>
+		[Fact]
+		public void Recreated_OldOneFinalized_NewOneStays()
+		{
+			OpenForBend();
+			App.Call(chooser, "btCancel_Click");
+			chooser.KnotChooserForm.Close();                 // то, что делает btRedKnot_Click с Shift
+			KnotChooser.Instance = null;
+			KnotChooser.Instance.Bind(panel);
+			KnotChooser live = KnotChooser.Instance;
+			typeof(KnotChooser).GetMethod("Finalize", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(chooser, null);
+
+			Assert.Same(live, KnotChooser.Instance);
+			App.Call(panel, "btRedKnot_Click");
+			App.Call(live, "beforeIdle", null, EventArgs.Empty);
+			Assert.Equal(new object[] { "4.Отвод 90 круглый", "42.Отвод 90 круглый сварной, нагнетание" },
+				App.Field<ListBox>(live, "lbKnotList").Items.Cast<object>());
+			App.Call(live, "btCancel_Click");
 		}
 
 		[Fact]
