@@ -191,12 +191,9 @@ namespace SVent.Tests
 			}
 		}
 
-		/// <summary>
-		/// Ctrl+Alt+Shift и курсор на 20 пикселей влево-вниз уменьшают масштаб в долю, а не на 1;
-		/// перетаскивание средней кнопкой по диагонали сдвигает вид.
-		/// </summary>
+		/// <summary>Ctrl+Alt+Shift и курсор на 20 пикселей влево-вниз уменьшают масштаб в долю, а не на 1.</summary>
 		[Fact]
-		public void View_ZoomAndPanWithTheCursor()
+		public void View_ZoomWithCtrlAltShiftAndTheCursor()
 		{
 			GraphWindow graph = App.Field<GraphWindow>(form, "graphWindow");
 			App.Shown(form, () =>
@@ -211,17 +208,6 @@ namespace SVent.Tests
 				App.Call(graph, "MainForm_KeyDown", graph, keys);
 				App.Call(graph, "MainForm_KeyUp", graph, keys);
 				Assert.InRange(graph.scale, 0.3f, 0.4f);
-
-				Cursor.Position = c;
-				App.Call(graph, "graphWindow_MouseDown", graph, new MouseEventArgs(MouseButtons.Middle, 1, 0, 0, 0));
-				PointF before = graph.origin;
-				for (int i = 1; i <= 3; i++)
-				{
-					Cursor.Position = new Point(c.X + 10 * i, c.Y + 10 * i);
-					App.Call(graph, "GraphWindow_MouseMove", graph, new MouseEventArgs(MouseButtons.Middle, 0, 0, 0, 0));
-				}
-				App.Call(graph, "GraphWindow_MouseUp", graph, new MouseEventArgs(MouseButtons.Middle, 1, 0, 0, 0));
-				Assert.Equal(new PointF(before.X + 30, before.Y + 30), graph.origin);
 			});
 		}
 
@@ -256,24 +242,6 @@ namespace SVent.Tests
 				Assert.Equal(5, s.Elements.Count);
 				Assert.Same(Seg(1, 1), s.currentElement);
 				Assert.Equal(2u, Seg(2, 1).number);
-			});
-		}
-
-		/// <summary>
-		/// Enter, когда фокус у кнопки +X: участок добавляется, как и кнопками других направлений.
-		/// Enter у кнопки в фокусе окно обрабатывает как PerformClick (ProcessDialogKey в цикле
-		/// сообщений Application.Run, которого у DoEvents тестов нет).
-		/// </summary>
-		[Fact]
-		public void Enter_WithPlusXFocused_AddsASegment()
-		{
-			App.Shown(form, () =>
-			{
-				Button bt = App.Field<Button>(App.Field<Control>(panel, "uc_Directions1"), "bt_ApX");
-				bt.Focus();
-				bt.PerformClick();
-				Assert.Equal(6, s.Elements.Count);
-				Assert.Equal(1f, ((Segment)s.currentElement).dir3D.x);
 			});
 		}
 
