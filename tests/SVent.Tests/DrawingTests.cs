@@ -196,6 +196,26 @@ namespace SVent.Tests
 			}
 		}
 
+		/// <summary>Ctrl+Alt+Shift и курсор на 20 пикселей влево-вниз уменьшают масштаб в долю, а не на 1.</summary>
+		[Fact]
+		public void View_ZoomWithCtrlAltShiftAndTheCursor()
+		{
+			GraphWindow graph = App.Field<GraphWindow>(form, "graphWindow");
+			App.Shown(form, () =>
+			{
+				App.Field<NumericUpDown>(form, "numericUpDown1").Value = 3300;   // масштаб 1
+				Point c = graph.PointToScreen(new Point(graph.Width / 2, graph.Height / 2));
+				KeyEventArgs keys = new KeyEventArgs(Keys.ShiftKey | Keys.Shift | Keys.Control | Keys.Alt);
+				App.Call(graph, "MainForm_KeyUp", graph, keys);
+				Cursor.Position = c;
+				App.Call(graph, "MainForm_KeyDown", graph, keys);
+				Cursor.Position = new Point(c.X - 10, c.Y + 10);
+				App.Call(graph, "MainForm_KeyDown", graph, keys);
+				App.Call(graph, "MainForm_KeyUp", graph, keys);
+				Assert.InRange(graph.scale, 0.3f, 0.4f);
+			});
+		}
+
 		[Fact]
 		public void BranchMenu_TeeCopyPasteSameKnotsDelete()
 		{
