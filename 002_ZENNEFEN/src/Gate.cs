@@ -552,8 +552,10 @@ base.GetAllowedParameters();
 					#endregion назначить извлечение пользовательских данных для блока со второго показа видимого XData (таблицы)
 				}
 			}
-			catch (Exception)
-			{}
+			catch (Exception ex)
+			{
+				CtrlUser.Instance.RaiseStatusMessageOccur(string.Format("Ошибка при выводе в сценарий AutoCAD узла спереди участка {0}.{1}: {2}",this.backTwoBind.number,this.backTwoBind.subNumber(),ex.Message));
+			}
 		}
 		else
 		{

@@ -1453,15 +1453,13 @@ namespace ZENNEFEN
                 ArrayList arrayList = new ArrayList();
                 object tempList = arrayList;
                 branchHead.DoUntilEnd(new string[] { "AddToTempArrayList", null, null }, AffectElement2Array, ref tempList);
-                // Only the pasted elements are appended to the list. Their coordinates are then
-                // rebuilt from the current element's end point.
-                Elements.AddRange(arrayList);
-
+                // Координаты вставленных элементов пересчитываются от конца текущего элемента.
                 branchHead.ResetOutPointsForth(current.outPointF3D);
                 foreach (IVector3D vector in arrayList)
                 {
-                    // Index 0: each pasted vector is tested against the whole system, including
-                    // the other pasted elements.
+                    // Каждый вставленный элемент добавляется в список и проверяется со всеми, что уже
+                    // в нем, так что каждая пара проверяется один раз.
+                    Elements.Add(vector);
                     UpdateOverlapInfo(vector, 0, true);
                 }
                 someChg();
@@ -1868,8 +1866,8 @@ namespace ZENNEFEN
 				if (enumerator.Current.GetType().FullName == "ZENNEFEN.Segment")
 				{
 					Segment segment = (Segment)enumerator.Current;
-					// The double comparison is a plain equality test.
-					if (i <= segment.number && segment.number <= i)
+					// Номер участка попадает в группу i..i+count-1 - группа с i занята.
+					if (i <= segment.number && segment.number <= i + count - 1)
 					{
 						flag = false;
 						break;

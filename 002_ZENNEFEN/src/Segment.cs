@@ -1082,10 +1082,9 @@ namespace ZENNEFEN
                 srLSP.Write(sout);
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
-
+                CtrlUser.Instance.RaiseStatusMessageOccur(string.Format("Ошибка при выводе в сценарий AutoCAD участка {0}.{1}: {2}", number, subNumber(), ex.Message));
             }
         }
 

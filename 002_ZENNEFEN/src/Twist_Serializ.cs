@@ -236,7 +236,9 @@ namespace ZENNEFEN {
               "(entmod (append lw {0}))", edata());
             sw.Write(l);
           }
-        } catch (Exception) {
+        } catch (Exception ex) {
+          CtrlUser.Instance.RaiseStatusMessageOccur(string.Format("Ошибка при выводе в сценарий AutoCAD узла спереди участка {0}.{1}: {2}",
+            backTwoBind.number, backTwoBind.subNumber(), ex.Message));
         }
       } else {
         throw new ExProgrammer("Должен быть передан StreamWriter");
@@ -626,15 +628,18 @@ namespace ZENNEFEN {
               alfaBlockInsert = 0;
               break;
           }
-          // The insert is wrapped in an if, so nothing is inserted when FinVertex is nil.
+          // Вставка, слой и атрибуты блока - под if: без FinVertex ничего не вставляется и
+          // последний объект чертежа не меняется.
           l = String.Format(PRESENTATION.Chief.numberFormatInfo,
-                "(if FinVertex (ru-block-insert-obj \"{0}\" (append FinVertex '(0)) sv-Gauge sv-Gauge sv-Gauge {1}) (vlax-put-property (vlax-ename->vla-object (entlast)) 'Layer \"sv-airway-{2}\"))",
+                "(if FinVertex (progn (ru-block-insert-obj \"{0}\" (append FinVertex '(0)) sv-Gauge sv-Gauge sv-Gauge {1}) (vlax-put-property (vlax-ename->vla-object (entlast)) 'Layer \"sv-airway-{2}\")))",
                 bName, alfaBlockInsert, SVent.selectedSystemType == SystemType.SuckSystem ? "s" : "i");
           sw.Write(l);
-          l = @"  (setq lw (entget (entlast)))" + String.Format(PRESENTATION.Chief.numberFormatInfo,
-            "(entmod (append lw {0}))", edata());
+          l = @"  (if FinVertex (progn (setq lw (entget (entlast)))" + String.Format(PRESENTATION.Chief.numberFormatInfo,
+            "(entmod (append lw {0}))))", edata());
           sw.Write(l);
-        } catch (Exception) {
+        } catch (Exception ex) {
+          CtrlUser.Instance.RaiseStatusMessageOccur(string.Format("Ошибка при выводе в сценарий AutoCAD узла спереди участка {0}.{1}: {2}",
+            backTwoBind.number, backTwoBind.subNumber(), ex.Message));
         }
       } else {
         throw new ExProgrammer("Должен быть передан StreamWriter");

@@ -210,6 +210,51 @@ namespace SVent.Tests
 			Assert.IsNotType<TBranch>(Seg(1, 2).pathP.forthMK);
 		}
 
+		/// <summary>
+		/// Ветке из трех номеров нужны два новых: она берет свободную группу, а не одиночный
+		/// свободный номер перед занятым.
+		/// </summary>
+		[Fact]
+		public void BranchPaste_TakesAFreeGroupOfNumbers()
+		{
+			s.SelectSegmentAndFresh(Seg(1, 2));
+			panel.AffectNumber();                            // 1.3, 1.4 → 2.1, 2.2
+			App.Direction(panel, "bt_AnY");                  // 3.1 от тройника
+			panel.AffectNumber();
+			App.Direction(panel, "bt_AnY");                  // 4.1
+			panel.AffectNumber();
+			App.Direction(panel, "bt_AnY");                  // 5.1
+			s.SelectSegmentAndFresh(Seg(3, 1));
+			App.Call(form, "copyBranch_Click");
+			s.SelectSegmentAndFresh(Seg(2, 2));
+			panel.AffectNumber();
+			App.Direction(panel, "bt_ApX");                  // 6.1
+			s.SelectSegmentAndFresh(Seg(5, 1));
+			App.Call(form, "mnRemoveBranch_Click");          // свободен номер 5, занят 6
+			s.SelectSegmentAndFresh(Seg(6, 1));
+			App.Call(form, "pasteBranch_Click");
+			List<string> numbers = s.Elements.OfType<Segment>().Select(e => e.number + "." + e.subNumber()).ToList();
+			Assert.Equal(numbers.Count, numbers.Distinct().Count());
+			Assert.Contains("8.1", numbers);
+		}
+
+		/// <summary>Ветка, которая сама себя перекрывает на виде, вставляется с одной точкой перекрытия, как у оригинала.</summary>
+		[Fact]
+		public void BranchPaste_OwnCrossingMarkedOnce()
+		{
+			panel.AffectNumber();
+			foreach (string b in new[] { "bt_ApX", "bt_ApY", "bt_AnX", "bt_AnZ" }) App.Direction(panel, b);
+			Func<Segment, int> marks = g => App.Field<PointF[]>(g.axonoVector, "points").Length;
+			Assert.Equal(3, marks(Seg(2, 4)));                // 2.4 уходит вниз позади 2.1
+			s.SelectSegmentAndFresh(Seg(2, 1));
+			App.Call(form, "copyBranch_Click");
+			s.SelectSegmentAndFresh(Seg(1, 1));
+			panel.AffectNumber();
+			foreach (string b in new[] { "bt_AnY", "bt_AnY", "bt_AnY" }) App.Direction(panel, b);
+			App.Call(form, "pasteBranch_Click");
+			Assert.Equal(3, marks((Segment)s.Elements[s.Elements.Count - 1]));
+		}
+
 		/// <summary>Пробел нажат, когда фокус у кнопки направления: узел меняет номер, кнопка не срабатывает.</summary>
 		[Fact]
 		public void Space_WithPadButtonFocused_OnlyMarksTheKnot()

@@ -126,6 +126,39 @@ namespace SVent.Tests
 			Assert.Equal(new[] { "0 0 5000 0", "5000 0 10000 0" }, Matches(lsp, "sv-2lineAndAxes \"[^\"]*\" '\\((.+?)\\) '\\((.+?)\\)", " "));
 		}
 
+		/// <summary>
+		/// Блок дросселя, его слой и атрибуты выводятся только при точке вставки FinVertex: иначе
+		/// они достались бы последнему объекту чертежа, нарисованному раньше.
+		/// </summary>
+		[Fact]
+		public void AutoCadScripts_DamperBlockAndItsDataUnderOneCondition()
+		{
+			ZENNEFEN.SVent s = Scheme.TwoBranches(form);
+			App.Call(form, "mnInsKD");                      // дроссель на текущем участке
+			s.GenerateLSPSCR(Path.Combine(Scheme.Dir(), "axo.scr"));
+			string lsp = File.ReadAllText(MyConfig.Instance.lspGenFilename);
+			string damper = lsp.Substring(lsp.IndexOf(";Written by Shiber") + 1);
+			damper = damper.Substring(damper.IndexOf('\n'), damper.IndexOf(";Written by") - damper.IndexOf('\n'));
+			List<string> last = Forms(damper).Where(f => f.Contains("(entlast)")).ToList();
+			Assert.Equal(3, last.Count);                    // линия участка, блок со слоем, атрибуты блока
+			// каждая форма с (entlast) — if без ветки "иначе"
+			Assert.All(last, f => { Assert.StartsWith("(if ", f); Assert.Single(Forms(f.Substring(1, f.Length - 2))); });
+		}
+
+		/// <summary>Формы LISP верхнего уровня в text; строки и комментарии после ; пропускаются.</summary>
+		static List<string> Forms(string text)
+		{
+			List<string> forms = new List<string>();
+			for (int i = 0, depth = 0, start = 0; i < text.Length; i++)
+			{
+				if (text[i] == ';') { i = text.IndexOf('\n', i); if (i < 0) break; }
+				else if (text[i] == '"') { while (text[++i] != '"') if (text[i] == '\\') i++; }
+				else if (text[i] == '(' && depth++ == 0) start = i;
+				else if (text[i] == ')' && --depth == 0) forms.Add(text.Substring(start, i - start + 1));
+			}
+			return forms;
+		}
+
 		static string[] Matches(string text, string pattern, string join)
 		{
 			return Regex.Matches(text, pattern).Cast<Match>()
