@@ -93,8 +93,10 @@ namespace ZENNEFEN
                 {
                     // Example: z = 12.34 on segment 5.1 gives "12.3(5.1)". Entries are joined with
                     // ";".
+                    // Номер - того участка, на котором посчитана потеря (для qq == 0 - заднего).
+                    TwoBindPointElement side = qq == 0 ? paths[qq].backTwoBind : paths[qq].forthTwoBind;
                     sZ += (sZ != "" ? ";" : "") + string.Format(CommonUse.MyConfig.numberFormatInfo,
-                        "{0}({1}.{2})", z.ToString("0.0", CommonUse.MyConfig.numberFormatInfo), paths[qq].forthTwoBind.number, paths[qq].forthTwoBind.subNumber());
+                        "{0}({1}.{2})", z.ToString("0.0", CommonUse.MyConfig.numberFormatInfo), side.number, side.subNumber());
                 }
             }
             KmcDictionary.Add("Z()", sZ);

@@ -15,11 +15,11 @@ namespace ZENNEFEN
     /// </summary>
     public VKoef(float Vmin, float Vmax, int Xmin, int Xmax,float l)
     {
-      // Equal bounds would make C and E zero, so a unit range is substituted.
+      // При равных границах C и E были бы нулями: берется единичный диапазон от Xmin, так что
+      // при X = Xmin полоса не выносится за диапазон и VMIN не больше VMAX.
       if (Xmax == Xmin)
       {
-        Xmax = 2;
-        Xmin = 1;
+        Xmax = Xmin + 1;
       }
       A = Vmax - Vmin;
       B = Vmin * Xmax - Vmax * Xmin;
