@@ -117,13 +117,13 @@ namespace PRESENTATION
                 {
                     // нашли сработавшую привязку bObject,bObjectProp, el
                     // просматриваем список привязок если текущая привязка (packet) - активна процесс не пишем  
-                    for (int j = 0; j < list.Count && i != j; j++)
+                    for (int j = 0; j < list.Count; j++)
                     {
                         Packet packet1 = (Packet)list[j];
 
-                        // Another binding on the same object is mid-copy, so this change is its
-                        // echo. Stop here to avoid a loop.
-                        if (Object.ReferenceEquals(packet1.bObject, packet.bObject) && packet1.dir != Dir.Sleep)
+                        // Другая привязка того же объекта (до или после этой) в процессе копирования:
+                        // это изменение - ее эхо. Останавливаемся, чтобы не было цикла.
+                        if (i != j && Object.ReferenceEquals(packet1.bObject, packet.bObject) && packet1.dir != Dir.Sleep)
                             return flag;
                     }
 
@@ -131,11 +131,16 @@ namespace PRESENTATION
                     packet.dir = Dir.BObjectToControl;  
 
                     // процесс не активен выполняем запись 
-                    packet.control.GetType().GetProperty(packet.controlProp).SetValue(packet.control, bObject.GetType().GetProperty(bObjectProp).GetValue(bObject, null), null);      // setProp
-
-                    // Reset even if nothing changed. An exception from SetValue would leave the
-                    // packet stuck and block later updates.
-                    packet.dir = Dir.Sleep ; 
+                    try
+                    {
+                        packet.control.GetType().GetProperty(packet.controlProp).SetValue(packet.control, bObject.GetType().GetProperty(bObjectProp).GetValue(bObject, null), null);      // setProp
+                    }
+                    finally
+                    {
+                        // Сбрасывается и без изменений, и при исключении в SetValue: привязка не
+                        // остается активной и не блокирует последующие обновления.
+                        packet.dir = Dir.Sleep ; 
+                    }
                     flag = true;
                 }
             }
