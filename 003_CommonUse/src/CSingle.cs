@@ -21,14 +21,13 @@ namespace CommonUse
             Array dest = Array.CreateInstance(t,
                 new int[] { ((Array)source).GetLength(0) },
                 new int[] { lowerIndex });
-            // The target index is lowerIndex + i, so this is only a straight copy when the source
-            // starts at 0; a source with lower bound 1 would shift every element by one and run
-            // past the end.
+            // Целевой индекс - lowerIndex плюс смещение i от нижней границы источника, так что
+            // источник с любой нижней границей (например, 1) копируется без сдвига.
             for (int i = ((Array)source).GetLowerBound(0);
                 i <= ((Array)source).GetUpperBound(0); i++)
             {
                 // Elements are copied as references, no deep copy.
-                dest.SetValue(((Array)source).GetValue(i), lowerIndex+i);
+                dest.SetValue(((Array)source).GetValue(i), lowerIndex+i-((Array)source).GetLowerBound(0));
             }
             return dest;
         }
@@ -47,7 +46,7 @@ namespace CommonUse
             for (int i = ((Array)source).GetLowerBound(0);
                 i <= ((Array)source).GetUpperBound(0); i++)
             {
-                dest.SetValue(((Array)source).GetValue(i), lowerIndex + i);
+                dest.SetValue(((Array)source).GetValue(i), lowerIndex + i - ((Array)source).GetLowerBound(0));
             }
             return dest;
         }

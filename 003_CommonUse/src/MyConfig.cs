@@ -216,8 +216,8 @@ namespace CommonUse
         {
             get
             {
-                // An empty setting falls back to the root of drive C:.
-                if (_WorkingDir == "") return @"C:" + System.IO.Path.DirectorySeparatorChar;
+                // Пустая или еще не заданная (null) папка - корень диска C:.
+                if (string.IsNullOrEmpty(_WorkingDir)) return @"C:" + System.IO.Path.DirectorySeparatorChar;
                 return _WorkingDir + System.IO.Path.DirectorySeparatorChar;
             }
             set

@@ -47,5 +47,22 @@ namespace SVent.Tests
 			object beyond = Calc(ind, table, 0.5, 3.0);
 			Assert.True(beyond == null || double.IsNaN(Convert.ToDouble(beyond)));
 		}
+
+		/// <summary>
+		/// Массив для таблиц переносится с любой нижней границы (1 у массивов COM) на заданную без
+		/// сдвига элементов — обоими вариантами createArray.
+		/// </summary>
+		[Fact]
+		public void CreateArray_OneBasedSource_KeepsOrder()
+		{
+			Array oneBased = Array.CreateInstance(typeof(object), new[] { 3 }, new[] { 1 });
+			for (int i = 1; i <= 3; i++) oneBased.SetValue(0.1 * i, i);
+			object source = oneBased;
+			foreach (Array a in new[] { CommonUse.CSingle.createArray(ref source, 0), CommonUse.CSingle.createArray(source, 0) })
+			{
+				Assert.Equal(0, a.GetLowerBound(0));
+				Assert.Equal(new object[] { 0.1, 0.2, 0.1 * 3 }, new[] { a.GetValue(0), a.GetValue(1), a.GetValue(2) });
+			}
+		}
 	}
 }
