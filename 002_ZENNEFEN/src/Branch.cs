@@ -35,12 +35,12 @@ namespace ZENNEFEN
                 int Pass = Convert.ToInt32(stat["Pass"]);
                 string[] vect = { "SummDisbalance", "RatingSummDisbalance", "Count" };
                 // Imbalance as a percentage of the larger of the two outlet pressures: outlets at
-                // 100 and 80 give |100-80|*100/100 = 20. Равные давления (и оба нулевые) дают 0
-                // без деления, а не NaN.
+                // 100 and 80 give |100-80|*100/100 = 20. Equal pressures (both zero too) give 0 without
+                // dividing, not NaN.
                 float disb = PFull[Pass][2] == PFull[Pass][1] ? 0 : Math.Abs(PFull[Pass][2] - PFull[Pass][1]) * 100f / Math.Max(PFull[Pass][2], PFull[Pass][1]);
                 // Ratio of the smaller outlet flow to the larger, in the range 0..1, so that the
                 // weighted sum counts imbalance at tees with evenly split flow more heavily. Flows
-                // 300 and 600 give 0.5. Равные расходы (и оба нулевые) дают 1.
+                // 300 and 600 give 0.5. Equal flows (both zero too) give 1.
                 float dq = this.paths[1].forthTwoBind.q == this.paths[2].forthTwoBind.q ? 1 : (Math.Min(this.paths[1].forthTwoBind.q, this.paths[2].forthTwoBind.q)) / Math.Max(this.paths[1].forthTwoBind.q, this.paths[2].forthTwoBind.q);
                 // Counts this tee as unbalanced when the imbalance is above 15 percent. The
                 // "Count" total therefore holds the number of such tees.
