@@ -111,7 +111,7 @@ namespace ZENNEFEN
                     && FSingle.F1EqualF2( dirs3D[i].z , z ) )
                     return dirs3D[i].poluOs;
             }
-            return PoluOs.pX;
+            return PoluOs.nonStandart;
         }
 
 
@@ -301,7 +301,8 @@ namespace ZENNEFEN
         {
             xmlWriter.WriteStartElement("Dir3D");
             xmlWriter.WriteAttributeString("poluOs", this.poluOs.ToString());
-            if (poluOs == PoluOs.nonStandart)
+            // координаты пишутся для всякого направления, отличного от единичного вектора своей полуоси
+            if (this != new Dir3D(poluOs))
             {
             xmlWriter.WriteAttributeString("x", x.ToString(PRESENTATION.Chief.numberFormatInfo));
             xmlWriter.WriteAttributeString("y", y.ToString(PRESENTATION.Chief.numberFormatInfo));
@@ -354,14 +355,14 @@ namespace ZENNEFEN
                                     poluOs = PoluOs.pZ;
                                     break;
                                 case "pnXYZ":
-                                    break;
+                                    continue;
                                 default:
                                     poluOs = PoluOs.nonStandart;
                                     continue;
 
                             }
                             Dir3D.GetDir3D(poluOs, out this);
-                            return;
+                            break;
                         case "x":
                             x = Convert.ToSingle(xmlReader.Value, numberFormatInfo);
                             break;

@@ -540,8 +540,8 @@ namespace ZENNEFEN
         /// <returns></returns>
         public static bool IsPointFBelongToVector(PointF pointF, PointF inPoint, PointF outPoint)
         {
-            // Bounding-box test, per axis, between inPoint and outPoint. The bound at inPoint is
-            // inclusive and the bound at outPoint is exclusive. Comparisons go through FSingle's
+            // Bounding-box test, per axis, between inPoint and outPoint. Both bounds are inclusive
+            // (F1GTF2 is "greater or equal"). Comparisons go through FSingle's
             // tolerance helpers, not raw float operators.
             return (FSingle.F1GTF2((double)pointF.X, (double)outPoint.X) && FSingle.F1LEF2((double)pointF.X, (double)inPoint.X)
                     || FSingle.F1LEF2((double)pointF.X, (double)outPoint.X) && FSingle.F1GTF2((double)pointF.X, (double)inPoint.X))
@@ -3729,10 +3729,10 @@ namespace ZENNEFEN
 			ThirdCast thirdCast;
 
 			try{
-				// A negative search result is the complement of the insertion point. The search
-				// then walks down from it and up from the next index.
+				// A negative search result is the complement of the insertion point (past the end,
+				// the last index). The search then walks down from it and up from the next index.
 				int i = arrayListCutOut.BinarySearch(currentElement.cutOut, new Compare2CutOut(0));
-				if ( i<0 ){ i =  ~i; }
+				if ( i<0 ){ i =  Math.Min(~i, arrayListCutOut.Count - 1); }
 
 				for (int i2 = 0; i2 <= 1; i2++){
 					if ( i2==0 ){

@@ -239,7 +239,7 @@ namespace ZENNEFEN
             get
             {
                 // Cached after the first successful lookup; a missing row or null value leaves the
-                // cache null.
+                // cache null and gives 0 (no roughness, as for the type-size lists).
                 if (Asperity_ == null)
                 {
                     try
@@ -256,7 +256,7 @@ namespace ZENNEFEN
                         CtrlUser.Instance.RaiseStatusMessageOccur("Невозможно определить шероховатость для текущего материала");
                     }
                 }
-                return (float)Asperity_;
+                return Asperity_ == null ? 0f : (float)Asperity_;
             }
     }
 

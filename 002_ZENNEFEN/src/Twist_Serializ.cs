@@ -334,7 +334,7 @@ namespace ZENNEFEN {
       retVal = ((ComplectsHolder)PRESENTATION.Chief.Instance.knotsHolder).GetParams(retVal, this, KnotID, SetKnotID, 
         new string[] { "Kmc", "Subscript", "KnotPic", "Description", "Specification" }, "Knot");
 
-      float kmc = Convert.ToSingle(retVal["Kmc"]);
+      float kmc = retVal["Kmc"] == null ? Single.NaN : Convert.ToSingle(retVal["Kmc"]);
       float z = Single.NaN;
       // The loss is Kmc times the forward velocity head; example Kmc 0.5 and head 40 give z = 20.
       // A missing coefficient leaves z NaN, and this is still stored.

@@ -290,9 +290,9 @@ namespace ZENNEFEN
         }
         protected virtual void FoolishE(string ParamToRemove)
         {
-            // Assumes ExtraParamList exists; callers reach it after a non-null read, except the
-            // IsFixed setter.
-            ExtraParamList.Remove(ParamToRemove);
+            // Without a stored extra parameter there is nothing to remove (the IsFixed setter
+            // reaches it without a prior read).
+            if (ExtraParamList != null) ExtraParamList.Remove(ParamToRemove);
         }
         /// <summary> неуказан
         /// </summary>
@@ -308,8 +308,9 @@ namespace ZENNEFEN
                 if (Convert.ToBoolean(ufco)) return false;
                 return true;
             }
-            // Fixing stores 0, which Convert.ToBoolean reads as false, giving IsFixed true.
-            set { if (value) this["UnFixedCutOut"] = 0;else FoolishE("UnFixedCutOut"); }
+            // Fixing stores 0f (a float, as the panel stores it), which Convert.ToBoolean reads as
+            // false, giving IsFixed true.
+            set { if (value) this["UnFixedCutOut"] = 0f;else FoolishE("UnFixedCutOut"); }
         }
 
         /// <summary>fullRL
@@ -606,9 +607,9 @@ namespace ZENNEFEN
         {
             GetBackNeighbourhood (out elements);
             // The neighbour array always holds this element, so this guard does not fire here; the
-            // result has one slot less, for the element behind.
+            // result has one slot less, for the element behind, when there is a back path.
             if (elements.Length == 0) return;
-            TwoBindPointElement [] parallelNeighb = new TwoBindPointElement[elements.Length-1];
+            TwoBindPointElement [] parallelNeighb = new TwoBindPointElement[(backPath == null)? elements.Length : elements.Length-1];
             TwoBindPointElement backElement = (backPath == null)? null : backPath.backTwoBind;
             int parInd=0;
             foreach (TwoBindPointElement backNeighb in elements)

@@ -93,7 +93,7 @@ namespace ZENNEFEN{
 		#endregion
 		#region Properties
 		public ExtenceF extenceF{get{
-			ExtenceF result=new ExtenceF(inPoint.X,inPoint.X);
+			ExtenceF result=new ExtenceF(inPoint.X,inPoint.Y);
 			if(result.lt.X>outPoint.X) result.lt.X=outPoint.X;
 			if(result.lt.Y>outPoint.Y) result.lt.Y=outPoint.Y;
 			if(result.rb.X<outPoint.X) result.rb.X=outPoint.X;
@@ -454,9 +454,10 @@ namespace ZENNEFEN{
 						Vertex(sr,outPoint);
 						endPLine(sr);
 					}
-					else{
+					else if(!isDXF){
 						// In AutoLISP mode every piece comes here, whatever its length, so the
-						// break pairs are written even for short pieces.
+						// break pairs are written even for short pieces; in DXF a short piece is
+						// skipped, as Draw skips it on screen.
 						if(j-1==0){
 							coordStr1="(setq AxStartList (append AxStartList (list '("+mi_scX(points[j-1])+" "+mi_scY(points[j-1])+"))))";
 							sr.Write(coordStr1);

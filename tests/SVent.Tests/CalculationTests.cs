@@ -103,6 +103,27 @@ namespace SVent.Tests
 			Assert.Equal(1.8591, s.ventilator.Pfull, 4);
 		}
 
+		/// <summary>
+		/// Отвод 4.1 → 4.2 с узлом только для всасывания (43), как в ветке, скопированной из
+		/// всасывающей части: в нагнетающей части его Kmc в базе нет, потеря не считается нулевой.
+		/// </summary>
+		[Fact]
+		public void WithoutBalancing_ElbowWithoutKmc_IsReported()
+		{
+			Go("4.1"); Draw("bt_ApX");
+			Knot elbow = Seg(4, 1).pathP.forthMK;
+			using (new Scheme.Boxes())      // «Не найден узел по запросу ...»
+				try
+				{
+					elbow.KnotID = "43";
+					App.Call(form, "miSimpleCalc_Click");
+					Assert.Contains("Не посчиталось потери на местные сопротивления отвода спереди участка 4.1", status);
+					Assert.Equal("Расчет закончен, не все удалось посчитать.", status[status.Count - 1]);
+					Assert.True(float.IsNaN(Seg(4, 2).Z0));
+				}
+				finally { elbow.KnotID = "4"; }
+		}
+
 		[Fact]
 		public void WithBalancing_FromFanThenFromCurrentSegment_TeesWithinLimit()
 		{

@@ -249,5 +249,16 @@ namespace SVent.Tests
 			Assert.Contains(250u, offered);
 			Assert.DoesNotContain(315u, offered);
 		}
+
+		/// <summary>Сечение больше всех сечений материала (D630, у кирпича до D500): предлагаются меньшие.</summary>
+		[Fact]
+		public void AllowedSections_SectionAboveTheMaterialsList()
+		{
+			ComboBox material = App.Field<ComboBox>(panel, "cb_Material");
+			material.SelectedIndex = 2;   // Кирпич
+			App.Call(panel, "Material_SelectionChangeCommitted", material, EventArgs.Empty);
+			Assert.Equal(630u, ((Segment)s.currentElement).cutOut.D);
+			Assert.Equal(new uint[] { 200, 250, 315, 400, 500 }, s.SubCutOutList.Cast<CutOut>().Select(c => c.D));
+		}
 	}
 }

@@ -107,6 +107,31 @@ namespace SVent.Tests
 			Assert.True(Chief.LoadDxfDocument(file));   // Debug → Открыть DXF
 		}
 
+		/// <summary>
+		/// 1.4 (вверх) проходит перед 1.1 в 0.14 м от его начала: кусок 1.1 до разрыва короче двух
+		/// разрывов, в DXF его нет, и файл остается файлом DXF.
+		/// </summary>
+		[Fact]
+		public void ExportDxf_CrossingNearASegmentStart_OnlyPolylines()
+		{
+			ElementParam panel = App.Field<ElementParam>(form, "elementParam");
+			App.NewSystem(form);
+			App.Call(form, "mn_Inflate_Click");
+			panel.mn_ChgMode_AddChg_Dirs_Click(App.Menu(form, "mn_AddDir"), System.EventArgs.Empty);
+			string[] steps = { "bt_ApX", "5", "bt_AnY", "1", "bt_AnX", "4.15", "bt_ApZ", "2" };
+			for (int i = 0; i < steps.Length; i += 2)
+			{
+				App.Direction(panel, steps[i]);
+				App.Type(panel, "num_Length", steps[i + 1]);
+			}
+			string file = Path.Combine(Scheme.Dir(), "crossing.dxf");
+			Chief.sVent.GenerateDXF(file);
+
+			Assert.DoesNotContain("setq", File.ReadAllText(file));
+			Assert.Equal(4, File.ReadAllLines(file).Count(l => l == "POLYLINE"));
+			Assert.True(Chief.LoadDxfDocument(file));
+		}
+
 		[Fact]
 		public void AutoCadScripts_HoldTheScheme()
 		{
