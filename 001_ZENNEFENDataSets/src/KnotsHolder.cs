@@ -33,6 +33,7 @@ namespace ZENNEFEN.DataSets
 				_Dictionaries.Clear();
 				
 				hasFinalized = true;
+				GC.ReRegisterForFinalize(this);
 			}
 		}
 		
