@@ -71,7 +71,7 @@ namespace PRESENTATION
         public void BindControlToBObject(Object control, string controlProp, Object bObject, string bObjectProp)
         {
             Packet packet; 
-            bool flag = false;
+            bool isBObjectBound = false;
 
             // Checks whether this bObject is already bound, so its change event gets our handler
             // only once however many properties are bound.
@@ -81,7 +81,7 @@ namespace PRESENTATION
 
                 if (Object.ReferenceEquals(packet.bObject, bObject))
                 {
-                    flag = true;
+                    isBObjectBound = true;
                     break;
                 }
             }
@@ -93,7 +93,7 @@ namespace PRESENTATION
             packet = new Packet(control, controlProp, bObject, bObjectProp);
             // Needs bObject to implement IBObj, otherwise the cast throws after the initial
             // assignment has already been made.
-            if( !flag ) ((IBObj)packet.bObject).dgBObjectChg += dgBObjectChg; 
+            if( !isBObjectBound ) ((IBObj)packet.bObject).dgBObjectChg += dgBObjectChg; 
 
             // добавляем его в список
             list.Add(packet);
@@ -106,7 +106,7 @@ namespace PRESENTATION
         /// </summary>
         public bool RaiseBObjectChg(Object bObject, string bObjectProp)
         {
-            bool flag = false;
+            bool isWritten = false;
 
            // пробегаем весь список привязок и если надо в него пишем 
             for (int i = 0; i < list.Count; i++ )
@@ -119,12 +119,12 @@ namespace PRESENTATION
                     // просматриваем список привязок если текущая привязка (packet) - активна процесс не пишем  
                     for (int j = 0; j < list.Count; j++)
                     {
-                        Packet packet1 = (Packet)list[j];
+                        Packet otherPacket = (Packet)list[j];
 
                         // Другая привязка того же объекта (до или после этой) в процессе копирования:
                         // это изменение - ее эхо. Останавливаемся, чтобы не было цикла.
-                        if (i != j && Object.ReferenceEquals(packet1.bObject, packet.bObject) && packet1.dir != Dir.Sleep)
-                            return flag;
+                        if (i != j && Object.ReferenceEquals(otherPacket.bObject, packet.bObject) && otherPacket.dir != Dir.Sleep)
+                            return isWritten;
                     }
 
                     // поставим текущую привязку на активность 
@@ -141,16 +141,16 @@ namespace PRESENTATION
                         // остается активной и не блокирует последующие обновления.
                         packet.dir = Dir.Sleep ; 
                     }
-                    flag = true;
+                    isWritten = true;
                 }
             }
-            return flag; 
+            return isWritten; 
         }
 	    //------------------------------------------------------------------
 	    // для событий 
 	    public bool RaiseControlChg(object control, string controlProp)
 	    {
-		    bool flag = false;
+		    bool isWritten = false;
 
             foreach (Object item in list)
             {
@@ -169,11 +169,11 @@ namespace PRESENTATION
 				    // Back to idle so the next user edit is copied.
 				    packet.dir = Dir.Sleep;  
 
-				    flag = true;
+				    isWritten = true;
 			    }
             }
 
-            return flag;  
+            return isWritten;  
 	    }
     }
 }

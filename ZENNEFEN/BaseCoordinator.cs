@@ -27,7 +27,7 @@ namespace ZENNEFEN
         {
             Type type;
             EventInfo[] Events;
-            Delegate DG;
+            Delegate handler;
 
             type = this.GetType();
             Events = type.GetEvents();
@@ -38,8 +38,8 @@ namespace ZENNEFEN
                 {
                     // CreateDelegate throws if target has no method named bindName matching the
                     // event's handler signature.
-                    DG = Delegate.CreateDelegate(Event.EventHandlerType, target, bindName);
-                    Event.AddEventHandler(this, DG);
+                    handler = Delegate.CreateDelegate(Event.EventHandlerType, target, bindName);
+                    Event.AddEventHandler(this, handler);
                     return;
                 }
             }
@@ -53,7 +53,7 @@ namespace ZENNEFEN
         {
             Type type;
             EventInfo[] Events;
-            Delegate DG;
+            Delegate handler;
 
             type = this.GetType();
             Events = type.GetEvents();
@@ -62,8 +62,8 @@ namespace ZENNEFEN
             {
                 if (Event.Name == eventName)
                 {
-                    DG = Delegate.CreateDelegate(Event.EventHandlerType, target, bindName);
-                    Event.RemoveEventHandler(this, DG);
+                    handler = Delegate.CreateDelegate(Event.EventHandlerType, target, bindName);
+                    Event.RemoveEventHandler(this, handler);
                     return;
                 }
             }
