@@ -313,7 +313,7 @@ namespace PRESENTATION
 			numericUpDown1.Value = 50;
 			// Scale and box value are reciprocal through _adpt: a value of 50 gives 3300 / 50 =
 			// 66.
-			graphWindow.scale = (float)((float)_adpt/(float)numericUpDown1.Value);
+			graphWindow.scale = (float)_adpt/(float)numericUpDown1.Value;
 			CtrlUser.Instance.statusMessageOccur += new ZENNEFEN.B.StatusMessageOccur(this.RefreshStatus);
 			CtrlPresent.Instance.statusMessageOccur += new PRESENTATION.P.SomeChanging1(this.RefreshStatusO);
 
@@ -339,7 +339,7 @@ namespace PRESENTATION
 			//ограничиваем действия пользователя, пока он не подтвердит изменения
 			miSave.Enabled = false;
 			// Together with miSave above, these stay disabled until bt_AcceptNewDirs confirms the
-			// changes in button1_Click.
+			// changes in bt_AcceptNewDirs_Click.
 			miSaveAs.Enabled = false;
 			mn_SytemType.Enabled = false;
 			pl_KnotUnRedef.Visible = true;
@@ -1092,7 +1092,7 @@ namespace PRESENTATION
 			this.bt_AcceptNewDirs.Size = new System.Drawing.Size(80, 23);
 			this.bt_AcceptNewDirs.TabIndex = 0;
 			this.bt_AcceptNewDirs.Text = "подтвердить";
-			this.bt_AcceptNewDirs.Click += new System.EventHandler(this.button1_Click);
+			this.bt_AcceptNewDirs.Click += new System.EventHandler(this.bt_AcceptNewDirs_Click);
 			// 
 			// panel1
 			// 
@@ -1366,7 +1366,7 @@ namespace PRESENTATION
 			catch (ArgumentException)
 			{
 				numericUpDown1.Value = (decimal)graphWindow.scale < (decimal)_adpt / numericUpDown1.Maximum ? numericUpDown1.Maximum : numericUpDown1.Minimum;
-                graphWindow.scale = (float)((float)_adpt / (float)numericUpDown1.Value);
+                graphWindow.scale = (float)_adpt / (float)numericUpDown1.Value;
 
 			}
 		}
@@ -1375,7 +1375,7 @@ namespace PRESENTATION
 			switch (sender.GetType().GetProperty("Name").GetValue(sender, null).ToString())
 			{
 				case "numericUpDown1":
-                    this.graphWindow.scale = (float)((float)_adpt / (float)((NumericUpDown)sender).Value);
+                    this.graphWindow.scale = (float)_adpt / (float)((NumericUpDown)sender).Value;
 					// mashtab keeps the box value, not the drawing scale.
 					if (sVent != null) SVent.mashtab = (float)((NumericUpDown)sender).Value;
 					return;
@@ -1461,7 +1461,7 @@ namespace PRESENTATION
 			}
 
 		}
-		private void button1_Click(object sender, System.EventArgs e)
+		private void bt_AcceptNewDirs_Click(object sender, System.EventArgs e)
 		{
 			try
 			{

@@ -160,7 +160,7 @@ namespace SVent.Tests
 			Assert.Equal(4, s.Elements.Count);
 			// после удаления узел надо подтвердить: до того сохранение и расчет закрыты
 			Assert.False(App.Menu(form, "mn_SytemType").Enabled);
-			App.Call(form, "button1_Click");
+			App.Call(form, "bt_AcceptNewDirs_Click");
 			Assert.True(App.Menu(form, "mn_SytemType").Enabled);
 		}
 
@@ -258,7 +258,7 @@ namespace SVent.Tests
 			App.Direction(panel, "bt_ApZ");                  // ветка тройника вверх
 			s.SelectSegmentAndFresh(tOutlet);
 			App.Direction(panel, "bt_AnY");                  // ветка Т-тройника в ту же сторону
-			App.Call(form, "button1_Click");
+			App.Call(form, "bt_AcceptNewDirs_Click");
 			Assert.Same(tee, s11.pathP.forthMK);
 			Assert.Same(tTee, s12.pathP.forthMK);
 		}
