@@ -198,13 +198,13 @@ namespace PRESENTATION
             {
                 // восстанавливаем предыдущий ToolTip
 
-                string ss = "";
+                string previousToolTip = "";
                 // While the timer still runs, the previous tooltip text is kept and placed after
                 // the new message, so messages arriving close together pile up in one tooltip.
                 if (timer1.Enabled)//если таймер работает
                 {
                     //устанавливаем справку на самое последнее сообщение
-                    ss = toolTip1.GetToolTip(this.lb_StatusText);
+                    previousToolTip = toolTip1.GetToolTip(this.lb_StatusText);
                 }
                 // Only the first line of a multi-line message is shown in the label; the whole
                 // text goes to the tooltip.
@@ -213,7 +213,7 @@ namespace PRESENTATION
                 this.lb_StatusText.Font = new Font(this.lb_StatusText.Font, FontStyle.Bold);
 
                 //теперь для последнего текста - устанавливаем справку, отображающую текст последнего сообщения
-                this.toolTip1.SetToolTip(this.lb_StatusText, message + "\n" + ss);
+                this.toolTip1.SetToolTip(this.lb_StatusText, message + "\n" + previousToolTip);
                 // Tag counts the blink ticks. Four toggles at 500 ms leave the label visible after
                 // 2 s. The next tick turns it gray and switches to 5000 ms, and the tick after
                 // that shows the hint, about 7.5 s after the message.
@@ -255,9 +255,9 @@ namespace PRESENTATION
 
                 //отображаем длинный текст последнего сообщения
                 this.lb_StatusText.Text = "Подведите мышь сюда, чтобы увидеть подробности последнего сообщения";
-                string ss = this.toolTip1.GetToolTip(this.lb_StatusText);
+                string lastToolTip = this.toolTip1.GetToolTip(this.lb_StatusText);
                 this.toolTip1.RemoveAll();
-                this.toolTip1.SetToolTip(this.lb_StatusText, "Последнее сообщение: \n" + ss);
+                this.toolTip1.SetToolTip(this.lb_StatusText, "Последнее сообщение: \n" + lastToolTip);
                 System.Windows.Forms.Application.DoEvents();
             }
         }
@@ -1331,13 +1331,11 @@ namespace PRESENTATION
 
         private void CutOutTypeChanged(object o)
         {
-            bool b = true;
-
             // This is an exact type test: a subclass of CutOut leaves the menu marks unchanged.
             if (o.GetType() == typeof(ZENNEFEN.CutOut))
             {
                 ZENNEFEN.CutOut cutOut = (ZENNEFEN.CutOut)o;
-                if (b == cutOut.isCircle)
+                if (cutOut.isCircle)
                 {
                     mn_MakeKvadr.Checked = false;
                     mn_MakeKrugl.Checked = true;
@@ -1386,14 +1384,14 @@ namespace PRESENTATION
 			if (sVent!=null)
 			{
 				// A leading "* " marks unsaved changes.
-				string s=sVent.IsChangedForSave?"* ":"";
+				string unsavedMark=sVent.IsChangedForSave?"* ":"";
 				switch (SVent.selectedSystemType)
 				{
 					case SystemType.InflateSystem:
-						this.Text = s + sVent.description + ": Нагнетающая часть : "+PrgName;
+						this.Text = unsavedMark + sVent.description + ": Нагнетающая часть : "+PrgName;
 						break;
 					case SystemType.SuckSystem:
-						this.Text = s + sVent.description + ": Всасывающая часть : "+PrgName;
+						this.Text = unsavedMark + sVent.description + ": Всасывающая часть : "+PrgName;
 						break;
 					default:
 						throw new Exception("Не определен тип системы");
@@ -1722,18 +1720,18 @@ namespace PRESENTATION
 
 			if (sVent!=null && sVent.IsChangedForSave)
 			{
-				DialogResult d;
-				d = MessageBox.Show(this,
+				DialogResult answer;
+				answer = MessageBox.Show(this,
 					"Cохранить текущую схему?",
 					"Предупреждение: текущая схема будет закрыта!",
 					MessageBoxButtons.YesNoCancel, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button3);
 
 				// Yes always opens Save As, even if the scheme already has a file.
-				if (d == DialogResult.Yes)
+				if (answer == DialogResult.Yes)
 					if (!SaveSVentDlg(true))
 						return DialogResult.Cancel;
 
-				if (d == DialogResult.Cancel) 
+				if (answer == DialogResult.Cancel) 
 					return DialogResult.Cancel;
 			}
 			return DialogResult.OK;
@@ -1788,9 +1786,9 @@ namespace PRESENTATION
 
 			xmlWriter.WriteStartElement("Program");
 
-			string ss="file://localhost/"+MyConfig.Instance.picPath.Replace("\\", "/");
-			ss = ss.Replace(" ", "%20"); 
-			xmlWriter.WriteAttributeString("PicPath", ss);
+			string picPathUrl="file://localhost/"+MyConfig.Instance.picPath.Replace("\\", "/");
+			picPathUrl = picPathUrl.Replace(" ", "%20"); 
+			xmlWriter.WriteAttributeString("PicPath", picPathUrl);
 			 
 			xmlWriter.WriteEndElement();
 
@@ -2080,28 +2078,28 @@ namespace PRESENTATION
 		}
 		private void selectUchByNum()
 		{
-			ZENNEFEN.TwoBindPointElement s;
+			ZENNEFEN.TwoBindPointElement segment;
 			int UchNum = 0, SubNum = 0;
 			// The text "12.3" gives segment 12, part 3; dot, comma and space all separate. Empty
 			// text, "12." or a number beyond Int32 fails Convert.ToInt32 and is reported.
-			string[] ss = tbUchNumber.NumericControl.Text.Split(new char[] { '.', ',', ' ' });
+			string[] numberParts = tbUchNumber.NumericControl.Text.Split(new char[] { '.', ',', ' ' });
 
 			try
 			{
-				UchNum = System.Convert.ToInt32(ss[0]);
+				UchNum = System.Convert.ToInt32(numberParts[0]);
 
-				if (ss.Length > 1)
-					SubNum = System.Convert.ToInt32(ss[1]);
+				if (numberParts.Length > 1)
+					SubNum = System.Convert.ToInt32(numberParts[1]);
 			}
 			catch (System.SystemException) { ZENNEFEN.CtrlUser.Instance.RaiseStatusMessageOccur("Не распознается номер <" + tbUchNumber.NumericControl.Text + ">"); return; }
 
-			s = sVent.FindSegmentByNum(UchNum, SubNum);
-			if (s == null) { ZENNEFEN.CtrlUser.Instance.RaiseStatusMessageOccur("Не найден участок с № <" + UchNum + ">"); return; }
+			segment = sVent.FindSegmentByNum(UchNum, SubNum);
+			if (segment == null) { ZENNEFEN.CtrlUser.Instance.RaiseStatusMessageOccur("Не найден участок с № <" + UchNum + ">"); return; }
 
 			// A missing part is only reported; the found segment is still selected.
-			if (s.subNumber() != SubNum && ss.Length > 1) ZENNEFEN.CtrlUser.Instance.RaiseStatusMessageOccur("Найден участок с № <" + UchNum + ">, но не найдена составная часть № <" + SubNum + ">");
+			if (segment.subNumber() != SubNum && numberParts.Length > 1) ZENNEFEN.CtrlUser.Instance.RaiseStatusMessageOccur("Найден участок с № <" + UchNum + ">, но не найдена составная часть № <" + SubNum + ">");
 
-			sVent.SelectSegmentAndFresh(s);
+			sVent.SelectSegmentAndFresh(segment);
 
 		}
 
@@ -2214,14 +2212,13 @@ namespace PRESENTATION
 			menuItem = sender as MenuItem;
 			if (menuItem != null)
 			{
-				bool ww = true;
 				// Tag "0" means Word and "1" means OpenOffice. The choice is stored in config and
 				// restored at startup.
-				ww = (menuItem.Tag.ToString() == "0");
-				mnuWord.Checked = ww;
-				mnuOO.Checked = !ww;
+				bool isWord = (menuItem.Tag.ToString() == "0");
+				mnuWord.Checked = isWord;
+				mnuOO.Checked = !isWord;
 				MyConfig.Instance.IsWordSpecification = mnuWord.Checked;
-				menuItem26.Text=string.Format(" Редактор для спецификации: {0}",ww?"MS":"OO");
+				menuItem26.Text=string.Format(" Редактор для спецификации: {0}",isWord?"MS":"OO");
 			}
 
 		}
