@@ -86,7 +86,7 @@ namespace PRESENTATION
 		}
 		private System.Windows.Forms.MenuItem miQuit;
 		private System.Windows.Forms.MenuItem menuItem3;
-		private Setttings setttings;
+		private Settings setttings;
 		private Filter filter;
 		private System.Windows.Forms.MenuItem mnLSPGen;
 		private System.Windows.Forms.MenuItem mnLSPPlanGen;
@@ -325,7 +325,7 @@ namespace PRESENTATION
 			this.Location = CommonUse.MyConfig.Instance._MainFormLocation;
 			this.Text = PrgName;
 
-			this.setttings = new Setttings();
+			this.setttings = new Settings();
 			this.filter = new Filter();
 
 			// The editor radio pair starts with exactly one item checked, restored from config.

@@ -14,7 +14,7 @@ namespace PRESENTATION {
 	/// Provides access to values of property 'SValue' of some numerics <see cref="SVENT.DataSets.ParamForKmc"/> 
 	/// to read it, set it, check or uncheck visualisation <see cref="DefUnDef"/>.<para/>
 	/// </summary>  
-	public class Setttings : System.Windows.Forms.Form {
+	public class Settings : System.Windows.Forms.Form {
 		private System.Windows.Forms.TabControl tabControl1;
 		private System.Windows.Forms.TabPage tpV;
 		private System.Windows.Forms.GroupBox groupBox1;
@@ -104,7 +104,7 @@ namespace PRESENTATION {
 			subscribe(true);
 			Show();		
 		}
-		private void Subscribe() {
+		private void BindControls() {
 			svoyBinder=new SvoyBinder();
 			// The loop bounds come from cb but also index sn and pfk, so all three arrays must
 			// have the same length.
@@ -236,7 +236,7 @@ namespace PRESENTATION {
 			} 
 		}
 	
-		public Setttings(){
+		public Settings(){
 			//
 			// Required for Windows Form Designer support
 			//
@@ -255,7 +255,7 @@ namespace PRESENTATION {
 			sn=new SomeNumeric[]{snUchFrom,snUchTo,snHBTo,snHTo,snUnFixedCutOut};
 			rb=new RadioButton[]{rbAdministrativnoe,rbProizvodstv,rbOther};
 			((BaseCoordinator)CtrlUser.Instance).AddSubscriber(this, "prep", "sVentChanged");//subscribe form in changing selected elements
-			Subscribe();//bind controls
+			BindControls();//bind controls
 		}
 		/// <summary>
 		/// Event handler, provide access to form and hide it properly.
@@ -850,7 +850,7 @@ namespace PRESENTATION {
 			this.snPass.TabIndex = 4;
 			this.snPass.Visible = false;
 			// 
-			// Setttings
+			// Settings
 			// 
 			this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
 			this.ClientSize = new System.Drawing.Size(386, 324);
@@ -866,10 +866,10 @@ namespace PRESENTATION {
 			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
 			this.MaximizeBox = false;
 			this.MinimizeBox = false;
-			this.Name = "Setttings";
+			this.Name = "Settings";
 			this.Text = "Ограничения на воздуховоды";
 			this.TopMost = true;
-			this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.Setttings_FormClosed);
+			this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.Settings_FormClosed);
 			this.tabControl1.ResumeLayout(false);
 			this.tpV.ResumeLayout(false);
 			this.groupBox3.ResumeLayout(false);
@@ -1052,7 +1052,7 @@ namespace PRESENTATION {
          
 		}
 
-		private void Setttings_FormClosed(object sender, System.Windows.Forms.FormClosedEventArgs e) {
+		private void Settings_FormClosed(object sender, System.Windows.Forms.FormClosedEventArgs e) {
 			subscribe(false);	
 		}
 
