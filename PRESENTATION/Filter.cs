@@ -121,9 +121,9 @@ namespace PRESENTATION
 
         private void num_TextChanged(object sender, EventArgs e)
         {
-            TextBox local = sender as TextBox;
-            if (local == null) return;
-            lastModified = local;
+            TextBox textBox = sender as TextBox;
+            if (textBox == null) return;
+            lastModified = textBox;
             // This pushes the new text into the bound pfk entry, so its Value is current when the
             // filter is applied.
             svoyBinder.RaiseControlChg(lastModified, "Text");
@@ -183,14 +183,14 @@ namespace PRESENTATION
 
             if (action == Action.Choose)
             {
-                bool allEmpty = false;
+                bool anyChecked = false;
                 for (int i = cb.GetLowerBound(0); i <= cb.GetUpperBound(0); i++)
                 {
                     if (cb[i].Checked)
                     {
                         // This becomes true as soon as any condition is checked. With none
                         // checked, the command is refused below.
-                        allEmpty = true;
+                        anyChecked = true;
                         for (int j = 0; j <= 1; j++)
                             try
                             {
@@ -223,7 +223,7 @@ namespace PRESENTATION
                             }
                     }
                 }
-                if (allEmpty == false)
+                if (anyChecked == false)
                 {
                     CtrlUser.Instance.RaiseStatusMessageOccur("Команда не выполнена.Требуется выбрать выбрать условия фильтра...");
                     return;
