@@ -171,11 +171,11 @@ public FragmentWindow()
                 case "fragmentWindow":
                     // Search half-size in scheme units; a larger scale shrinks the box so the
                     // pixel tolerance stays constant.
-                    float fv=GraphWindow.halfMouseWindow / scale;
-                    PointF ExtM = new PointF((e.X - origin.X)/ scale, (e.Y - origin.Y) / scale); //Экранная точка в координатах схемы
+                    float halfWindow=GraphWindow.halfMouseWindow / scale;
+                    PointF point = new PointF((e.X - origin.X)/ scale, (e.Y - origin.Y) / scale); //Экранная точка в координатах схемы
                     // Depends on origin and fragments from the last paint; a click before any
                     // paint uses the stale values.
-                    object selected = sVent.FindSegment( ExtM.X - fv,  ExtM.Y - fv,  ExtM.X + fv, ExtM.Y + fv, fragments);
+                    object selected = sVent.FindSegment( point.X - halfWindow,  point.Y - halfWindow,  point.X + halfWindow, point.Y + halfWindow, fragments);
 
                     Chief.sVent.SelectSegmentAndFresh(selected);
 

@@ -74,12 +74,12 @@ namespace PRESENTATION
 				// Ratio of new to old scale; blending origin with the cursor by this ratio keeps
 				// the model point under the cursor fixed. Example: scale 1 to 2, cursor at 100,
 				// origin 0 gives origin -100, so model point 100 still lands at pixel 100.
-				float x = (value) / _scale[(int)(SVent.selectedSystemType)];
+				float ratio = (value) / _scale[(int)(SVent.selectedSystemType)];
 				LastCursorPos = PointToClient(Cursor.Position);
-				_origin[(int)(SVent.selectedSystemType)].X = _origin[(int)(SVent.selectedSystemType)].X * x +
-															LastCursorPos.X * (1 - x);
-				_origin[(int)(SVent.selectedSystemType)].Y = _origin[(int)(SVent.selectedSystemType)].Y * x +
-															LastCursorPos.Y * (1 - x);
+				_origin[(int)(SVent.selectedSystemType)].X = _origin[(int)(SVent.selectedSystemType)].X * ratio +
+															LastCursorPos.X * (1 - ratio);
+				_origin[(int)(SVent.selectedSystemType)].Y = _origin[(int)(SVent.selectedSystemType)].Y * ratio +
+															LastCursorPos.Y * (1 - ratio);
 
 				_scale[(int)(SVent.selectedSystemType)] = value;
 				// Kept in step with scale and pushed to SVent through the reverseScale setter; a
@@ -109,8 +109,8 @@ namespace PRESENTATION
 
 			SquareCursor = new Cursor(MyConfig.Instance.cursorFilename);
 			Visible = false;
-			dgKeyDownListener = MainForm_KeyDown;
-			dgKeyUpListener = MainForm_KeyUp;
+			dgKeyDownListener = GraphWindow_KeyDown;
+			dgKeyUpListener = GraphWindow_KeyUp;
 			SetStyle(ControlStyles.AllPaintingInWmPaint, true);
 			SetStyle(ControlStyles.OptimizedDoubleBuffer, true);
 			SetStyle(ControlStyles.UserPaint, true);
@@ -184,29 +184,28 @@ namespace PRESENTATION
 		/// </summary>
 		public void callSVentOperation3(PointF outPoint)
 		{
-			bool cod = true;
 			SuspendLayout();
 			Graphics g = CreateGraphics();
 			g.TranslateTransform(origin.X, origin.Y);
 			g.ScaleTransform(scale, scale);
 			// Прямоугольник окна в единицах модели; VisibleClipBounds в libgdiplus округляется до целых.
 			RectangleF r = new RectangleF(-origin.X / scale, -origin.Y / scale, Width / scale, Height / scale);
-			float dx = outPoint.X - r.Right;
-			float dy = outPoint.Y - r.Top;
-			float dx2 = outPoint.X - r.Left;
-			float dy2 = outPoint.Y - r.Bottom;
+			float fromRight = outPoint.X - r.Right;
+			float fromTop = outPoint.Y - r.Top;
+			float fromLeft = outPoint.X - r.Left;
+			float fromBottom = outPoint.Y - r.Bottom;
 			// Signed distance outside the view per axis, zero when inside; the Y sense follows
 			// r.Top and r.Bottom as used here.
-			float dxx = dx > 0 ? dx : (dx2 < 0 ? dx2 : 0),
-				  dyy = dy < 0 ? dy : (dy2 > 0 ? dy2 : 0);
-			if (!(dxx == 0 && dyy == 0))
+			float outX = fromRight > 0 ? fromRight : (fromLeft < 0 ? fromLeft : 0),
+				  outY = fromTop < 0 ? fromTop : (fromBottom > 0 ? fromBottom : 0);
+			if (!(outX == 0 && outY == 0))
 			{
 				if (!autoModeIsMove)
 				{//move along new drawing 
 					// The point is placed a quarter or three quarters across the usable width on
 					// the side it left by; an axis still inside keeps its current pixel position.
-					float nx = dxx < 0 ? (Width - 10) / 4 : dxx > 0 ? (Width - 10) * 3 / 4 : outPoint.X * scale + origin.X,
-						  ny = dyy < 0 ? (Height - 10) / 4 : dyy > 0 ? (Height - 10) * 3 / 4 : outPoint.Y * scale + origin.Y;
+					float nx = outX < 0 ? (Width - 10) / 4 : outX > 0 ? (Width - 10) * 3 / 4 : outPoint.X * scale + origin.X,
+						  ny = outY < 0 ? (Height - 10) / 4 : outY > 0 ? (Height - 10) * 3 / 4 : outPoint.Y * scale + origin.Y;
 					float xmin, ymin, xmax, ymax;
 					sVent.GetExtence(out xmin, out ymin, out xmax, out ymax);
 					// Rescale only once the scheme fills three quarters of the view on either
@@ -215,7 +214,7 @@ namespace PRESENTATION
 						(ymax - ymin) * scale >= (Height - 10) * 3 / 4)
 					{//need scale correction
 						float xl, ynew, xnew;
-						if (dxx > 0)
+						if (outX > 0)
 						{
 							xl = ((xmin - r.Left) > 0) ? outPoint.X - xmin : outPoint.X - r.Left;
 							// Scale at which the span from the extent or view edge to outPoint
@@ -223,18 +222,18 @@ namespace PRESENTATION
 							// gives 3*400/100/4 = 3. A zero span divides by zero.
 							xnew = 3 * (Width - 10) / xl / 4;
 						}
-						else if (dxx < 0)
+						else if (outX < 0)
 						{
 							xl = ((r.Right - xmax) > 0) ? xmax - outPoint.X : r.Right - outPoint.X;
 							xnew = 3 * (Width - 10) / xl / 4;
 						}
 						else xnew = scale;
-						if (dyy > 0)
+						if (outY > 0)
 						{
 							ynew = ((ymin - r.Top) > 0) ? outPoint.Y - ymin : outPoint.Y - r.Top;
 							ynew = 3 * (Height - 10) / ynew / 4;
 						}
-						else if (dyy < 0)
+						else if (outY < 0)
 						{
 							ynew = ((r.Bottom - ymax) > 0) ? ymax - outPoint.Y : r.Bottom - outPoint.Y;
 							ynew = 3 * (Height - 10) / ynew / 4;
@@ -244,16 +243,16 @@ namespace PRESENTATION
 						scale = (xnew > ynew) ? ynew : xnew;
 					}
 					// Extra 5 pixels of offset on each axis that had to move.
-					origin = new PointF(nx - outPoint.X * scale + (dxx != 0 ? 5 : 0),
-										ny - outPoint.Y * scale + (dyy != 0 ? 5 : 0));
+					origin = new PointF(nx - outPoint.X * scale + (outX != 0 ? 5 : 0),
+										ny - outPoint.Y * scale + (outY != 0 ? 5 : 0));
 				}
-				else if (autoModeIsMove == cod)
+				else if (autoModeIsMove)
 				{//move old drawing
-					float dxxx = dxx < 0 ? 10 : dxx > 0 ? -10 : 0,
-						  dyyy = dyy < 0 ? 10 : dyy > 0 ? -10 : 0;
+					float marginX = outX < 0 ? 10 : outX > 0 ? -10 : 0,
+						  marginY = outY < 0 ? 10 : outY > 0 ? -10 : 0;
 					// Shifts by the overshoot in pixels plus a 10-pixel margin toward the inside.
-					origin = new PointF(origin.X - dxx * scale + dxxx,
-										origin.Y - dyy * scale + dyyy);
+					origin = new PointF(origin.X - outX * scale + marginX,
+										origin.Y - outY * scale + marginY);
 				}
 			}
 			g.Dispose();
@@ -265,13 +264,12 @@ namespace PRESENTATION
 			{
 				// Expects o as scale, x, y in Chief.numberFormatInfo; any bad or missing entry
 				// falls back to showing the whole scheme.
-				float _scale = Convert.ToSingle(o[0], Chief.numberFormatInfo);
+				float savedScale = Convert.ToSingle(o[0], Chief.numberFormatInfo);
 				float x = Convert.ToSingle(o[1], Chief.numberFormatInfo);
 				float y = Convert.ToSingle(o[2], Chief.numberFormatInfo);
-				PointF _origin = new PointF(x, y);
 				SuspendLayout();
-				scale = _scale;
-				origin = _origin;
+				scale = savedScale;
+				origin = new PointF(x, y);
 				ResumeLayout();
 			}
 			catch
@@ -309,9 +307,9 @@ namespace PRESENTATION
 						// Click converted to model coordinates; the hit box is halfMouseWindow
 						// pixels at any zoom.
 						PointF p = new PointF((e.X - origin.X) / scale, (e.Y - origin.Y) / scale);
-						float hm = halfMouseWindow / scale;
-						TwoBindPointElement twoBindPointElement = sVent.FindSegment(p.X - hm, p.Y - hm,
-																					p.X + hm, p.Y + hm);
+						float halfWindow = halfMouseWindow / scale;
+						TwoBindPointElement twoBindPointElement = sVent.FindSegment(p.X - halfWindow, p.Y - halfWindow,
+																					p.X + halfWindow, p.Y + halfWindow);
 						if (twoBindPointElement == null) break;
 						// With all three modifiers held, the plain selection below runs.
 						if (!(AltCaptured && ShiftCaptured && CtrlCaptured))
@@ -357,14 +355,14 @@ namespace PRESENTATION
 				ShiftKeyOrMiddleButton(ref MiddleButtonCaptured);
 			}
 		}
-		private void MainForm_KeyUp(object sender, KeyEventArgs e)
+		private void GraphWindow_KeyUp(object sender, KeyEventArgs e)
 		{
 			CtrlCaptured = false;
 			ShiftCaptured = false;
 			AltCaptured = false;
 			Cursor = (Cursor)SquareCursor;
 		}
-		private void MainForm_KeyDown(object sender, KeyEventArgs e)
+		private void GraphWindow_KeyDown(object sender, KeyEventArgs e)
 		{
 			Point p;
 			// Ctrl+Alt+Shift: first press centres the cursor and pans to match; repeats zoom by about

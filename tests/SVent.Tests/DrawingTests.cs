@@ -206,12 +206,12 @@ namespace SVent.Tests
 				App.Field<NumericUpDown>(form, "numericUpDown1").Value = 3300;   // масштаб 1
 				Point c = graph.PointToScreen(new Point(graph.Width / 2, graph.Height / 2));
 				KeyEventArgs keys = new KeyEventArgs(Keys.ShiftKey | Keys.Shift | Keys.Control | Keys.Alt);
-				App.Call(graph, "MainForm_KeyUp", graph, keys);
+				App.Call(graph, "GraphWindow_KeyUp", graph, keys);
 				Cursor.Position = c;
-				App.Call(graph, "MainForm_KeyDown", graph, keys);
+				App.Call(graph, "GraphWindow_KeyDown", graph, keys);
 				Cursor.Position = new Point(c.X - 10, c.Y + 10);
-				App.Call(graph, "MainForm_KeyDown", graph, keys);
-				App.Call(graph, "MainForm_KeyUp", graph, keys);
+				App.Call(graph, "GraphWindow_KeyDown", graph, keys);
+				App.Call(graph, "GraphWindow_KeyUp", graph, keys);
 				Assert.InRange(graph.scale, 0.3f, 0.4f);
 			});
 		}
