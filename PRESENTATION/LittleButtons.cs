@@ -13,7 +13,7 @@ namespace PRESENTATION
 	public class ArrowButton : Button
 	{
 		static string prefix = "bt_A";
-		PoluOs poluOs2;
+		PoluOs poluOs;
 		ZENNEFEN.Dir3D dir3D;
 		float scale = 20;
 		public ArrowButton()
@@ -22,7 +22,7 @@ namespace PRESENTATION
 		{
 			base.OnPaint(e);
 			if (!MyConfig.RunTime) return;
-			Array namesPoluOs = Enum.GetValues(poluOs2.GetType());
+			Array namesPoluOs = Enum.GetValues(poluOs.GetType());
 			foreach (PoluOs name in namesPoluOs)
 				if (prefix + name.ToString() == Name)
 				{
