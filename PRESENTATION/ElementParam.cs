@@ -37,7 +37,7 @@ namespace PRESENTATION
                 // CurrentChanged is filling the fields (isCurrentTuned). Every setter below writes
                 // to sVent only when this returns false, so values shown for a newly selected
                 // element are never pushed back into the model.
-                return (bool)(onDgBObjectChg(this, bObjectProp)) || isCurrentTuned;
+                return onDgBObjectChg(this, bObjectProp) || isCurrentTuned;
             }
         }
 #endregion класс для взятия BobjProp на обработку
@@ -365,12 +365,12 @@ namespace PRESENTATION
 
 		public KeyEventHandler dgKeyDownListener;
 		public KeyEventHandler dgKeyUpListener;
-		private EventHandler dg1;
+		private EventHandler directionsCommand;
 		private IContainer components;
 		private System.Windows.Forms.CurrencyManager cMMaterial;
 		private System.Windows.Forms.CurrencyManager cMD;
-		private System.Windows.Forms.CurrencyManager cMBxH;
-		private System.Windows.Forms.CurrencyManager cMbxh;
+		private System.Windows.Forms.CurrencyManager cMB;
+		private System.Windows.Forms.CurrencyManager cMH;
 
 		private Label lb_Selected;
 		private Label lb_AddChg;
@@ -429,8 +429,8 @@ namespace PRESENTATION
 			// Subscribe runs.
 			Tag = new SvoyBinder();
 			lb_Selected.Text = lb_Selected.Text + "1";
-			dg1 = bt_AddChg_Dirs_Click;
-			uc_Directions1.ButtonsCommand += dg1;
+			directionsCommand = bt_AddChg_Dirs_Click;
+			uc_Directions1.ButtonsCommand += directionsCommand;
 			// Stays hidden until SVentChanged sees a model.
 			Visible = false;
 			UpdateDirBind();
@@ -445,9 +445,9 @@ namespace PRESENTATION
 			Fragments.Add(new Fragment());
 			Fragments.Add(new Fragment());
 			dGfragment.DataSource = Fragments;
-			numList_H.lbLeft.MouseDown += new MouseEventHandler(lbLeft_Click);
+			numList_H.lbLeft.MouseDown += new MouseEventHandler(lbLeftH_Click);
 			numList_H.lbLeft.ContextMenu = contextMenu2;
-			numList_B.lbLeft.MouseDown += new MouseEventHandler(lbLeft_Click2);
+			numList_B.lbLeft.MouseDown += new MouseEventHandler(lbLeftB_Click);
 			dgKeyDownListener = ElPar_KeyDown;
 			dgKeyUpListener = ElPar_KeyUp;
 			MouseLeave += ElPar_MouseLeave;
@@ -462,12 +462,10 @@ namespace PRESENTATION
 			// The menu was filled in the same order as SubCutOutList, so the item's index selects
 			// the matching cut-out.
 			int i = contextMenu2.MenuItems.IndexOf(oMenu);
-			bool j = contextMenu2.MenuItems.Contains(oMenu);
-			CutOut oCutOut = (CutOut)sVent.SubCutOutList[i];
-			object oCO = oCutOut;
+			object oCO = (CutOut)sVent.SubCutOutList[i];
 			sVent.SetCutOut(ref oCO);
 		}
-		private void lbLeft_Click2(object sender, MouseEventArgs e)
+		private void lbLeftB_Click(object sender, MouseEventArgs e)
 		{
 			Segment oSeg = this[2] as Segment;
 			if (oSeg != null)
@@ -476,7 +474,7 @@ namespace PRESENTATION
 				sVent.SetCutOut(ref oCO);
 			}
 		}
-		private void lbLeft_Click(object sender, MouseEventArgs e)
+		private void lbLeftH_Click(object sender, MouseEventArgs e)
 		{
 			// The right button opens contextMenu2 as the label's context menu. It shows the list
 			// built by the most recent left click, because only a left click rebuilds it.
@@ -493,13 +491,10 @@ namespace PRESENTATION
 					// q is per hour, so dividing by 3600 gives a per-second flow over the cut-out
 					// area. For example, q = 3600 and Area = 0.5 give 2.0. With no segment
 					// selected, q stays empty and only the sizes are listed.
-					float q2 = oSeg.q / (3600f * c.Area);
-					q = q2.ToString("0.0", CommonUse.MyConfig.numberFormatInfo);
+					q = (oSeg.q / (3600f * c.Area)).ToString("0.0", CommonUse.MyConfig.numberFormatInfo);
 				}
 				mItem = new MenuItem(string.Format(CommonUse.MyConfig.numberFormatInfo, c.isCircle ? "{0} / {1}" : "{0} / {2}x{3}", q, c.D, c.B, c.H), menuItem1_Click);
 				contextMenu2.MenuItems.Add(mItem);
-				bool j = contextMenu2.MenuItems.Contains(mItem);
-				int i = contextMenu2.MenuItems.IndexOf(mItem);
 			}
 		}
 
@@ -594,10 +589,10 @@ namespace PRESENTATION
 			cMMaterial.PositionChanged +=CMaterial_PositionChanged;
 			#endregion материал
 			cMD = materialsHolder.BindDList(this, numList_D.comboBox);
-			cMBxH = materialsHolder.BindBList(this, numList_B.comboBox);
+			cMB = materialsHolder.BindBList(this, numList_B.comboBox);
 			// The height list is filtered by the current material row and the current width. Both
 			// lists must have a current position.
-			cMbxh = materialsHolder.ReBindHList(this, numList_H.comboBox, ((DataView)cMMaterial.List)[cMMaterial.Position], "B="+((DataView)cMBxH.List)[cMBxH.Position]["B"].ToString());
+			cMH = materialsHolder.ReBindHList(this, numList_H.comboBox, ((DataView)cMMaterial.List)[cMMaterial.Position], "B="+((DataView)cMB.List)[cMB.Position]["B"].ToString());
 			// Material ID 0 is selected initially.
 			ChooseInCombobox(cMMaterial, "MaterialID", 0);
 			KeyDown += dgKeyDownListener;
@@ -638,14 +633,14 @@ namespace PRESENTATION
 		private void CMaterial_PositionChanged(object sender, EventArgs e)
 		{
 			cMD = materialsHolder.BindDList(this, numList_D.comboBox);
-			cMBxH = materialsHolder.BindBList(this, numList_B.comboBox);
+			cMB = materialsHolder.BindBList(this, numList_B.comboBox);
 		}
 		private void Material_SelectionChangeCommitted(object sender, EventArgs e)
 		{
 			ComboBox cb = sender as ComboBox;
 			if (cb == null) { return; }
-			object i = ((DataRowView)cb.SelectedItem)["MaterialID"];
-			sVent.SetMaterialID(ref i);
+			object materialID = ((DataRowView)cb.SelectedItem)["MaterialID"];
+			sVent.SetMaterialID(ref materialID);
 		}
 		private void DBH_SelectionChangeCommitted(object sender, EventArgs e)
 		{
@@ -668,7 +663,7 @@ namespace PRESENTATION
 			// The height is therefore taken from the refreshed list.
 			if (ReferenceEquals(sender,numList_B.comboBox))
 			{
-                cMbxh = materialsHolder.ReBindHList(this, numList_H.comboBox,cb_Material.SelectedItem, "B="+ b.ToString());
+                cMH = materialsHolder.ReBindHList(this, numList_H.comboBox,cb_Material.SelectedItem, "B="+ b.ToString());
 			}
 			if (((DataRowView)numList_H.comboBox.SelectedItem) != null)
 			{
@@ -691,8 +686,7 @@ namespace PRESENTATION
 		public bool AffectNumber()
 		{
 			// While the knot chooser form has focus, the toggle is refused and false is returned.
-			bool isFocus = KnotChooser.Instance.KnotChooserForm.Focused;
-			if (isFocus)
+			if (KnotChooser.Instance.KnotChooserForm.Focused)
 				return false;
 			sVent.ChangeIsAffectNumber(!isAffectNumber);
 			return true;
@@ -813,17 +807,15 @@ namespace PRESENTATION
 			if (!(o is TwoBindPointElement)) { return; }
 			isCurrentTuned = true;
 			TwoBindPointElement oCurrent = o as TwoBindPointElement;
-			Array current_ar;
-			oCurrent.GetGroup(out current_ar);
+			Array group;
+			oCurrent.GetGroup(out group);
 			//тестируем узлы
-			for (int i = current_ar.GetLowerBound(0); i <= current_ar.GetUpperBound(0); i++)
+			for (int i = group.GetLowerBound(0); i <= group.GetUpperBound(0); i++)
 			{
-				bool isEqual = object.ReferenceEquals(current_ar.GetValue(i), this[i]);
 				// A null entry in the group leaves the previously shown knot in that column.
-				if (current_ar.GetValue(i) != null) this[i] = current_ar.GetValue(i);
+				if (group.GetValue(i) != null) this[i] = group.GetValue(i);
 			}
-			string elem = o.GetType().FullName.ToString();
-			switch (elem)
+			switch (o.GetType().FullName)
 			{
 				case "ZENNEFEN.Segment":
 					num_Length.Visible = true;
@@ -852,29 +844,28 @@ namespace PRESENTATION
 					throw new Exception("Ссылка на неизвестный элемент");
 			}
 			CutOutTypeChanged(null);
-			TwoBindPointElement[] oTwoBindPoint;
-			oCurrent.GetForthNeighbourhood(out oTwoBindPoint);
-			TwoBindPointElement[] _tTwoBindPoint;
+			TwoBindPointElement[] neighbours;
+			oCurrent.GetForthNeighbourhood(out neighbours);
+			TwoBindPointElement[] elements;
 			// The current element goes first, so index 0 fills the header fields and neighbours
 			// fill rows 1 and up.
-			_tTwoBindPoint = new TwoBindPointElement[oTwoBindPoint.Length + 1];
-			oTwoBindPoint.CopyTo(_tTwoBindPoint, 1);
-			_tTwoBindPoint[0] = oCurrent;
+			elements = new TwoBindPointElement[neighbours.Length + 1];
+			neighbours.CopyTo(elements, 1);
+			elements[0] = oCurrent;
 			// All rows are cleared first, so rows without a neighbour show blank.
 			for (int i = 0; i < Fragments.Count; i++)
 			{
 				((Fragment)Fragments[i]).Clear();
 			}
-			for (int i = _tTwoBindPoint.GetLowerBound(0); i <= _tTwoBindPoint.GetUpperBound(0); i++)
+			for (int i = elements.GetLowerBound(0); i <= elements.GetUpperBound(0); i++)
 			{
-				string type = _tTwoBindPoint[i].GetType().FullName.ToString();
-				switch (type)
+				switch (elements[i].GetType().FullName)
 				{
 					case "ZENNEFEN.Segment":
-						CurrentTuned((Segment)_tTwoBindPoint[i], i);
+						CurrentTuned((Segment)elements[i], i);
 						break;
 					case "ZENNEFEN.Ventilator":
-						CurrentTuned((Ventilator)_tTwoBindPoint[i]);
+						CurrentTuned((Ventilator)elements[i]);
 						break;
 				}
 			}
@@ -1500,14 +1491,14 @@ namespace PRESENTATION
 					{
 						// The parse only checks that the default length is numeric. On failure a
 						// status message is shown and nothing is added.
-						float i = Convert.ToSingle(ConventionLength, CommonUse.MyConfig.numberFormatInfo);
+						float length = Convert.ToSingle(ConventionLength, CommonUse.MyConfig.numberFormatInfo);
 					}
 					catch
 					{
 						CtrlUser.Instance.RaiseStatusMessageOccur("Недопустимая длина по умолчанию");
 						break;
 					}
-					object oLabel = null;
+					object isInsertBefore = null;
 					// With Ctrl held, the length is first taken through Acad using this window's
 					// handle and shown, then the flag is cleared.
 					if (CtrlCaptured)
@@ -1516,7 +1507,7 @@ namespace PRESENTATION
 						ConventionLength = SVent.conventionLength.ToString("0.00", CommonUse.MyConfig.numberFormatInfo);
 						CtrlCaptured = false;
 					}
-					sVent.AddSegment(ref oDir3D, ref oLabel);
+					sVent.AddSegment(ref oDir3D, ref isInsertBefore);
 					break;
 				case PresentMode.Chg:
 					if (CtrlCaptured)
@@ -1604,14 +1595,14 @@ namespace PRESENTATION
 			// Getting base direction
 			Dir3D baseDir;
 			Dir3D.GetDir3D(PoluOs.pX, out baseDir);
-			object chCIV = null;
+			object isInsertBefore = null;
 
 			string name = sender.GetType().GetProperty("Text").GetValue(sender, null).ToString();
 			switch (name)
 			{
 				case "Перед текущим":
-					chCIV = true;
-					sVent.AddSegment(ref baseDir, ref chCIV);
+					isInsertBefore = true;
+					sVent.AddSegment(ref baseDir, ref isInsertBefore);
 					break;
 				default:
 					throw new Exception("Ошибочная привязка к событию меню");
@@ -1708,7 +1699,6 @@ namespace PRESENTATION
 				focusFlag = false;
 				lastModified = null;
 			}
-			bool isActive = ContainsFocus;
 		}
 
 		/// <summary>
@@ -1778,17 +1768,16 @@ namespace PRESENTATION
 		private void miMultiply_Click(object sender, EventArgs e)
 		{
 			// The text must parse, or a FormatException leaves this handler.
-			float i = Convert.ToSingle(num_R.NumericControl.Text, CommonUse.MyConfig.numberFormatInfo);
-			object oh = i;
-			sVent.MultiplyCutOut(ref oh);
+			object factor = Convert.ToSingle(num_R.NumericControl.Text, CommonUse.MyConfig.numberFormatInfo);
+			sVent.MultiplyCutOut(ref factor);
 
 		}
 		private void miDivide_Click(object sender, EventArgs e)
 		{
-			float i = Convert.ToSingle(num_R.NumericControl.Text, CommonUse.MyConfig.numberFormatInfo);
+			float divisor = Convert.ToSingle(num_R.NumericControl.Text, CommonUse.MyConfig.numberFormatInfo);
 			// Float division: 4 gives 0.25, and 0 gives infinity rather than throwing.
-			object oh = 1 / i;
-			sVent.MultiplyCutOut(ref oh);
+			object factor = 1 / divisor;
+			sVent.MultiplyCutOut(ref factor);
 		}
 		private CutOut _currentCutOut = new CutOut(100, 100, 100, true);
 		private CutOut currentCutOut
