@@ -50,8 +50,8 @@ namespace PRESENTATION
                 // Отписывается сам собираемый экземпляр (прежний, после Instance = null), а не живой
                 // одиночка из _Instance, и одиночкой снова не становится.
                 Application.Idle -= new EventHandler(this.beforeIdle);
-                ((BaseCoordinator)CtrlUser.Instance).RemoveSubscriber((object)this, "SVentChanged", "sVentChanged");
-                ((BaseCoordinator)CtrlPresent.Instance).RemoveSubscriber((object)this, "CutOutTypeChanged", "cutOutTypeChanged");
+                ((BaseCoordinator)CtrlUser.Instance).RemoveSubscriber(this, "SVentChanged", "sVentChanged");
+                ((BaseCoordinator)CtrlPresent.Instance).RemoveSubscriber(this, "CutOutTypeChanged", "cutOutTypeChanged");
                 this.DataBindings.Clear();
                 this.gbExtraParam.Tag = null;
                 this.cMParam.CurrentChanged -= new EventHandler(this.cMParamCurrent_Changed);
@@ -94,7 +94,7 @@ namespace PRESENTATION
 
         public string _picName;
         public string _picName2;
-        private System.Windows.Forms.Button btAcceptKnot2;
+        private System.Windows.Forms.Button btApplyKnot;
 
         /// <summary>
         /// Must run before filtering or showing, since the three cursors and the binder in
@@ -130,7 +130,7 @@ namespace PRESENTATION
             // Под Mono пустой список параметров не дает CurrentChanged, поэтому флаг ставит и смена узла.
             cMKnot.CurrentChanged += new EventHandler(cMParamCurrent_Changed);
 
-            // FillParamList, DoFoolish and OnDefaultCheckedChanged cast this Tag to SvoyBinder.
+            // FillParamList, ParamControl_TextChanged and OnDefaultCheckedChanged cast this Tag to SvoyBinder.
             this.gbExtraParam.Tag = new SvoyBinder();
 
             ((BaseCoordinator)CtrlUser.Instance).AddSubscriber(this, "SVentChanged", "sVentChanged");
@@ -233,14 +233,14 @@ namespace PRESENTATION
                 sbP4.Text = value;
             }
         }
-        private string _qq;
+        private string _ExtraParam;
         public string ExtraParam
         {
-            get { return _qq; }
-            set { _qq = value; }
+            get { return _ExtraParam; }
+            set { _ExtraParam = value; }
         }
 
-        public System.Windows.Forms.StatusBar sbSourse34;
+        public System.Windows.Forms.StatusBar sbSource34;
         private System.Windows.Forms.StatusBarPanel sbP3;
         private System.Windows.Forms.StatusBar statusBar1;
         private System.Windows.Forms.StatusBarPanel sbP2;
@@ -410,7 +410,7 @@ namespace PRESENTATION
         void refreshVisibility()
         {
             string paramName = "";
-            string calcPropociy = "";
+            string targetName = "";
 
             // Parameters whose name ends in "_Parameters_" are control rows: the letters in their
             // text drive the parameter named without that suffix. "E"/"e" enable or disable it,
@@ -425,12 +425,12 @@ namespace PRESENTATION
                 paramName = ExtraParamCtrls[i].paramName;
 
                 if ( paramName.EndsWith("_Parameters_"))  {
-                    calcPropociy = paramName.Replace("_Parameters_", "");
+                    targetName = paramName.Replace("_Parameters_", "");
 
                      for (int l = ExtraParamCtrls.GetLowerBound(0); l <= ExtraParamCtrls.GetUpperBound(0); l++)
                      {
                          // Строки после сбоя FillParamList остаются пустыми (null).
-                         if (ExtraParamCtrls[l] != null && calcPropociy == ExtraParamCtrls[l].paramName) {
+                         if (ExtraParamCtrls[l] != null && targetName == ExtraParamCtrls[l].paramName) {
                             //enabled conditions
                              if (ExtraParamCtrls[i].tb.Text.IndexOf("E") != -1 && ExtraParamCtrls[i].tb.Text.IndexOf("e") == -1) {
                                  ExtraParamCtrls[l].tb.Enabled = true;
@@ -482,10 +482,10 @@ namespace PRESENTATION
             try
             {
             DataView dp = (DataView)cMParam.List;
-            SvoyBinder wex = (SvoyBinder)gbExtraParam.Tag;
+            SvoyBinder binder = (SvoyBinder)gbExtraParam.Tag;
             lbKnotList.Focus();
             gbExtraParam.SuspendLayout();
-            wex.Clear();
+            binder.Clear();
             gbExtraParam.Controls.Clear();
             // Position -1 means the knot has no parameter rows, so only a notice label is shown.
             if (cMParam.Position != -1)
@@ -514,7 +514,7 @@ namespace PRESENTATION
                     {
                         // Checked is bound to Default before cb.Checked is read below, so the
                         // z-order choice reflects the bound value.
-                        wex.BindControlToBObject(ExtraParamCtrls[i].cb, "Checked", p, "Default");
+                        binder.BindControlToBObject(ExtraParamCtrls[i].cb, "Checked", p, "Default");
 
                         string legal = dp[i]["legal"].ToString();
                         if (legal == "")
@@ -525,28 +525,28 @@ namespace PRESENTATION
                         // combobox items from the source parameter's SValue.
                         if (ExtraParamCtrls[i].SourceList != "")
                         {
-                            wex.BindControlToBObject(ExtraParamCtrls[i].cbx, "Text", p, "SValue");
-                            ParamForKmc p2 = (ParamForKmc)dic[ExtraParamCtrls[i].SourceList];
-                            wex.BindControlToBObject(ExtraParamCtrls[i], "Tag", p2, "SValue");
+                            binder.BindControlToBObject(ExtraParamCtrls[i].cbx, "Text", p, "SValue");
+                            ParamForKmc sourceParam = (ParamForKmc)dic[ExtraParamCtrls[i].SourceList];
+                            binder.BindControlToBObject(ExtraParamCtrls[i], "Tag", sourceParam, "SValue");
                             if (!ExtraParamCtrls[i].cb.Checked)
                             { ExtraParamCtrls[i].cbx.BringToFront(); }
                             else
                             {
                                 ExtraParamCtrls[i].tb.BringToFront(); 
                             }
-                            ExtraParamCtrls[i].cbx.TextChanged += new EventHandler(DoFoolish);
+                            ExtraParamCtrls[i].cbx.TextChanged += new EventHandler(ParamControl_TextChanged);
                             toolTip1.SetToolTip(ExtraParamCtrls[i].cbx, legal);
                             ExtraParamCtrls[i].tb.ReadOnly = true; 
                         }
                         else
                         {
-                            ExtraParamCtrls[i].tb.TextChanged += new EventHandler(DoFoolish);
+                            ExtraParamCtrls[i].tb.TextChanged += new EventHandler(ParamControl_TextChanged);
                                 // Without a source list, the value is editable only while the
                                 // default box is unticked.
                                 ExtraParamCtrls[i].tb.ReadOnly = ExtraParamCtrls[i].cb.Checked;
                     }
 
-                        wex.BindControlToBObject(ExtraParamCtrls[i].tb, "Text", p, "SValue");
+                        binder.BindControlToBObject(ExtraParamCtrls[i].tb, "Text", p, "SValue");
 
                         ExtraParamCtrls[i].cb.CheckedChanged += new EventHandler(OnDefaultCheckedChanged);
 
@@ -604,7 +604,7 @@ namespace PRESENTATION
         /// <summary>
         /// Это реакция на изменение свойств у контроллов привязанных к SBinder
         /// </summary>
-        public void DoFoolish(object sender, EventArgs e)
+        public void ParamControl_TextChanged(object sender, EventArgs e)
         {
             Control cb = sender as Control;
             if (cb != null)
@@ -761,14 +761,14 @@ namespace PRESENTATION
             this.pbKnotPic = new System.Windows.Forms.PictureBox();
             this.lbTest = new System.Windows.Forms.Label();
             this.gbExtraParam = new System.Windows.Forms.GroupBox();
-            this.btAcceptKnot2 = new System.Windows.Forms.Button();
+            this.btApplyKnot = new System.Windows.Forms.Button();
             this.btCancel = new System.Windows.Forms.Button();
             this.btAcceptKnot = new System.Windows.Forms.Button();
             this.plStatus = new System.Windows.Forms.Panel();
             this.statusBar1 = new System.Windows.Forms.StatusBar();
             this.sbP2_ = new System.Windows.Forms.StatusBarPanel();
             this.sbP2 = new System.Windows.Forms.StatusBarPanel();
-            this.sbSourse34 = new System.Windows.Forms.StatusBar();
+            this.sbSource34 = new System.Windows.Forms.StatusBar();
             this.sbP3 = new System.Windows.Forms.StatusBarPanel();
             this.sbP4 = new System.Windows.Forms.StatusBarPanel();
             this.sbSource = new System.Windows.Forms.StatusBar();
@@ -862,15 +862,15 @@ namespace PRESENTATION
             this.gbExtraParam.TabStop = false;
             this.gbExtraParam.Text = "Дополнительные параметры";
             // 
-            // btAcceptKnot2
+            // btApplyKnot
             // 
-            this.btAcceptKnot2.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
-            this.btAcceptKnot2.Location = new System.Drawing.Point(72, 58);
-            this.btAcceptKnot2.Name = "btAcceptKnot2";
-            this.btAcceptKnot2.Size = new System.Drawing.Size(88, 24);
-            this.btAcceptKnot2.TabIndex = 3;
-            this.btAcceptKnot2.Text = "Применить";
-            this.btAcceptKnot2.Click += new System.EventHandler(this.btAcceptKnot2_Click);
+            this.btApplyKnot.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+            this.btApplyKnot.Location = new System.Drawing.Point(72, 58);
+            this.btApplyKnot.Name = "btApplyKnot";
+            this.btApplyKnot.Size = new System.Drawing.Size(88, 24);
+            this.btApplyKnot.TabIndex = 3;
+            this.btApplyKnot.Text = "Применить";
+            this.btApplyKnot.Click += new System.EventHandler(this.btApplyKnot_Click);
             // 
             // btCancel
             // 
@@ -895,7 +895,7 @@ namespace PRESENTATION
             // plStatus
             // 
             this.plStatus.Controls.Add(this.statusBar1);
-            this.plStatus.Controls.Add(this.sbSourse34);
+            this.plStatus.Controls.Add(this.sbSource34);
             this.plStatus.Controls.Add(this.sbSource);
             this.plStatus.Dock = System.Windows.Forms.DockStyle.Bottom;
             this.plStatus.Location = new System.Drawing.Point(0, 358);
@@ -929,18 +929,18 @@ namespace PRESENTATION
             this.sbP2.Name = "sbP2";
             this.sbP2.Width = 542;
             // 
-            // sbSourse34
+            // sbSource34
             // 
-            this.sbSourse34.Location = new System.Drawing.Point(0, 48);
-            this.sbSourse34.Name = "sbSourse34";
-            this.sbSourse34.Panels.AddRange(new System.Windows.Forms.StatusBarPanel[] {
+            this.sbSource34.Location = new System.Drawing.Point(0, 48);
+            this.sbSource34.Name = "sbSource34";
+            this.sbSource34.Panels.AddRange(new System.Windows.Forms.StatusBarPanel[] {
             this.sbP3,
             this.sbP4});
-            this.sbSourse34.ShowPanels = true;
-            this.sbSourse34.Size = new System.Drawing.Size(374, 24);
-            this.sbSourse34.SizingGrip = false;
-            this.sbSourse34.TabIndex = 1;
-            this.sbSourse34.Text = "statusBar1";
+            this.sbSource34.ShowPanels = true;
+            this.sbSource34.Size = new System.Drawing.Size(374, 24);
+            this.sbSource34.SizingGrip = false;
+            this.sbSource34.TabIndex = 1;
+            this.sbSource34.Text = "statusBar1";
             // 
             // sbP3
             // 
@@ -977,7 +977,7 @@ namespace PRESENTATION
             // 
             this.panel2.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
             this.panel2.Controls.Add(this.btAcceptKnot);
-            this.panel2.Controls.Add(this.btAcceptKnot2);
+            this.panel2.Controls.Add(this.btApplyKnot);
             this.panel2.Controls.Add(this.btCancel);
             this.panel2.Controls.Add(this.lbTest);
             this.panel2.Location = new System.Drawing.Point(199, 57);
@@ -1104,10 +1104,10 @@ namespace PRESENTATION
         private void btAcceptKnot_Click(object sender, EventArgs e)
         {
             // Accept-and-close saves through the same path as Apply, then hides the form.
-            btAcceptKnot2_Click(sender, e);
+            btApplyKnot_Click(sender, e);
             HideKnotChooser();
         }
-        private void btAcceptKnot2_Click(object sender, EventArgs e)
+        private void btApplyKnot_Click(object sender, EventArgs e)
         {
             if (cMKnot.Position == -1)
             {
@@ -1138,12 +1138,12 @@ namespace PRESENTATION
                     else
                     {
                         #region dzeta
-                        TwoBindPointElement TBP;
+                        TwoBindPointElement element;
                         float z;
                         foreach (DictionaryEntry de in ld)
                         {
-                            TBP = de.Key as TwoBindPointElement;
-                            if (TBP != null)
+                            element = de.Key as TwoBindPointElement;
+                            if (element != null)
                             {
                                 // The dictionary mixes TwoBindPointElement keys, holding the
                                 // per-point coefficients, with string keys read below. A DBNull
@@ -1152,7 +1152,7 @@ namespace PRESENTATION
                                 z = de.Value is System.DBNull ? float.NaN : Convert.ToSingle(de.Value);
                                 lbTest.Text += string.Format(Chief.numberFormatInfo,
                                     "№{0}.{1}: Z= {2:0.0} {3}\n",
-                                    TBP.number, TBP.subNumber(), 
+                                    element.number, element.subNumber(), 
                                     z,
                                     float.IsNaN(z)?"":"Па");
                             }
@@ -1163,14 +1163,14 @@ namespace PRESENTATION
 
                         #region title
                         string title = Convert.ToString(ld["Description"]);
-                        string tt = Convert.ToString(ld["Specification"]);
+                        string specification = Convert.ToString(ld["Specification"]);
                         // "||" in Specification acts as a line break, and only the first line
                         // joins the title. Example: "A||B" gives title + " A".
-                        tt = tt.Replace("||", "\n");
-                        string [] Fitting =tt.Split("\n".ToCharArray());
+                        specification = specification.Replace("||", "\n");
+                        string [] specLines =specification.Split("\n".ToCharArray());
                         if (title != "")
                         {
-                            KnotChooserForm.Text = "Выбор узла: " + title + " " + Fitting[0];
+                            KnotChooserForm.Text = "Выбор узла: " + title + " " + specLines[0];
                         }
                         #endregion
                     }
@@ -1214,8 +1214,8 @@ namespace PRESENTATION
                         // Keeps the picture's aspect ratio at the current width. Example: an
                         // 800x600 image at width 400 gets height 300. Errors, such as no image
                         // loaded, are ignored.
-                        double imaheScale = doubleWidth / doubleHeight;
-                        pb.Height = Convert.ToInt32(pb.Width / imaheScale);
+                        double imageScale = doubleWidth / doubleHeight;
+                        pb.Height = Convert.ToInt32(pb.Width / imageScale);
                     }
                     catch (Exception) { };
                 }
@@ -1228,10 +1228,10 @@ namespace PRESENTATION
         private void pbKnotPic_Click(object sender, EventArgs e)
         {
             GC.Collect();
-            Form mf = new Form();
-            mf.MaximizeBox = false;
-            mf.MinimizeBox = false;
-            mf.AutoScroll = true;
+            Form picForm = new Form();
+            picForm.MaximizeBox = false;
+            picForm.MinimizeBox = false;
+            picForm.AutoScroll = true;
             PictureBox pb = new PictureBox();
             pb.BorderStyle = BorderStyle.FixedSingle;
             pb.Dock = DockStyle.Top;
@@ -1239,61 +1239,61 @@ namespace PRESENTATION
             pb.SizeMode = PictureBoxSizeMode.StretchImage;
             pb.TabIndex = 1;
             pb.TabStop = false;
-            mf.Controls.Add(pb);
+            picForm.Controls.Add(pb);
 
-            string defname = "";
-            string sid = "";
-            string pd = "";
-            mf.Text = "Не найден файл-картинка источника вычислений";
+            string picFile = "";
+            string fileName = "";
+            string dir = "";
+            picForm.Text = "Не найден файл-картинка источника вычислений";
             try
             {
-                sid = Path.GetFileName(picName);
-                pd = Path.GetDirectoryName(picName) + Path.DirectorySeparatorChar;
+                fileName = Path.GetFileName(picName);
+                dir = Path.GetDirectoryName(picName) + Path.DirectorySeparatorChar;
             }
             catch (Exception) { }
 
             // The right button opens the knot picture itself.
             if ((e as MouseEventArgs).Button == MouseButtons.Right)
             {
-                defname = picPath + pd + sid;
+                picFile = picPath + dir + fileName;
             }
             else
             {
                 // The left button looks for the source picture "_" + file name. Each pass strips
                 // the name up to and including its first "_" until a file exists or no "_" is
                 // left. Example: "a_b.png" tries "_a_b.png", then "_b.png".
-                while (!File.Exists(picPath + pd + "_" + sid) && sid.IndexOf("_") != -1)
+                while (!File.Exists(picPath + dir + "_" + fileName) && fileName.IndexOf("_") != -1)
                 {
-                    sid = sid.Remove(0, sid.IndexOf("_") + 1);
+                    fileName = fileName.Remove(0, fileName.IndexOf("_") + 1);
                 }
-                defname = picPath + pd + "_" + sid;			
+                picFile = picPath + dir + "_" + fileName;			
             }
 
-            if (File.Exists(defname))
+            if (File.Exists(picFile))
             {
                 try
                 {
-                    pb.Image = Image.FromFile(defname);
-                    mf.Text = "Источник для вычисления параметров узла" ;
+                    pb.Image = Image.FromFile(picFile);
+                    picForm.Text = "Источник для вычисления параметров узла" ;
                 }
                 catch { pb.Image = null;
-                    mf.Text = "Графический формат не поддерживается: файл <"+defname+">";
+                    picForm.Text = "Графический формат не поддерживается: файл <"+picFile+">";
                 }
-                mf.Resize += new EventHandler(KmcPicForm_Resize);
+                picForm.Resize += new EventHandler(KmcPicForm_Resize);
                 if (pb.Image != null)
                 {
-                    mf.ClientSize = new Size(pb.Image.Width, pb.Image.Height);
+                    picForm.ClientSize = new Size(pb.Image.Width, pb.Image.Height);
                     // The window is capped at 640x480. By then the Resize handler has set pb's
                     // height from its width, so the next step trims any blank area below the
                     // picture.
-                    if (mf.Width > 640 || mf.Height > 480)
-                    { mf.ClientSize = new Size(640, 480); }
-                    if (mf.ClientSize.Height > pb.Height)
-                    { mf.ClientSize = new Size(pb.Width, pb.Height); }
+                    if (picForm.Width > 640 || picForm.Height > 480)
+                    { picForm.ClientSize = new Size(640, 480); }
+                    if (picForm.ClientSize.Height > pb.Height)
+                    { picForm.ClientSize = new Size(pb.Width, pb.Height); }
                 }
             }
             else { pb.Image = null; }
-            mf.Show();
+            picForm.Show();
         }
 
         private void KnotChooser_Enter(object sender, EventArgs e)
@@ -1317,7 +1317,7 @@ namespace PRESENTATION
                 /// Copies the committed choice into Text, because FillParamList binds the
                 /// combobox's Text, not its selection.
                 /// </summary>
-                public void DoFoolish1(object sender, EventArgs e)
+                public void cbx_SelectionChangeCommitted(object sender, EventArgs e)
                 {
                 ComboBox cb = sender as ComboBox;
                 cb.Text = Convert.ToString(cb.SelectedItem);
@@ -1375,8 +1375,8 @@ namespace PRESENTATION
                     // Each visible row is 26 px high and placed at 26 + index*26, so the first row
                     // sits at y 26. Rows A, X_Parameters_, B end up at y 26 and y 52, because the
                     // hidden control row does not advance index.
-                    const int hight = 26;
-                    int top = index * hight;
+                    const int rowHeight = 26;
+                    int top = index * rowHeight;
 
                     paramName = Convert.ToString(dvi["name"]);
 
@@ -1394,8 +1394,8 @@ namespace PRESENTATION
                     tb = new TextBox();
                     tb.ReadOnly = true;
                     //cb
-                    cb.Location = new System.Drawing.Point(8, hight + top);
-                    cb.Size = new System.Drawing.Size(150, hight);
+                    cb.Location = new System.Drawing.Point(8, rowHeight + top);
+                    cb.Size = new System.Drawing.Size(150, rowHeight);
                     cb.TabIndex = 2 * index;
                     cb.Text = Convert.ToString(dvi["Description"]);
                     if (cb.Text == "") cb.Text = paramName;
@@ -1407,11 +1407,11 @@ namespace PRESENTATION
                     if (SourceList != "") //Есть параметры - источники
                     {
                         cbx = new ComboBox();
-                        cbx.SelectionChangeCommitted += new EventHandler(DoFoolish1);
+                        cbx.SelectionChangeCommitted += new EventHandler(cbx_SelectionChangeCommitted);
                         // The combobox and the textbox occupy the same spot; z-order decides which
                         // one shows. FillParamList and OnDefaultCheckedChanged switch it with
                         // BringToFront.
-                        cbx.Location = new System.Drawing.Point(150, hight + top);
+                        cbx.Location = new System.Drawing.Point(150, rowHeight + top);
                         cbx.Name = "cbx" + paramName;
                         cbx.Size = new System.Drawing.Size(180, 20);
                         cbx.TabIndex = 2 * index + 1;
@@ -1419,7 +1419,7 @@ namespace PRESENTATION
                         container.Controls.AddRange(new Control[] { cbx });
                     }
                     //tb
-                    tb.Location = new System.Drawing.Point(150, hight + top);
+                    tb.Location = new System.Drawing.Point(150, rowHeight + top);
                     tb.Size = new System.Drawing.Size(180, 20);
                     tb.TabIndex = 2 * index + 1;
                     tb.Text = "";
