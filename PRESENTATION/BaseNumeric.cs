@@ -82,13 +82,13 @@ namespace PRESENTATION
         {
             // The binding targets the property by its name as a string, so renaming
             // NumericControlText breaks it silently.
-            Binding myb = new Binding("NumericControlText", t, columnName);
-            myb.Parse += new System.Windows.Forms.ConvertEventHandler(this.StringToNumeric);
-            myb.Format += new System.Windows.Forms.ConvertEventHandler(this.NumericToString);
+            Binding binding = new Binding("NumericControlText", t, columnName);
+            binding.Parse += new System.Windows.Forms.ConvertEventHandler(this.StringToNumeric);
+            binding.Format += new System.Windows.Forms.ConvertEventHandler(this.NumericToString);
             // Clearing first makes a repeated Subscribe replace the earlier binding instead of
             // adding a second one to the same property.
             this.DataBindings.Clear();
-            this.DataBindings.Add(myb);
+            this.DataBindings.Add(binding);
 
         }
 
@@ -158,11 +158,11 @@ namespace PRESENTATION
                     break;
             }
 
-            object myObj;
-            StringToNumeric(out myObj, cevent.Value.ToString());
+            object parsed;
+            StringToNumeric(out parsed, cevent.Value.ToString());
             // After a failed parse this is null; the error has already been shown as a status
             // message.
-            cevent.Value = myObj;
+            cevent.Value = parsed;
         }
 
         /// <summary>
@@ -202,19 +202,17 @@ namespace PRESENTATION
                 case NumericType.NumericUint:
                         try
                         {
-                            float f;
-                            uint ui;
+                            float number;
                             NumberFormatInfo numberFormatInfo = new NumberFormatInfo();
                             numberFormatInfo.NumberDecimalSeparator = ".";
 
                             // The text is parsed as float and then scaled; the cast to UInt32
                             // truncates, so "1.25" with multiplier 100 gives 125, and a product
                             // just under a whole number loses one unit.
-                            f = Convert.ToSingle(stringValue == "." ? "0." : stringValue, numberFormatInfo);
+                            number = Convert.ToSingle(stringValue == "." ? "0." : stringValue, numberFormatInfo);
 
                             // умножать надо на... при записи в базу
-                            ui = checked((UInt32)(f * multiplier));
-                            objectValue = ui;
+                            objectValue = checked((UInt32)(number * multiplier));
                         }
                         catch (Exception e)
                         {
@@ -420,7 +418,7 @@ namespace PRESENTATION
                 // count toward the measured width.
                 string str = lbLeft.Text.Replace(" ", "|");
                 Font fnt = lbLeft.Font;
-                SizeF sz = default(SizeF); sz = e.Graphics.MeasureString(str, fnt);
+                SizeF sz = e.Graphics.MeasureString(str, fnt);
                 // The 3 pixels leave a small margin after the text.
                 this.panel2.Width = (int)sz.Width + 3;
                 this.Invalidate();
