@@ -102,9 +102,9 @@ namespace ZENNEFEN
     /// </summary>
     public static double Angle(Dir3D firstDir3D, Dir3D secondDir3D)
     {
-      double xr = firstDir3D.x * secondDir3D.x + firstDir3D.y * secondDir3D.y + firstDir3D.z * secondDir3D.z;
+      double dotProduct = firstDir3D.x * secondDir3D.x + firstDir3D.y * secondDir3D.y + firstDir3D.z * secondDir3D.z;
 
-      return Math.Acos(xr) * 180 / Math.PI;
+      return Math.Acos(dotProduct) * 180 / Math.PI;
     }
 
     /// <summary>
@@ -116,10 +116,10 @@ namespace ZENNEFEN
       for (int i = 2; i < dirs3D.Length; i++)
       {
         // смешанное произведение векторов <0, 1, i> = 0
-        float xr = dirs3D[0].x * (dirs3D[1].y * dirs3D[i].z - dirs3D[1].z * dirs3D[i].y)
+        float mixedProduct = dirs3D[0].x * (dirs3D[1].y * dirs3D[i].z - dirs3D[1].z * dirs3D[i].y)
             + dirs3D[0].y * (dirs3D[1].z * dirs3D[i].x - dirs3D[1].x * dirs3D[i].z)
             + dirs3D[0].z * (dirs3D[1].x * dirs3D[i].y - dirs3D[1].y * dirs3D[i].x);
-        if (xr != 0)
+        if (mixedProduct != 0)
           return false;
       }
       return true;
@@ -146,11 +146,11 @@ namespace ZENNEFEN
     public void GetAxonoDir(PointF inPoint, PointF outPoint, out AxonoDir axonoDir)
     {
       PointF difPoint = new PointF(outPoint.X - inPoint.X, outPoint.Y - inPoint.Y);
-      float l = (float)Math.Sqrt(difPoint.X * difPoint.X + difPoint.Y * difPoint.Y);
-      if (!FSingle.F1EqualF2(l, 1))
+      float length = (float)Math.Sqrt(difPoint.X * difPoint.X + difPoint.Y * difPoint.Y);
+      if (!FSingle.F1EqualF2(length, 1))
       {
-        difPoint.X = difPoint.X / l;
-        difPoint.Y = difPoint.Y / l;
+        difPoint.X = difPoint.X / length;
+        difPoint.Y = difPoint.Y / length;
       }
 
       for (int i = 0; i <= axonoDirs.GetUpperBound(0); i++)
