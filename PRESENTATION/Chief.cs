@@ -136,8 +136,8 @@ namespace PRESENTATION
             listDictionary.Add("InMemDataSetChPos", 0L);
 
 
-            bool b = false;
-            string messge = "Файл сохранен";
+            bool saved = false;
+            string message = "Файл сохранен";
             FileStream fs = File.Create(filename);
             System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
             try
@@ -157,53 +157,53 @@ namespace PRESENTATION
                     bf.Serialize(fs, listDictionary);
                 } while (fs.Position > (long)listDictionary["SVentChPos"]);
                 fs.Flush();
-                b = true;
+                saved = true;
                 sVent.description = filename;
             }
             catch (Exception e)
             {
-                messge = "Файл НЕ СОХРАНЕН: " + e.Message;
-                sVent.description = messge;
+                message = "Файл НЕ СОХРАНЕН: " + e.Message;
+                sVent.description = message;
             }
             fs.Close();
             PRESENTATION.CtrlPresent.Instance.RaiseSVentSaved();
-            CtrlUser.Instance.RaiseStatusMessageOccur(messge);
-            if (b) sVent.IsChangedForSave = false;
-            return b;
+            CtrlUser.Instance.RaiseStatusMessageOccur(message);
+            if (saved) sVent.IsChangedForSave = false;
+            return saved;
         }
 
         public static bool SaveSVentNew(string filename)
         {
-            bool b = false;
-            string messge = "Файл сохранен";
+            bool saved = false;
+            string message = "Файл сохранен";
             FileStream fs = File.Create(filename);
-            System.Runtime.Serialization.Formatters.Soap.SoapFormatter bf = new System.Runtime.Serialization.Formatters.Soap.SoapFormatter();
+            System.Runtime.Serialization.Formatters.Soap.SoapFormatter formatter = new System.Runtime.Serialization.Formatters.Soap.SoapFormatter();
             try
             {
-                bf.Serialize(fs, _sVent);
-                b = true;
+                formatter.Serialize(fs, _sVent);
+                saved = true;
                 sVent.description = filename;
             }
             catch (Exception e)
             {
-                messge = "Файл НЕ СОХРАНЕН: " + e.Message;
-                sVent.description = messge;
+                message = "Файл НЕ СОХРАНЕН: " + e.Message;
+                sVent.description = message;
             }
             fs.Close();
             PRESENTATION.CtrlPresent.Instance.RaiseSVentSaved();
-            CtrlUser.Instance.RaiseStatusMessageOccur(messge);
-            if (b) sVent.IsChangedForSave = false;
-            return b;
+            CtrlUser.Instance.RaiseStatusMessageOccur(message);
+            if (saved) sVent.IsChangedForSave = false;
+            return saved;
         }
 
         public static void SaveIni()
         {
             FileStream fs = File.Create(MyConfig.Instance.configFilename);
 
-            System.Runtime.Serialization.Formatters.Soap.SoapFormatter bf = new System.Runtime.Serialization.Formatters.Soap.SoapFormatter();
+            System.Runtime.Serialization.Formatters.Soap.SoapFormatter formatter = new System.Runtime.Serialization.Formatters.Soap.SoapFormatter();
             try
             {
-                bf.Serialize(fs, MyConfig.Instance);
+                formatter.Serialize(fs, MyConfig.Instance);
             }
             catch (Exception e)
             {
@@ -223,8 +223,8 @@ namespace PRESENTATION
                 {
                     try
                     {
-                        System.Runtime.Serialization.Formatters.Soap.SoapFormatter bf = new System.Runtime.Serialization.Formatters.Soap.SoapFormatter();
-                        MyConfig.Instance = (MyConfig)bf.Deserialize(stream);
+                        System.Runtime.Serialization.Formatters.Soap.SoapFormatter formatter = new System.Runtime.Serialization.Formatters.Soap.SoapFormatter();
+                        MyConfig.Instance = (MyConfig)formatter.Deserialize(stream);
                     }
                     catch (Exception e)
                     {
@@ -241,7 +241,7 @@ namespace PRESENTATION
             MyConfig.Instance.WorkingDir = Path.GetFullPath(filename);
 
             bool loaded = false;
-            string messge = string.Format("Файл {0} успешно открыт.", filename);
+            string message = string.Format("Файл {0} успешно открыт.", filename);
             FileStream fs = File.OpenRead(filename);
             System.Xml.XmlTextReader xmlReader = new System.Xml.XmlTextReader(fs);
             xmlReader.XmlResolver = null;
@@ -259,11 +259,11 @@ namespace PRESENTATION
             }
             catch (Exception e)
             {
-                messge = "Файл НЕ УДАЛОСЬ ОТКРЫТЬ: " + e.Message;
+                message = "Файл НЕ УДАЛОСЬ ОТКРЫТЬ: " + e.Message;
             }
 
             fs.Close();
-            CtrlUser.Instance.RaiseStatusMessageOccur(messge);
+            CtrlUser.Instance.RaiseStatusMessageOccur(message);
 
 
 
@@ -280,17 +280,17 @@ namespace PRESENTATION
             MyConfig.Instance.WorkingDir = Path.GetDirectoryName(filename);
 
             bool loaded = false;
-            string messge = string.Format("Файл {0} успешно открыт.", filename);
+            string message = string.Format("Файл {0} успешно открыт.", filename);
             FileStream fs = File.OpenRead(filename);
             try
             {
                 if (Path.GetExtension(filename).ToUpper() == ".DAT")
                 {
-                    System.Runtime.Serialization.Formatters.Soap.SoapFormatter bf = new System.Runtime.Serialization.Formatters.Soap.SoapFormatter();
-                    bf.Binder = new SchemeBinder();
+                    System.Runtime.Serialization.Formatters.Soap.SoapFormatter formatter = new System.Runtime.Serialization.Formatters.Soap.SoapFormatter();
+                    formatter.Binder = new SchemeBinder();
 
                     fs.Position = 0;
-                    SVent sVent = (SVent)bf.Deserialize(fs);
+                    SVent sVent = (SVent)formatter.Deserialize(fs);
                     sVent.description = filename;
 
                     sVent.IsChangedForSave = false;
@@ -339,11 +339,11 @@ namespace PRESENTATION
             }
             catch (Exception e)
             {
-                messge = "Файл НЕ УДАЛОСЬ ОТКРЫТЬ: " + e.Message;
+                message = "Файл НЕ УДАЛОСЬ ОТКРЫТЬ: " + e.Message;
             }
 
             fs.Close();
-            CtrlUser.Instance.RaiseStatusMessageOccur(messge);
+            CtrlUser.Instance.RaiseStatusMessageOccur(message);
             return loaded;
         }
 
@@ -357,13 +357,13 @@ namespace PRESENTATION
             MyConfig.Instance.WorkingDir = Path.GetDirectoryName(filename);
 
             bool loaded = false;
-            string messge = string.Format("Файл {0} успешно открыт.", filename);
+            string message = string.Format("Файл {0} успешно открыт.", filename);
             FileStream fs = File.OpenRead(filename);
-            System.Runtime.Serialization.Formatters.Soap.SoapFormatter bf = new System.Runtime.Serialization.Formatters.Soap.SoapFormatter();
-            bf.Binder = new SchemeBinder();
+            System.Runtime.Serialization.Formatters.Soap.SoapFormatter formatter = new System.Runtime.Serialization.Formatters.Soap.SoapFormatter();
+            formatter.Binder = new SchemeBinder();
             try
             {
-                SVent sVent = (SVent)bf.Deserialize(fs);
+                SVent sVent = (SVent)formatter.Deserialize(fs);
                 sVent.description = filename;
                 Chief.sVent = sVent;
                 loaded = true;
@@ -371,11 +371,11 @@ namespace PRESENTATION
             }
             catch (Exception e)
             {
-                messge = "Файл НЕ УДАЛОСЬ ОТКРЫТЬ: " + e.Message;
+                message = "Файл НЕ УДАЛОСЬ ОТКРЫТЬ: " + e.Message;
             }
 
             fs.Close();
-            CtrlUser.Instance.RaiseStatusMessageOccur(messge);
+            CtrlUser.Instance.RaiseStatusMessageOccur(message);
             return loaded;
         }
 
@@ -386,9 +386,9 @@ namespace PRESENTATION
         /// </summary>
         public static void NewSVent()
         {
-            SVent _sVent = new SVent();
-            _sVent.PrepareSVent();
-            sVent = _sVent;
+            SVent newSVent = new SVent();
+            newSVent.PrepareSVent();
+            sVent = newSVent;
             sVent.IsChangedForSave = false;
         }
 
@@ -405,7 +405,7 @@ namespace PRESENTATION
             MyConfig.Instance.WorkingDir = Path.GetFullPath(filename);
 
             bool loaded = false;
-            string messge = string.Format("Файл {0} успешно открыт.", filename);
+            string message = string.Format("Файл {0} успешно открыт.", filename);
             DxfDocument = new netDxf.DxfDocument();
 
             try
@@ -415,10 +415,10 @@ namespace PRESENTATION
             }
             catch (Exception e)
             {
-                messge = "Файл НЕ УДАЛОСЬ ОТКРЫТЬ: " + e.Message;
+                message = "Файл НЕ УДАЛОСЬ ОТКРЫТЬ: " + e.Message;
             }
 
-            CtrlUser.Instance.RaiseStatusMessageOccur(messge);
+            CtrlUser.Instance.RaiseStatusMessageOccur(message);
             return loaded;
         }
 
