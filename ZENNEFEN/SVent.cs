@@ -384,10 +384,10 @@ namespace ZENNEFEN
         public void DrawAll(Graphics graphics)
         {
             // Draws in list order, so later elements paint over earlier ones.
-            IEnumerator enemerator = Elements.GetEnumerator(0, Elements.Count);
-            while (enemerator.MoveNext())
+            IEnumerator enumerator = Elements.GetEnumerator(0, Elements.Count);
+            while (enumerator.MoveNext())
             {
-                ((TwoBindPointElement)enemerator.Current).DrawSelf(graphics);
+                ((TwoBindPointElement)enumerator.Current).DrawSelf(graphics);
             }
         }
 
@@ -413,10 +413,10 @@ namespace ZENNEFEN
                 // Neighbours are hidden before the element is shown and shown again afterwards, so
                 // connecting knots drawn over the element are repainted on top.
                 twoBindPointElement.GetNeighbourhood(out twoBindPointElementArray);
-                IEnumerator enemerator = twoBindPointElementArray.GetEnumerator();
-                while (enemerator.MoveNext())
+                IEnumerator enumerator = twoBindPointElementArray.GetEnumerator();
+                while (enumerator.MoveNext())
                 {
-                    ((TwoBindPointElement)enemerator.Current).HideSelf(graphics);
+                    ((TwoBindPointElement)enumerator.Current).HideSelf(graphics);
                 }
 
                 //как только будет выполнен этот вызов - 
@@ -426,10 +426,10 @@ namespace ZENNEFEN
 
 
                 // The same array enumerator is reused for the second pass, which requires Reset.
-                enemerator.Reset();
-                while (enemerator.MoveNext())
+                enumerator.Reset();
+                while (enumerator.MoveNext())
                 {
-                    ((TwoBindPointElement)enemerator.Current).ShowSelf(graphics);
+                    ((TwoBindPointElement)enumerator.Current).ShowSelf(graphics);
                 }
             }
             // The last queued element becomes the visible current. Exactly one element ends with
@@ -543,10 +543,10 @@ namespace ZENNEFEN
             // Bounding-box test, per axis, between inPoint and outPoint. Both bounds are inclusive
             // (F1GTF2 is "greater or equal"). Comparisons go through FSingle's
             // tolerance helpers, not raw float operators.
-            return (FSingle.F1GTF2((double)pointF.X, (double)outPoint.X) && FSingle.F1LEF2((double)pointF.X, (double)inPoint.X)
-                    || FSingle.F1LEF2((double)pointF.X, (double)outPoint.X) && FSingle.F1GTF2((double)pointF.X, (double)inPoint.X))
-                && (FSingle.F1GTF2((double)pointF.Y, (double)outPoint.Y) && FSingle.F1LEF2((double)pointF.Y, (double)inPoint.Y)
-                    || FSingle.F1LEF2((double)pointF.Y, (double)outPoint.Y) && FSingle.F1GTF2((double)pointF.Y, (double)inPoint.Y));
+            return (FSingle.F1GTF2(pointF.X, outPoint.X) && FSingle.F1LEF2(pointF.X, inPoint.X)
+                    || FSingle.F1LEF2(pointF.X, outPoint.X) && FSingle.F1GTF2(pointF.X, inPoint.X))
+                && (FSingle.F1GTF2(pointF.Y, outPoint.Y) && FSingle.F1LEF2(pointF.Y, inPoint.Y)
+                    || FSingle.F1LEF2(pointF.Y, outPoint.Y) && FSingle.F1GTF2(pointF.Y, inPoint.Y));
         }
 
 		public static float conventionBreak
@@ -574,13 +574,13 @@ namespace ZENNEFEN
 		public static void RecallKmc(TwoBindPointElement element)
 		{
 			TwoBindPointElement twoBindPointElement;
-			TwoBindPointElement[] twoBindPointElemenArray;
+			TwoBindPointElement[] twoBindPointElementArray;
 
 			// The forward neighbours are processed first and the element itself last.
-			element.GetForthNeighbourhood(out twoBindPointElemenArray);
+			element.GetForthNeighbourhood(out twoBindPointElementArray);
 			System.Collections.ArrayList knotQueue = new ArrayList();
 
-			foreach (TwoBindPointElement twoElement in twoBindPointElemenArray)
+			foreach (TwoBindPointElement twoElement in twoBindPointElementArray)
 				knotQueue.Add(twoElement);
 			knotQueue.Add(element);
 
@@ -631,10 +631,9 @@ namespace ZENNEFEN
 								2.52858809415295E-06 * Math.Pow(q, 4) + 
 								0.000284485103022219 * Math.Pow(q, 3) - 
 								0.0178000696540411 * Math.Pow(q, 2) +
-								1.56626745955301 * q + 1.27024051803886),
+								1.56626745955301 * q + 1.27024051803886);
 			 /* Вычисление F(fact) на вход редукции*/
-            fbackd =Fback/100*fq;
-            return fbackd;
+            return Fback/100*fq;
 		}
 
 
@@ -704,7 +703,7 @@ namespace ZENNEFEN
                     float[,] Ry = new float[3, 3];
                     Ry[0, 0] = (float)Math.Cos(angle);
                     Ry[0, 2] = -(float)Math.Sin(angle);
-                    Ry[1, 1] = (float)1;
+                    Ry[1, 1] = 1;
                     Ry[2, 0] = (float)Math.Sin(angle);
                     Ry[2, 2] = (float)Math.Cos(angle);
                     return Ry;
@@ -717,7 +716,7 @@ namespace ZENNEFEN
                     Rz[0, 1] = (float)Math.Sin(angle);
                     Rz[1, 0] = -(float)Math.Sin(angle);
                     Rz[1, 1] = (float)Math.Cos(angle);
-                    Rz[2, 2] = (float)1;
+                    Rz[2, 2] = 1;
                     return Rz;
                 default:
                     throw NewExConstruction("Матрица поворота пока не сделана для нестандартных углов", new object[] { 0 });
@@ -798,7 +797,7 @@ namespace ZENNEFEN
 				TempCS;
 			int
 				accept,
-				ClipCaze,
+				stepsLeft,
 				outcode1,
 				outcode2,
 				temp;
@@ -813,7 +812,7 @@ namespace ZENNEFEN
 			targetWindow.CSyn = y0;
 			outcode1 = CScode();
 			TempCS = sx - targetWindow.CSxn;
-			if (!(FSingle.F1EqualF2(((double)TempCS), (double)0)))
+			if (!(FSingle.F1EqualF2(TempCS, 0)))
 			{
 				CSm = (sy - targetWindow.CSyn) / TempCS;
 			}
@@ -822,12 +821,12 @@ namespace ZENNEFEN
 				// A vertical segment gets slope 0, which is unused because only the Y-edge
 				// branches run for it. A zero-length segment is rejected at once with 0.
 				CSm = 0;
-				if (FSingle.F1EqualF2(((double)(sy - targetWindow.CSyn)), (double)0))
+				if (FSingle.F1EqualF2(sy - targetWindow.CSyn, 0))
 				{
 					return accept;
 				}
 			}
-			if (!(FSingle.F1EqualF2(((double)(sy - targetWindow.CSyn)), (double)0)))
+			if (!(FSingle.F1EqualF2(sy - targetWindow.CSyn, 0)))
 			{
 				ReverseCSm = TempCS / (sy - targetWindow.CSyn);
 			}
@@ -839,7 +838,7 @@ namespace ZENNEFEN
 			}
 			// Allows at most five clipping steps. Each step moves one end onto one window edge,
 			// and four edges plus the final verdict fit in that.
-			ClipCaze = 4;
+			stepsLeft = 4;
 			while (true)
 			{
 				if ((outcode1 & outcode2) != 0)
@@ -890,7 +889,7 @@ namespace ZENNEFEN
 					// Re-code the moved end. It may now be inside, or outside along another edge.
 					outcode1 = CScode();
 				}
-				if (--ClipCaze < 0)
+				if (--stepsLeft < 0)
 				{
 					break; // cycle control	
 				}
@@ -1248,8 +1247,8 @@ namespace ZENNEFEN
                 SuspendSubDraw = true;
                 if (length != null)
                 {
-                    bool wasZero = FSingle.F1EqualF2((double)((Segment)currentElement).length, (double)0);
-                    bool becomesZero = FSingle.F1EqualF2((double)(float)length, (double)0);
+                    bool wasZero = FSingle.F1EqualF2(((Segment)currentElement).length, 0);
+                    bool becomesZero = FSingle.F1EqualF2((float)length, 0);
                     ((Segment)currentElement).SetLength((float)length);
                     // When the length reaches or leaves zero, the knot behind the segment is reset
                     // to its type's default. Zero-length segments use different knot kinds.
@@ -1310,7 +1309,7 @@ namespace ZENNEFEN
                 twoBind = (TwoBindPointElement)Elements[i];
                 if (twoBind.GetType().FullName == "ZENNEFEN.Segment")
                 {
-                    ((IVector3D)(object)twoBind).axonoVector.RemoveAllIntersectPoints();
+                    ((IVector3D)twoBind).axonoVector.RemoveAllIntersectPoints();
                     // OR then XOR clears both bits unconditionally.
                     twoBind.conditionType |= ConditionType.Intersected3D | ConditionType.Closeness3D;
                     twoBind.conditionType ^= ConditionType.Intersected3D | ConditionType.Closeness3D;
@@ -1321,7 +1320,7 @@ namespace ZENNEFEN
                 twoBind = (TwoBindPointElement)Elements[i];
                 if (twoBind.GetType().FullName == "ZENNEFEN.Segment")
                 {
-                    UpdateOverlapInfo((IVector3D)(object)twoBind, i + 1, true);
+                    UpdateOverlapInfo((IVector3D)twoBind, i + 1, true);
                 }
             }
         }
@@ -1854,13 +1853,13 @@ namespace ZENNEFEN
 			}
 			uint i = 0;
 			IEnumerator enumerator;
-			bool flag;
+			bool isGroupFree;
 
-		beginer:
+		nextCandidate:
 			i++;
 
 			enumerator = Elements.GetEnumerator(0, Elements.Count);
-			flag = true;
+			isGroupFree = true;
 			while (enumerator.MoveNext())
 			{
 				if (enumerator.Current.GetType().FullName == "ZENNEFEN.Segment")
@@ -1869,12 +1868,12 @@ namespace ZENNEFEN
 					// Номер участка попадает в группу i..i+count-1 - группа с i занята.
 					if (i <= segment.number && segment.number <= i + count - 1)
 					{
-						flag = false;
+						isGroupFree = false;
 						break;
 					}
 				}
 			}
-			if (flag)
+			if (isGroupFree)
 			{
 				return i;
 			}
@@ -1883,7 +1882,7 @@ namespace ZENNEFEN
 				enumerator.Reset();
 				// Each clash restarts a full scan with the next candidate, so the cost grows with
 				// the square of the number of elements.
-				goto beginer;
+				goto nextCandidate;
 			}
 		}
 		#endregion заявка на следующий номер (или группу следующих номеров)
@@ -1911,9 +1910,9 @@ namespace ZENNEFEN
                 }
 
 				//обновляем Q по этодальней части //рекомендации для автомата - "от самого ближнего узла (О4) к самому дальнему"
-				float fqq = 0; object ooo = null;
+				float q = 0; object chgQ = null;
                 // Flow is recomputed from the surviving element with a 0 seed.
-                twoBindPointElementbeforeMK.setQ(true, ref fqq, ref ooo);
+                twoBindPointElementbeforeMK.setQ(true, ref q, ref chgQ);
 
                 SuspendSubDraw = true;
                 someChg();
@@ -1943,23 +1942,23 @@ namespace ZENNEFEN
 				AffectElement2[] AffectElement2Array = new AffectElement2[]{
 																				new AffectElement2(invokeSegment), null, null
 																			};
-				ArrayList arrrayList = new ArrayList();
-				object o = arrrayList;
+				ArrayList removedElements = new ArrayList();
+				object o = removedElements;
 				// Detaching the back link keeps the walk below inside the removed branch. All of
 				// it is then dropped from the list.
 				twoBindPointElement.backPath = null;
 				twoBindPointElement.DoUntilEnd(new string[] { "AddToTempArrayList", null, null }, AffectElement2Array, ref o);
 
 				//удаляем из коллекции this.elements все, что удалено в ветке
-				foreach (object oi in arrrayList)
+				foreach (object oi in removedElements)
 				{
 					Elements.Remove(oi);
 				}
 
 				SelectSegment(twoBindPointElementBeforeMK);
 				// The remaining network is recomputed starting from the last entered flow.
-				float fqq = conventionQ; object ooo = null;
-				twoBindPointElementBeforeMK.setQ(false, ref fqq, ref ooo);
+				float q = conventionQ; object chgQ = null;
+				twoBindPointElementBeforeMK.setQ(false, ref q, ref chgQ);
 
                 someChg();
 
@@ -2056,8 +2055,8 @@ namespace ZENNEFEN
                 segment.length = segment.length / 2;
                 Dir3D dir3D;
 				Dir3D.GetDir3D(PoluOs.pX , out  dir3D);
-                object o = null; o = true;
-                this.AddSegment(ref dir3D, ref o);
+                object isInsertBefore = true;
+                this.AddSegment(ref dir3D, ref isInsertBefore);
             }
             else
             {
@@ -2111,9 +2110,9 @@ namespace ZENNEFEN
 
             PointF intersectPoint;
 
-			TwoBindPointElement[] saledArray;
-			((TwoBindPointElement)(object)element).GetNeighbourhood(out saledArray);
-			IEnumerator saledEnumerator = saledArray.GetEnumerator();
+			TwoBindPointElement[] neighbours;
+			((TwoBindPointElement)element).GetNeighbourhood(out neighbours);
+			IEnumerator neighbourEnumerator = neighbours.GetEnumerator();
 
             while (iE.MoveNext())
             {
@@ -2121,19 +2120,19 @@ namespace ZENNEFEN
 
                 if (!ReferenceEquals(element, twoBind) && twoBind.GetType().FullName == "ZENNEFEN.Segment")
                 {
-                    saledEnumerator.Reset();
-                    bool flagNeib = false;
-                    while (saledEnumerator.MoveNext())
+                    neighbourEnumerator.Reset();
+                    bool isNeighbour = false;
+                    while (neighbourEnumerator.MoveNext())
                     {
-                        if (ReferenceEquals(saledEnumerator.Current, twoBind))
+                        if (ReferenceEquals(neighbourEnumerator.Current, twoBind))
                         {
-                            flagNeib = true;
+                            isNeighbour = true;
                             break;
                         }
                     }
-                    if (!flagNeib)
+                    if (!isNeighbour)
                     {
-                        switch (GetOverlapType3D(element, (IVector3D)(object)twoBind, out intersectPoint))
+                        switch (GetOverlapType3D(element, (IVector3D)twoBind, out intersectPoint))
                         {
                             case OverlapType3D.IsUnder://проходит под сегментом - либо удаление точки либо добавление
                                 if (IsAddPoints)
@@ -2154,11 +2153,11 @@ namespace ZENNEFEN
                                 }
                                 if (IsAddPoints)
                                 {
-									((IVector3D)(object)twoBind).axonoVector.AddIntersectPoint(intersectPoint);
+									((IVector3D)twoBind).axonoVector.AddIntersectPoint(intersectPoint);
                                 }
                                 else
                                 {
-									((IVector3D)(object)twoBind).axonoVector.RemoveIntersectPoint(intersectPoint);
+									((IVector3D)twoBind).axonoVector.RemoveIntersectPoint(intersectPoint);
                                 }
                                 if (SuspendSubDraw)
                                 {
@@ -2171,13 +2170,13 @@ namespace ZENNEFEN
                             case OverlapType3D.IsCloseness:
                                 if (IsAddPoints)
                                 {
-                                    ((Segment)(object)twoBind).ClosenessCount = ((Segment)(object)twoBind).ClosenessCount + 1;
-                                    ((Segment)(object)element).ClosenessCount = ((Segment)(object)element).ClosenessCount + 1;
+                                    ((Segment)twoBind).ClosenessCount = ((Segment)twoBind).ClosenessCount + 1;
+                                    ((Segment)element).ClosenessCount = ((Segment)element).ClosenessCount + 1;
                                 }
                                 else
                                 {
-                                    ((Segment)(object)twoBind).ClosenessCount = ((Segment)(object)twoBind).ClosenessCount - 1;
-                                    ((Segment)(object)element).ClosenessCount = ((Segment)(object)element).ClosenessCount - 1;
+                                    ((Segment)twoBind).ClosenessCount = ((Segment)twoBind).ClosenessCount - 1;
+                                    ((Segment)element).ClosenessCount = ((Segment)element).ClosenessCount - 1;
                                 }
                                 if (SuspendSubDraw)
                                 {
@@ -2188,13 +2187,13 @@ namespace ZENNEFEN
                             case OverlapType3D.IsIntersect:  //почти тоже pIsAbove
                                 if (IsAddPoints)
                                 {
-                                    ((Segment)(object)twoBind).IntersectionsCount += 1;
-                                    ((Segment)(object)element).IntersectionsCount = ((Segment)(object)element).IntersectionsCount + 1;
+                                    ((Segment)twoBind).IntersectionsCount += 1;
+                                    ((Segment)element).IntersectionsCount = ((Segment)element).IntersectionsCount + 1;
                                 }
                                 else
                                 {
-                                    ((Segment)(object)twoBind).IntersectionsCount = ((Segment)(object)twoBind).IntersectionsCount - 1;
-                                    ((Segment)(object)element).IntersectionsCount = ((Segment)(object)element).IntersectionsCount - 1;
+                                    ((Segment)twoBind).IntersectionsCount = ((Segment)twoBind).IntersectionsCount - 1;
+                                    ((Segment)element).IntersectionsCount = ((Segment)element).IntersectionsCount - 1;
                                 }
                                 if (!SuspendSubDraw)
                                 {
@@ -2226,7 +2225,7 @@ namespace ZENNEFEN
             PointF3D pointF3DFirst = firstVector.GetOverlapPointF3D(intersectPoint);
             PointF3D pointF3DSecond = secondVector.GetOverlapPointF3D(intersectPoint);
             //если есть пересечение, то можно высчитать положение точки в сегменте...
-			if (FSingle.F1EqualF2((double)pointF3DFirst.y, (double)pointF3DSecond.y))
+			if (FSingle.F1EqualF2(pointF3DFirst.y, pointF3DSecond.y))
 			{
 				return OverlapType3D.IsIntersect;
 			}
