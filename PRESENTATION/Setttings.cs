@@ -913,7 +913,7 @@ namespace PRESENTATION {
 		private void btOkContinue_Click(object sender, System.EventArgs e) {
 			btAccept.Enabled=false;btOk.Enabled=false;button1.Enabled=false;
 			InMemDataSet2CommonUse();
-			Chief.sVent.PrepeareV(1);//calculate depend of velocity limits, just to update common length
+			Chief.sVent.PrepareV(1);//calculate depend of velocity limits, just to update common length
 			btAccept.Enabled=true;button1.Enabled=true;
 		}
 

@@ -1698,7 +1698,7 @@ namespace ZENNEFEN
         private void subDraw(Graphics graphics, ref TwoBindPointElement[] rays, ref Color[] colors,
 			ref PointF3D startPointF3D, bool dirOpposite, ref ExtenceF fragmentExtence, ListDictionary listDictionary, bool isCurrent)
         {
-            Array arrayName;
+            Array group;
             Pen pen;
 
             float width = 0.3f;
@@ -1713,7 +1713,7 @@ namespace ZENNEFEN
             {
 				// Every ray starts at the same point, so several rays fan out from one spot.
 				tPointF3D = startPointF3D;
-                rays[iy].GetGroup(out arrayName);
+                rays[iy].GetGroup(out group);
 
 				if(dirOpposite){
 					firstCast = new FirstCast(this.firstCastR);
@@ -1727,10 +1727,10 @@ namespace ZENNEFEN
 
 
                 // lev counts positions from 1 and is passed to DrawInGroup as the level.
-                for (int ik = firstCast.Invoke(arrayName), lev=1; secondCast.Invoke(arrayName, ik); thirdCast.Invoke(ref ik), lev++)
+                for (int ik = firstCast.Invoke(group), lev=1; secondCast.Invoke(group, ik); thirdCast.Invoke(ref ik), lev++)
                 {
                     dir3D = dirOpposite? rays[iy].dir3D.opposite : rays[iy].dir3D;
-                    if (arrayName.GetValue(ik) == null)
+                    if (group.GetValue(ik) == null)
                     {
                         // Empty slots create a pen but draw nothing. colors must have at least as
                         // many entries as the group has slots.
@@ -1739,7 +1739,7 @@ namespace ZENNEFEN
                     else
                     {
                         pen = new Pen(colors[ik], width);                            
-                        ((IConnect)arrayName.GetValue(ik)).DrawInGroup(graphics,  ref tPointF3D, dir3D, 
+                        ((IConnect)group.GetValue(ik)).DrawInGroup(graphics,  ref tPointF3D, dir3D, 
 							pen, ref fragmentExtence, isCurrent, lev, true);
                     }
                     pen.Dispose();
@@ -2319,23 +2319,23 @@ namespace ZENNEFEN
         /// </summary>
         private void DefineMinMaxF(TwoBindPointElement twoBindPointElement)
         {
-            int NumberZamenaVentilator_ = 1;
-            int NumberVentilator_;
+            int gateNumber = 1;
+            int ventilatorNumber;
             if (this.ventilator.pathP.forthTwoBind != null)
             {
-                NumberVentilator_ = this.ventilator.pathP.forthTwoBind.VNumber;
+                ventilatorNumber = this.ventilator.pathP.forthTwoBind.VNumber;
             }
             else
             {
-                NumberVentilator_ = 1;
+                ventilatorNumber = 1;
             }
 
             // зона неизвестного пока намерения по заданию скоростей
             VKoef[] arrayVkoefs =  new VKoef[]{
 				new VKoef(MyConfig.Instance.VOtherGateFrom, MyConfig.Instance.VOtherVentilatorFrom,
-				NumberZamenaVentilator_, NumberVentilator_, 1),
+				gateNumber, ventilatorNumber, 1),
 				new VKoef(MyConfig.Instance.VOtherGateTo, MyConfig.Instance.VOtherVentilatorTo,
-				NumberZamenaVentilator_, NumberVentilator_, 1)
+				gateNumber, ventilatorNumber, 1)
 			};
 
             AffectElement2[] AffectElement2Array = new AffectElement2[]{
@@ -2522,30 +2522,30 @@ namespace ZENNEFEN
 				null,
 				null
 			};
-			string[] strArr = new string[] { "SummDisbalance", "RatingSummDisbalance", "Count", "SMaterial" };
-			for (int i = 0; i < strArr.Length; i++)
+			string[] keys = new string[] { "SummDisbalance", "RatingSummDisbalance", "Count", "SMaterial" };
+			for (int i = 0; i < keys.Length; i++)
 			{
-				listDictionary[strArr[i]] = (float)0;
+				listDictionary[keys[i]] = (float)0;
 			}
 
 			startKnot.DoUntilEnd(new string[] { "Stat", null, null }, AffectElement2Array, ref o);
 
-			float[] flArr = new float[strArr.Length];
-			for (int i = 0; i < strArr.Length; i++)
+			float[] totals = new float[keys.Length];
+			for (int i = 0; i < keys.Length; i++)
 			{
-				object oi = listDictionary[strArr[i]];
-				flArr[i] = (oi != null) ? (float)oi : 0;
+				object oi = listDictionary[keys[i]];
+				totals[i] = (oi != null) ? (float)oi : 0;
 			}
 			CtrlUser.Instance.RaiseStatusMessageOccur(string.Format(
 				"Условная общая невязка: {0}, оценочная невязка: {1}, количество неувязанных тройников: {2}",
-				flArr[0].ToString("0", MyConfig.numberFormatInfo),
-				flArr[1].ToString("0", MyConfig.numberFormatInfo),
-				flArr[2].ToString("0", MyConfig.numberFormatInfo)
+				totals[0].ToString("0", MyConfig.numberFormatInfo),
+				totals[1].ToString("0", MyConfig.numberFormatInfo),
+				totals[2].ToString("0", MyConfig.numberFormatInfo)
 				)
 			);
             CtrlUser.Instance.RaiseStatusMessageOccur(string.Format(
 				"Площадь воздуховодов, м2 {0}",
-				(flArr[3]/1000).ToString("0", MyConfig.numberFormatInfo)
+				(totals[3]/1000).ToString("0", MyConfig.numberFormatInfo)
 				)
 			);
  
@@ -2597,7 +2597,7 @@ namespace ZENNEFEN
 		/// maximum sections. CalcType 1 starts at the ventilator and 2 at the current element. The
 		/// Calculate flag is cleared even on error.
 		/// </summary>
-		public bool PrepeareV(int CalcType)
+		public bool PrepareV(int CalcType)
 		{
 			bool isNotErrors = false;
 
@@ -2703,9 +2703,9 @@ namespace ZENNEFEN
 					break;
 			}
 			PRESENTATION.Chief.IsStatusBlink = false;
-			bool battleEnd = false;
+			bool isBalanced = false;
 
-            if (this.PrepeareV(CalcType))
+            if (this.PrepareV(CalcType))
             {
                 try
                 {
@@ -2735,17 +2735,17 @@ namespace ZENNEFEN
                     // Pass 0 picks minimum sections, pass 1 maximum sections on loaded branches,
                     // and passes 2 to BalancePassCount-1 optimize. Each pass is followed by a
                     // plain calculation and statistics.
-                    battleEnd = startKnot.Balance(0, true, ref worseKnot);
+                    isBalanced = startKnot.Balance(0, true, ref worseKnot);
                     this.SimpleCalc(0, elementToCalc);
 
 
-                    if (battleEnd)
+                    if (isBalanced)
                     {
                         if (SVent.BalancePassCount - 1 != 0)
                         {
                             _Stat(0, startKnot);
                             CtrlUser.Instance.RaiseStatusMessageOccur("Установка максимально-возможного сечения на наиболее нагруженные ветки");
-                            battleEnd = startKnot.Balance(1, true, ref worseKnot);
+                            isBalanced = startKnot.Balance(1, true, ref worseKnot);
                             this.SimpleCalc(1, elementToCalc);
                             _Stat(1, startKnot);
                             if (SVent.BalancePassCount - 1 != 1)
@@ -2754,7 +2754,7 @@ namespace ZENNEFEN
                                 {
                                     CtrlUser.Instance.RaiseStatusMessageOccur(string.Format(
                                         "Установка оптимальных сечений, осталось проходов {0}", SVent.BalancePassCount - i));
-                                    battleEnd = startKnot.Balance(i, true, ref worseKnot);
+                                    isBalanced = startKnot.Balance(i, true, ref worseKnot);
                                     this.SimpleCalc(i, elementToCalc);
                                     _Stat(i, startKnot);
                                 }
@@ -2762,7 +2762,7 @@ namespace ZENNEFEN
                         }
                     }
 
-                    if (battleEnd)
+                    if (isBalanced)
                     {
                         SelectSegmentAndFresh(keepCurrentElement);
                         CtrlUser.Instance.RaiseStatusMessageOccur("Расчет закончен успешно");
@@ -2805,15 +2805,15 @@ namespace ZENNEFEN
             timer["Usual"] = System.DateTime.Now.Ticks - (long)timer["Usual"];
             timer["SummUsual"] = (long)timer["SummUsual"] + (long)timer["Usual"];
 
-			return battleEnd;
+			return isBalanced;
 		}
 		
 
 		public void SimpleCalc2()
 		{
-            float k=0;
-            Object p=null;
-            this.ventilator.setQ(false, ref k, ref p);
+            float q=0;
+            Object chgQ=null;
+            this.ventilator.setQ(false, ref q, ref chgQ);
             
             this.SimpleCalc(0, ventilator);
 		}
@@ -3107,13 +3107,13 @@ namespace ZENNEFEN
 			SystemType systemType = selectedSystemType;
 			TwoBindPointElement twoBindPointElement = null;
 			TwoBindPointElement twoBindPointElementused = null;
-			int num  = 0, num2 = 0;
-            float f, f2, scale_ = 0f;
+			int currentNumber  = 0, currentSubNumber = 0;
+            float originX, originY, scale = 0f;
 			bool flagVentilatorInfo = false;
 			PointF pointF;
 			Knot knotLast = null;
 
-    		Stack knotHiris = new Stack(10);
+    		Stack openBranches = new Stack(10);
 
 			// Only significant whitespace is reported. Whitespace nodes are ignored below.
 			xmlReader.WhitespaceHandling = WhitespaceHandling.Significant;
@@ -3138,11 +3138,11 @@ namespace ZENNEFEN
 								{
 									if (xmlReader.MoveToAttribute("number"))
 									{
-										num = Convert.ToInt32(xmlReader.Value);
+										currentNumber = Convert.ToInt32(xmlReader.Value);
 									}
 									if (xmlReader.MoveToAttribute("subNumber"))
 									{
-										num2 = Convert.ToInt32(xmlReader.Value);
+										currentSubNumber = Convert.ToInt32(xmlReader.Value);
 									}
 								}
 								break;
@@ -3151,23 +3151,23 @@ namespace ZENNEFEN
                                 {
                                     break;
                                 }
-                                f = 0f; f2 = 0f;
+                                originX = 0f; originY = 0f;
                                 try
                                 {
                                     if (xmlReader.MoveToAttribute("Scale"))
                                     {
-                                        scale_ = Convert.ToSingle(xmlReader.Value, PRESENTATION.Chief.numberFormatInfo);
+                                        scale = Convert.ToSingle(xmlReader.Value, PRESENTATION.Chief.numberFormatInfo);
                                     }
                                     if (xmlReader.MoveToAttribute("OriginX"))
                                     {
-                                        f = Convert.ToSingle(xmlReader.Value, PRESENTATION.Chief.numberFormatInfo);
+                                        originX = Convert.ToSingle(xmlReader.Value, PRESENTATION.Chief.numberFormatInfo);
                                     }
                                     if (xmlReader.MoveToAttribute("OriginY"))
                                     {
-                                        f2 = Convert.ToSingle(xmlReader.Value, PRESENTATION.Chief.numberFormatInfo);
+                                        originY = Convert.ToSingle(xmlReader.Value, PRESENTATION.Chief.numberFormatInfo);
                                     }
-                                    pointF = new PointF(f, f2);
-                                    currentView = new object[] { scale_, f, f2 };
+                                    pointF = new PointF(originX, originY);
+                                    currentView = new object[] { scale, originX, originY };
                                 }
                                 catch
                                 {
@@ -3196,7 +3196,7 @@ namespace ZENNEFEN
 										switch (knotConvention_)
 										{
 											case "AnyBranch" :
-												knotHiris.Push(knotLast);
+												openBranches.Push(knotLast);
                                                 break;
 											case "Branch":
 												knotLast = new Branch(xmlReader, xmlReader.Value);
@@ -3234,9 +3234,9 @@ namespace ZENNEFEN
 											// current element is selected, then coordinates,
 											// overlaps and values are rebuilt. A Gate inside a
 											// branch resumes at the pushed branch knot.
-											if (knotHiris.Count == 0)
+											if (openBranches.Count == 0)
 											{
-                                                twoBindPointElementused = FindSegmentByNum(num, num2);
+                                                twoBindPointElementused = FindSegmentByNum(currentNumber, currentSubNumber);
                                                 if (twoBindPointElementused == null)
                                                 {
                                                     twoBindPointElementused = ventilator;
@@ -3248,7 +3248,7 @@ namespace ZENNEFEN
                                             }
 											else
 											{
-												knotLast = knotHiris.Pop() as Knot;
+												knotLast = openBranches.Pop() as Knot;
 											}
 										}
 									}
@@ -3341,21 +3341,21 @@ namespace ZENNEFEN
 		public static void ReadXml__(XmlTextReader xmlReader, TwoBindPointElement twoBindPointElement)
 		{
 			// The reader is left positioned on the attribute it read last.
-			uint num, num2, num3;
+			uint d, b, h;
 			string localname;
 			switch (localname = xmlReader.Name)
 			{
 				case "CutOutD":
 					xmlReader.MoveToAttribute("D");
-					num = Convert.ToUInt32(xmlReader.Value);
-					twoBindPointElement.cutOut = new CutOut(0, 0, (uint)num, true);
+					d = Convert.ToUInt32(xmlReader.Value);
+					twoBindPointElement.cutOut = new CutOut(0, 0, d, true);
 					break;
 				case "CutOutBxH":
 					xmlReader.MoveToAttribute("B");
-					num2 = Convert.ToUInt32(xmlReader.Value);
+					b = Convert.ToUInt32(xmlReader.Value);
 					xmlReader.MoveToAttribute("H");
-					num3 = Convert.ToUInt32(xmlReader.Value);
-					twoBindPointElement.cutOut = new CutOut((uint)num2, (uint)num3, 0, false);
+					h = Convert.ToUInt32(xmlReader.Value);
+					twoBindPointElement.cutOut = new CutOut(b, h, 0, false);
 					break;
 				case "Dir3D":
 					twoBindPointElement.dir3D = new Dir3D(xmlReader);
@@ -3541,7 +3541,7 @@ namespace ZENNEFEN
 				null
 			};
             SystemType systemType = SVent.selectedSystemType;
-            TwoBindPointElement tBind = currentElement;
+            TwoBindPointElement keepCurrentElement = currentElement;
             for (int i2 = 0; i2 <= 1; i2++)
             {
                 switch (i2)
@@ -3585,7 +3585,7 @@ namespace ZENNEFEN
                 xmlWriter.WriteEndElement();
             }
             this.systemType = systemType;
-            SelectSegmentAndFresh(tBind);
+            SelectSegmentAndFresh(keepCurrentElement);
         }
 		#endregion сохранение сохранения
 
@@ -3612,7 +3612,7 @@ namespace ZENNEFEN
 			_MaterialID = MaterialID; _isCircle = isCircle;
 
 			_CutOutList = new ArrayList();
-			foreach(System.Data.DataRow dr in PRESENTATION.Chief.Instance.materialsHolder.GetD_Or_BH((int)MaterialID,isCircle)){
+			foreach(System.Data.DataRow dr in PRESENTATION.Chief.Instance.materialsHolder.GetD_Or_BH(MaterialID,isCircle)){
 				CutOut ctOut;
 				if (isCircle){
 					ctOut = new CutOut(0, 0, (uint)dr["D"], isCircle);
@@ -3718,7 +3718,7 @@ namespace ZENNEFEN
 				new AffectElement2(invokeKnot), new AffectElement2(invokeKnot), new AffectElement2(invokeKnot)
 			};
 			CutOut cutOut2;
-			ArrayList arrayListCutOut = GetCutOutList((int)MaterialID, isCircle);
+			ArrayList arrayListCutOut = GetCutOutList(MaterialID, isCircle);
 			System.Collections.Specialized.ListDictionary ListDictionary = new System.Collections.Specialized.ListDictionary();
 			ArrayList arrayListResult = new ArrayList();
 
