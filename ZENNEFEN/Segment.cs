@@ -151,7 +151,7 @@ namespace ZENNEFEN
 
             string parseFault = "";
             string s;
-            float value, value2;
+            float value, specificLoss;
 
             s = "t";
             value = Convert.ToSingle(fg["t"]);
@@ -169,7 +169,7 @@ namespace ZENNEFEN
 
             // Starts as NaN, so when neither "Lambda" nor "R" is present the friction loss RL
             // computed below comes out NaN.
-            value2 = float.NaN;
+            specificLoss = float.NaN;
             // "Lambda" takes precedence over "R" when the parameter set holds both.
             if (fg.Contains("Lambda"))
             {
@@ -178,7 +178,7 @@ namespace ZENNEFEN
                 if (float.IsNaN(value))
                     parseFault += (parseFault == "" ? "" : ",") + s;
                 else
-                    value2 = value * _sqrVrodiv2 * 1000f / cutOut.Dg(); 
+                    specificLoss = value * _sqrVrodiv2 * 1000f / cutOut.Dg(); 
             }
             else if (fg.Contains("R"))
             {
@@ -187,7 +187,7 @@ namespace ZENNEFEN
                 if (float.IsNaN(value))
                     parseFault += (parseFault == "" ? "" : ",") + s;
                 else
-                    value2 = value;
+                    specificLoss = value;
             } 
 
             s = "n";
@@ -202,7 +202,7 @@ namespace ZENNEFEN
 
             // Friction loss over the whole length: coefficient n times length times specific loss;
             // NaN in any factor makes it NaN.
-            _RL = _n * length * value2;
+            _RL = _n * length * specificLoss;
              
             return fg;
 
@@ -268,8 +268,7 @@ namespace ZENNEFEN
 
             // A zero-length segment stands for a side opening (bulkhead), and its area comes from
             // the next knot's speed instead of from the duct itself.
-            bool test1 = CommonUse.FSingle.F1EqualF2(length, 0.0);
-            if (test1)
+            if (CommonUse.FSingle.F1EqualF2(length, 0.0))
             {
                 _Vfact = float.NaN;
                 _n = float.NaN;
@@ -370,7 +369,7 @@ namespace ZENNEFEN
             if (newSegment == null)
             {
                 newSegment = new Segment(ref dir3D, cutOut, materialID, pt, q, l); 
-                ((Segment)newSegment).TwoBindID = Chief.Instance.oddsHolder.getDefaultID("Segment");
+                newSegment.TwoBindID = Chief.Instance.oddsHolder.getDefaultID("Segment");
                 Knot knot = new Gate();
                 newSegment.CallConnectPrev(knot, null);
                 knot.resetWhoIsID(Chief.Instance.knotsHolder.getDefaultID(knot.knotConvention().ToString()));
@@ -422,19 +421,19 @@ namespace ZENNEFEN
              point2,
              inPoint_,
              outPoint_;
-            double t2; 
-            double roteV = Math.PI / 12d;
+            double backAngle; 
+            double headAngle = Math.PI / 12d;
 
             // Angle from the tip back toward the start; the two arrowhead strokes sit ±15° (π/12)
             // around it with a length of one unit.
-            t2 = Math.Atan2(inPoint.Y - outPoint.Y, inPoint.X - outPoint.X);
+            backAngle = Math.Atan2(inPoint.Y - outPoint.Y, inPoint.X - outPoint.X);
             point1 = new PointF(
-                outPoint.X + (float)Math.Cos(t2 + roteV),
-                component.outPoint.Y + (float)Math.Sin(t2 + roteV)
+                outPoint.X + (float)Math.Cos(backAngle + headAngle),
+                component.outPoint.Y + (float)Math.Sin(backAngle + headAngle)
                 );
             point2 = new PointF(
-                outPoint.X + (float)Math.Cos(t2 - roteV),
-                component.outPoint.Y + (float)Math.Sin(t2 - roteV)
+                outPoint.X + (float)Math.Cos(backAngle - headAngle),
+                component.outPoint.Y + (float)Math.Sin(backAngle - headAngle)
                 );
 
             inPoint_ = component.outPoint;
@@ -613,7 +612,7 @@ namespace ZENNEFEN
         public PointF3D GetOverlapPointF3D(PointF intersectPoint)
         {
 
-            float f = ((float)length) / 2;
+            float f = length / 2;
             PointF3D pt;
             float lengthDifference;
             float inc = f;
@@ -622,15 +621,14 @@ namespace ZENNEFEN
             {
                 // Steps back from the output end by f along the direction.
                 pt = new PointF3D(-f * dir3D.x + outPointF3D.x, -f * dir3D.y + outPointF3D.y, -f * dir3D.z + outPointF3D.z);
-                PointF _inPoint = SVent.ConvertPointF3DTo2D(pt),
-                     _intersectPoint = intersectPoint;
+                PointF projectedPoint = SVent.ConvertPointF3DTo2D(pt);
                  
                 lengthDifference =
                   (float)(
                   Math.Sqrt(
-                  Math.Pow(_inPoint.X - outPoint.X, 2) + Math.Pow(_inPoint.Y - outPoint.Y, 2)) -
+                  Math.Pow(projectedPoint.X - outPoint.X, 2) + Math.Pow(projectedPoint.Y - outPoint.Y, 2)) -
                   Math.Sqrt(
-                  Math.Pow(_intersectPoint.X - outPoint.X, 2) + Math.Pow(_intersectPoint.Y - outPoint.Y, 2))
+                  Math.Pow(intersectPoint.X - outPoint.X, 2) + Math.Pow(intersectPoint.Y - outPoint.Y, 2))
                   );
                 if (lengthDifference < -convention)
                 {
@@ -857,8 +855,7 @@ namespace ZENNEFEN
             xmlReader.MoveToElement();
             while (xmlReader.Read())
             {
-                XmlNodeType nType = xmlReader.NodeType;
-                switch (nType)
+                switch (xmlReader.NodeType)
                 {
                     case XmlNodeType.Element:
                         name = xmlReader.Name;
@@ -882,8 +879,7 @@ namespace ZENNEFEN
 
                         break;
                     case XmlNodeType.EndElement:
-                        string _eName = xmlReader.Name;
-                        switch (_eName)
+                        switch (xmlReader.Name)
                         {
                             case "Segment":
                                
@@ -1004,7 +1000,7 @@ namespace ZENNEFEN
                 StreamWriter srLSP = dd["srLSP"] as StreamWriter;
                 ListDictionary ZFloors = dd["ZFloors"] as ListDictionary;
 
-                TwoBindPointElement i;
+                TwoBindPointElement neighbour;
                 // A horizontal segment is drawn either as a vertical-duct block, when its
                 // direction is along Z, or as a double line with axes; otherwise it is a riser
                 // that gets blocks on both floors' layers.
@@ -1016,8 +1012,8 @@ namespace ZENNEFEN
                         // keys in ZFloors must use the same rounding.
                         name = ZFloors[Math.Round(inPointF3D.z, 2)].ToString();
                         sout += string.Format(Chief.numberFormatInfo, @"(sv-makelayer ""{0}"")", name);
-                        i = backPath.backTwoBind;
-                        sout += string.Format(Chief.numberFormatInfo, @"(ru-block-insert-obj ""{0}"" (append {1} '(0)) {2} {3} 1 (angle {4} {5})) ", "kv0VertHid", _lsppoint(inPointF3D), Math.Max(cutOut.H, cutOut.B), Math.Min(cutOut.H, cutOut.B), _lsppoint(i.inPointF3D), _lsppoint(i.outPointF3D));
+                        neighbour = backPath.backTwoBind;
+                        sout += string.Format(Chief.numberFormatInfo, @"(ru-block-insert-obj ""{0}"" (append {1} '(0)) {2} {3} 1 (angle {4} {5})) ", "kv0VertHid", _lsppoint(inPointF3D), Math.Max(cutOut.H, cutOut.B), Math.Min(cutOut.H, cutOut.B), _lsppoint(neighbour.inPointF3D), _lsppoint(neighbour.outPointF3D));
                         sout += string.Format(Chief.numberFormatInfo, @"(entmod (append (entget (entlast)) {0}))", edata("Any"));
 
                         sout += string.Format(Chief.numberFormatInfo, @"(vlax-put-property (vlax-ename->vla-object (entlast)) 'Layer ""{0}"")", name);
@@ -1040,16 +1036,16 @@ namespace ZENNEFEN
                     if (inPointF3D.z < outPointF3D.z)
                     {
                         up = inPointF3D;
-                        i = backPath.backTwoBind;
+                        neighbour = backPath.backTwoBind;
                         name = ZFloors[Math.Round(outPointF3D.z, 2)].ToString();
                     }
                     else
                     {
                         up = outPointF3D;
-                        i = pathP.forthTwoBind;
+                        neighbour = pathP.forthTwoBind;
                         // The last segment has no forward element, so the previous one sets the
                         // block's orientation.
-                        if (i == null) i = backPath.backTwoBind;
+                        if (neighbour == null) neighbour = backPath.backTwoBind;
                         name = ZFloors[Math.Round(inPointF3D.z, 2)].ToString();
                     }
 
@@ -1059,7 +1055,7 @@ namespace ZENNEFEN
                     sout += string.Format(Chief.numberFormatInfo, @"(sv-makelayer ""{0}"")", downFloorName);
 
                     sout +=
-                         string.Format(Chief.numberFormatInfo, @"(ru-block-insert-obj ""{0}"" (append {1} '(0)) {2} {3} 1 (angle {4} {5})) ", "kvVert", _lsppoint(up), Math.Max(cutOut.H, 1), Math.Max(cutOut.B, 1), _lsppoint(i.inPointF3D), _lsppoint(i.outPointF3D)
+                         string.Format(Chief.numberFormatInfo, @"(ru-block-insert-obj ""{0}"" (append {1} '(0)) {2} {3} 1 (angle {4} {5})) ", "kvVert", _lsppoint(up), Math.Max(cutOut.H, 1), Math.Max(cutOut.B, 1), _lsppoint(neighbour.inPointF3D), _lsppoint(neighbour.outPointF3D)
 );
                     sout +=
                         string.Format(Chief.numberFormatInfo, @"(entmod (append (entget (entlast)) {0}))", edata("Any"));
@@ -1067,7 +1063,7 @@ namespace ZENNEFEN
 
                     sout += string.Format(Chief.numberFormatInfo, @"(vlax-put-property (vlax-ename->vla-object (entlast)) 'Layer ""{0}"")", downFloorName);
                     sout +=
-                            string.Format(Chief.numberFormatInfo, @"(ru-block-insert-obj ""{0}"" (append {1} '(0)) {2} {3} 1 (angle {4} {5})) ", "kvVertHid", _lsppoint(up), Math.Max(cutOut.H, 1), Math.Max(cutOut.B, 1), _lsppoint(i.inPointF3D), _lsppoint(i.outPointF3D)
+                            string.Format(Chief.numberFormatInfo, @"(ru-block-insert-obj ""{0}"" (append {1} '(0)) {2} {3} 1 (angle {4} {5})) ", "kvVertHid", _lsppoint(up), Math.Max(cutOut.H, 1), Math.Max(cutOut.B, 1), _lsppoint(neighbour.inPointF3D), _lsppoint(neighbour.outPointF3D)
     );
                     sout +=
                         string.Format(Chief.numberFormatInfo, @"(entmod (append (entget (entlast)) {0}))", edata("Any"));
@@ -1126,14 +1122,14 @@ namespace ZENNEFEN
             // A fixed cross-section is never resized here.
             if (IsFixed) return;
 
-            VKoef[] kv_ = p as VKoef[];
+            VKoef[] bands = p as VKoef[];
             // FMax comes from the minimum allowed speed and FMin from the maximum, since area
             // falls as speed rises; the middle of that range is used as the starting area.
-            FMax = q / (3600 * kv_[0].VMIN(VNumber));
-            FMin = q / (3600 * kv_[1].VMAX(VNumber));
-            CutOut _cutOut = new CutOut(cutOut); 
-            _cutOut.SetArea((FMin + FMax) / 2);
-            cutOut = _cutOut;
+            FMax = q / (3600 * bands[0].VMIN(VNumber));
+            FMin = q / (3600 * bands[1].VMAX(VNumber));
+            CutOut newCutOut = new CutOut(cutOut); 
+            newCutOut.SetArea((FMin + FMax) / 2);
+            cutOut = newCutOut;
         }
 
         public void AffectCutOut(ref object p)
@@ -1154,7 +1150,7 @@ namespace ZENNEFEN
             {
                 ListDictionary d_ = p as ListDictionary;
                 Dir3D[] directions = new Dir3D[] { new Dir3D(PoluOs.pX), dir3D, new Dir3D(PoluOs.pY) };
-                bool flag = Direction.Complanar(directions);
+                bool isHorizontal = Direction.Complanar(directions);
 
                 CutOut iform = (CutOut)d_["CutOut"];
 
@@ -1177,7 +1173,7 @@ namespace ZENNEFEN
 
                 // The height limit applies only when the segment lies in the horizontal X–Y plane;
                 // HTo falls back to the configured maximum.
-                if (flag)
+                if (isHorizontal)
                 {
                     uint HTo = this["HTo"] != null ? Convert.ToUInt32(this["HTo"]) : MyConfig.Instance.maxH;
                     if (cutOut.isCircle && (bool)d_["Succes"])
@@ -1246,8 +1242,8 @@ namespace ZENNEFEN
                 number = LastOccupied;
 
                 SVent.AffectElement2 dg = SVent.invokeSegment;
-                object d_ = number;
-                DoUntilEndOfCutOut(false, "AffectNumber", dg, ref  d_);
+                object newNumber = number;
+                DoUntilEndOfCutOut(false, "AffectNumber", dg, ref  newNumber);
                 d["LastOccupied"] = LastOccupied;
             }
         }
@@ -1377,8 +1373,7 @@ namespace ZENNEFEN
             }
             else
             {
-                bool test = pathP.IsLast();
-                if (!test)
+                if (!pathP.IsLast())
                 {
                      pathP.setQ(Backward, ref Q, ref chgQ);
                     chgQ =
@@ -1404,8 +1399,7 @@ namespace ZENNEFEN
         /// </summary>
         public override void SimpleCalc(out float forthP, out float forthRL, int pass)
         {
-            bool test = pathP.IsLast();
-            if (!test)
+            if (!pathP.IsLast())
             {
                 pathP.SimpleCalc(out forthP, out forthRL, pass);
             }
@@ -1464,7 +1458,7 @@ namespace ZENNEFEN
                     iform = new CutOut(b, h, 0, false);
                 }
 
-                bool sw = true;
+                bool isRatioAllowed = true;
 
                 if (bulkHead)
                 {
@@ -1483,10 +1477,10 @@ namespace ZENNEFEN
 
                         // The aspect ratio is tested in both directions, so 200×400 and 400×200
                         // are judged alike; the limit HBTo falls back to the configured maximum.
-                        sw = (Math.Max((float)h / (float)b, (float)b / (float)h) <= HBTo);
+                        isRatioAllowed = (Math.Max((float)h / (float)b, (float)b / (float)h) <= HBTo);
                     }
 
-                    if (sw)
+                    if (isRatioAllowed)
                     {
 
                         // Per-segment speed overrides turn into area bounds: UchFrom, the lowest
@@ -1604,9 +1598,9 @@ namespace ZENNEFEN
             {
                 for (int i = conditions.GetLowerBound(0); i <= conditions.GetUpperBound(0); i += 2)
                 {
-                    string sss = conditions[i].ToString();
-                    dgXCast1 f = conditions[i + 1] as dgXCast1;
-                    if (d.Contains(sss) && !f(d[sss]))
+                    string key = conditions[i].ToString();
+                    dgXCast1 predicate = conditions[i + 1] as dgXCast1;
+                    if (d.Contains(key) && !predicate(d[key]))
                     {
                         // Index 14 is the "KnotContainText" key, the eighth name/predicate pair in
                         // the conditions array, so a failure on that key alone sets the flag that
