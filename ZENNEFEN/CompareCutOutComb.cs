@@ -54,10 +54,10 @@ namespace ZENNEFEN
 
 
         /// <summary>
-        /// Same as the UdivF3 constructor below, but it interpolates by Area. The qq argument only
+        /// Same as the UdivF3 constructor below, but it interpolates by Area. The byArea argument only
         /// picks this overload, and its value is never read.
         /// </summary>
-        public CompareCutOutComb(float[] minPFull, float[] maxPFull, CutOut[] minCutOut, CutOut[] maxCutOut,bool qq)
+        public CompareCutOutComb(float[] minPFull, float[] maxPFull, CutOut[] minCutOut, CutOut[] maxCutOut,bool byArea)
         {
             this.minCutOut = minCutOut;
             // The target pressure is the plain mean of the four full pressures on branches 1 and
@@ -80,10 +80,10 @@ namespace ZENNEFEN
         }
 
         /// <summary>
-        /// The qq argument only separates this overload from the UdivF3 one; the Area constructor
+        /// The byArea argument only separates this overload from the UdivF3 one; the Area constructor
         /// binds it as the comparer.
         /// </summary>
-        public int CompareDelta3(CutOut[] cutOutsX, CutOut[] cutOutsY, bool qq)
+        public int CompareDelta3(CutOut[] cutOutsX, CutOut[] cutOutsY, bool byArea)
         {
             // Each P value is a linear interpolation between the min and max combinations: with C
             // = Smin - Smax, B = Pmin - Pmax and A = Pmax*Smin - Pmin*Smax, P(S) = (A + S*B)/C
@@ -213,7 +213,7 @@ namespace ZENNEFEN
 
                 cutOutsX[1].deb = string.Format("{0}", deltaX);
                 cutOutsY[1].deb = string.Format("{0}", deltaY);
-                if (FSingle.F1EqualF2(deltaX, (float)deltaY ))
+                if (FSingle.F1EqualF2(deltaX, deltaY ))
                     return 0;
                 else
                     if (deltaX < deltaY)
@@ -292,38 +292,38 @@ namespace ZENNEFEN
         {
 
          
-            float PerimetrPR_X = 0.0f;
+            float sumX = 0.0f;
             // Index 0 is skipped. A smaller total perimeter ranks first; on a tie the larger total
             // Dg ranks first.
             for (int i = 1; i < cutOutsX.Length; i++)
-                PerimetrPR_X += cutOutsX[i].Perimetr;
+                sumX += cutOutsX[i].Perimetr;
 
-            float PerimetrPR_Y = 0.0f;
+            float sumY = 0.0f;
             for (int i = 1; i < cutOutsY.Length; i++)
-                PerimetrPR_Y += cutOutsY[i].Perimetr;
+                sumY += cutOutsY[i].Perimetr;
 
 
      
-            if (FSingle.F1EqualF2(PerimetrPR_X, PerimetrPR_Y))
+            if (FSingle.F1EqualF2(sumX, sumY))
             {
-                PerimetrPR_X = 0.0f;
+                sumX = 0.0f;
                 for (int i = 1; i < cutOutsX.Length; i++)
-                    PerimetrPR_X += cutOutsX[i].Dg();
+                    sumX += cutOutsX[i].Dg();
 
-                PerimetrPR_Y = 0.0f;
+                sumY = 0.0f;
                 for (int i = 1; i < cutOutsY.Length; i++)
-                    PerimetrPR_Y += cutOutsY[i].Dg();
-                if (FSingle.F1EqualF2(PerimetrPR_X, PerimetrPR_Y))
+                    sumY += cutOutsY[i].Dg();
+                if (FSingle.F1EqualF2(sumX, sumY))
                     return 0;
                 else
-                    if (PerimetrPR_X > PerimetrPR_Y)
+                    if (sumX > sumY)
                         return -1;
                     else
                         return 1;
 
             }
             else
-                if (PerimetrPR_X < PerimetrPR_Y)
+                if (sumX < sumY)
                     return -1;
                 else
                     return 1;

@@ -204,7 +204,7 @@ namespace ZENNEFEN
 
         public Dir3D scaled(float scaleFactor)
         {
-            return new Dir3D (Convert.ToSingle(x * scaleFactor), Convert.ToSingle(y * scaleFactor), Convert.ToSingle(z * scaleFactor), this.poluOs);
+            return new Dir3D (x * scaleFactor, y * scaleFactor, z * scaleFactor, this.poluOs);
         }
         
 

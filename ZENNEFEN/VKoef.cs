@@ -23,7 +23,7 @@ namespace ZENNEFEN
       }
       A = Vmax - Vmin;
       B = Vmin * Xmax - Vmax * Xmin;
-      C = (float)(Xmax - Xmin);
+      C = Xmax - Xmin;
       D = System.Convert.ToSingle((System.Convert.ToSingle(Xmax) + Xmin) / 2.0);
       E = System.Convert.ToSingle(Math.Pow((System.Convert.ToSingle(Xmax) - Xmin) / 2.0, 2));
       this.l = l;
