@@ -118,8 +118,7 @@ namespace ZENNEFEN
         {
             get
             {
-                int matID = materialID;
-                if (matID == 3) return "002";
+                if (materialID == 3) return "002";
                 return base.TwoBindID;
             }
         }
