@@ -236,7 +236,7 @@ namespace PRESENTATION
         }
 
 
-        public static bool LoadSVent2(string filename)
+        public static bool LoadSVentXml(string filename)
         {
             MyConfig.Instance.WorkingDir = Path.GetFullPath(filename);
 

@@ -1692,7 +1692,7 @@ namespace PRESENTATION
             OpenFileDialog1.Filter = "SVent файл данных *.xdat|*.xdat";
             OpenFileDialog1.Title = "Открыть схему";
             OpenFileDialog1.Multiselect = false;
-            if (OpenFileDialog1.ShowDialog() == DialogResult.OK && Chief.LoadSVent2(OpenFileDialog1.FileName))
+            if (OpenFileDialog1.ShowDialog() == DialogResult.OK && Chief.LoadSVentXml(OpenFileDialog1.FileName))
             {
                 SaveFileDialog1.FileName = OpenFileDialog1.FileName;
                 MyConfig.Instance.InitialDirectory = OpenFileDialog1.FileName;

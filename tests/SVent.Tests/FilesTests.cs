@@ -59,7 +59,7 @@ namespace SVent.Tests
 			s.GenerateResult(writer, graph.scale, graph.origin);
 			App.Call(form, "EndXmlFull", writer);
 
-			Assert.True(Chief.LoadSVent2(file));
+			Assert.True(Chief.LoadSVentXml(file));
 			Assert.Equal(SystemType.InflateSystem, ZENNEFEN.SVent.selectedSystemType);
 			Assert.Equal(drawn, Scheme.Signature(Chief.sVent));
 			Assert.Equal(12.5f, graph.scale, 3);
@@ -75,7 +75,7 @@ namespace SVent.Tests
 				string file = Path.Combine(Scheme.Dir(), "text" + ext);
 				File.WriteAllText(file, "not a scheme");
 				bool loaded = true;
-				List<string> status = Scheme.Status(() => loaded = ext == ".xdat" ? Chief.LoadSVent2(file)
+				List<string> status = Scheme.Status(() => loaded = ext == ".xdat" ? Chief.LoadSVentXml(file)
 					: ext == ".dxf" ? Chief.LoadDxfDocument(file) : Chief.LoadSVent(file));
 				Assert.False(loaded);
 				Assert.StartsWith("Файл НЕ УДАЛОСЬ ОТКРЫТЬ", status.Last());
