@@ -384,10 +384,10 @@ namespace ZENNEFEN
         public void DrawAll(Graphics graphics)
         {
             // Draws in list order, so later elements paint over earlier ones.
-            IEnumerator enemerator = Elements.GetEnumerator(0, Elements.Count);
-            while (enemerator.MoveNext())
+            IEnumerator enumerator = Elements.GetEnumerator(0, Elements.Count);
+            while (enumerator.MoveNext())
             {
-                ((TwoBindPointElement)enemerator.Current).DrawSelf(graphics);
+                ((TwoBindPointElement)enumerator.Current).DrawSelf(graphics);
             }
         }
 
@@ -413,10 +413,10 @@ namespace ZENNEFEN
                 // Neighbours are hidden before the element is shown and shown again afterwards, so
                 // connecting knots drawn over the element are repainted on top.
                 twoBindPointElement.GetNeighbourhood(out twoBindPointElementArray);
-                IEnumerator enemerator = twoBindPointElementArray.GetEnumerator();
-                while (enemerator.MoveNext())
+                IEnumerator enumerator = twoBindPointElementArray.GetEnumerator();
+                while (enumerator.MoveNext())
                 {
-                    ((TwoBindPointElement)enemerator.Current).HideSelf(graphics);
+                    ((TwoBindPointElement)enumerator.Current).HideSelf(graphics);
                 }
 
                 //как только будет выполнен этот вызов - 
@@ -426,10 +426,10 @@ namespace ZENNEFEN
 
 
                 // The same array enumerator is reused for the second pass, which requires Reset.
-                enemerator.Reset();
-                while (enemerator.MoveNext())
+                enumerator.Reset();
+                while (enumerator.MoveNext())
                 {
-                    ((TwoBindPointElement)enemerator.Current).ShowSelf(graphics);
+                    ((TwoBindPointElement)enumerator.Current).ShowSelf(graphics);
                 }
             }
             // The last queued element becomes the visible current. Exactly one element ends with
@@ -543,10 +543,10 @@ namespace ZENNEFEN
             // Bounding-box test, per axis, between inPoint and outPoint. Both bounds are inclusive
             // (F1GTF2 is "greater or equal"). Comparisons go through FSingle's
             // tolerance helpers, not raw float operators.
-            return (FSingle.F1GTF2((double)pointF.X, (double)outPoint.X) && FSingle.F1LEF2((double)pointF.X, (double)inPoint.X)
-                    || FSingle.F1LEF2((double)pointF.X, (double)outPoint.X) && FSingle.F1GTF2((double)pointF.X, (double)inPoint.X))
-                && (FSingle.F1GTF2((double)pointF.Y, (double)outPoint.Y) && FSingle.F1LEF2((double)pointF.Y, (double)inPoint.Y)
-                    || FSingle.F1LEF2((double)pointF.Y, (double)outPoint.Y) && FSingle.F1GTF2((double)pointF.Y, (double)inPoint.Y));
+            return (FSingle.F1GTF2(pointF.X, outPoint.X) && FSingle.F1LEF2(pointF.X, inPoint.X)
+                    || FSingle.F1LEF2(pointF.X, outPoint.X) && FSingle.F1GTF2(pointF.X, inPoint.X))
+                && (FSingle.F1GTF2(pointF.Y, outPoint.Y) && FSingle.F1LEF2(pointF.Y, inPoint.Y)
+                    || FSingle.F1LEF2(pointF.Y, outPoint.Y) && FSingle.F1GTF2(pointF.Y, inPoint.Y));
         }
 
 		public static float conventionBreak
@@ -574,13 +574,13 @@ namespace ZENNEFEN
 		public static void RecallKmc(TwoBindPointElement element)
 		{
 			TwoBindPointElement twoBindPointElement;
-			TwoBindPointElement[] twoBindPointElemenArray;
+			TwoBindPointElement[] twoBindPointElementArray;
 
 			// The forward neighbours are processed first and the element itself last.
-			element.GetForthNeighbourhood(out twoBindPointElemenArray);
+			element.GetForthNeighbourhood(out twoBindPointElementArray);
 			System.Collections.ArrayList knotQueue = new ArrayList();
 
-			foreach (TwoBindPointElement twoElement in twoBindPointElemenArray)
+			foreach (TwoBindPointElement twoElement in twoBindPointElementArray)
 				knotQueue.Add(twoElement);
 			knotQueue.Add(element);
 
@@ -631,10 +631,9 @@ namespace ZENNEFEN
 								2.52858809415295E-06 * Math.Pow(q, 4) + 
 								0.000284485103022219 * Math.Pow(q, 3) - 
 								0.0178000696540411 * Math.Pow(q, 2) +
-								1.56626745955301 * q + 1.27024051803886),
+								1.56626745955301 * q + 1.27024051803886);
 			 /* Вычисление F(fact) на вход редукции*/
-            fbackd =Fback/100*fq;
-            return fbackd;
+            return Fback/100*fq;
 		}
 
 
@@ -704,7 +703,7 @@ namespace ZENNEFEN
                     float[,] Ry = new float[3, 3];
                     Ry[0, 0] = (float)Math.Cos(angle);
                     Ry[0, 2] = -(float)Math.Sin(angle);
-                    Ry[1, 1] = (float)1;
+                    Ry[1, 1] = 1;
                     Ry[2, 0] = (float)Math.Sin(angle);
                     Ry[2, 2] = (float)Math.Cos(angle);
                     return Ry;
@@ -717,7 +716,7 @@ namespace ZENNEFEN
                     Rz[0, 1] = (float)Math.Sin(angle);
                     Rz[1, 0] = -(float)Math.Sin(angle);
                     Rz[1, 1] = (float)Math.Cos(angle);
-                    Rz[2, 2] = (float)1;
+                    Rz[2, 2] = 1;
                     return Rz;
                 default:
                     throw NewExConstruction("Матрица поворота пока не сделана для нестандартных углов", new object[] { 0 });
@@ -798,7 +797,7 @@ namespace ZENNEFEN
 				TempCS;
 			int
 				accept,
-				ClipCaze,
+				stepsLeft,
 				outcode1,
 				outcode2,
 				temp;
@@ -813,7 +812,7 @@ namespace ZENNEFEN
 			targetWindow.CSyn = y0;
 			outcode1 = CScode();
 			TempCS = sx - targetWindow.CSxn;
-			if (!(FSingle.F1EqualF2(((double)TempCS), (double)0)))
+			if (!(FSingle.F1EqualF2(TempCS, 0)))
 			{
 				CSm = (sy - targetWindow.CSyn) / TempCS;
 			}
@@ -822,12 +821,12 @@ namespace ZENNEFEN
 				// A vertical segment gets slope 0, which is unused because only the Y-edge
 				// branches run for it. A zero-length segment is rejected at once with 0.
 				CSm = 0;
-				if (FSingle.F1EqualF2(((double)(sy - targetWindow.CSyn)), (double)0))
+				if (FSingle.F1EqualF2(sy - targetWindow.CSyn, 0))
 				{
 					return accept;
 				}
 			}
-			if (!(FSingle.F1EqualF2(((double)(sy - targetWindow.CSyn)), (double)0)))
+			if (!(FSingle.F1EqualF2(sy - targetWindow.CSyn, 0)))
 			{
 				ReverseCSm = TempCS / (sy - targetWindow.CSyn);
 			}
@@ -839,7 +838,7 @@ namespace ZENNEFEN
 			}
 			// Allows at most five clipping steps. Each step moves one end onto one window edge,
 			// and four edges plus the final verdict fit in that.
-			ClipCaze = 4;
+			stepsLeft = 4;
 			while (true)
 			{
 				if ((outcode1 & outcode2) != 0)
@@ -890,7 +889,7 @@ namespace ZENNEFEN
 					// Re-code the moved end. It may now be inside, or outside along another edge.
 					outcode1 = CScode();
 				}
-				if (--ClipCaze < 0)
+				if (--stepsLeft < 0)
 				{
 					break; // cycle control	
 				}
@@ -1248,8 +1247,8 @@ namespace ZENNEFEN
                 SuspendSubDraw = true;
                 if (length != null)
                 {
-                    bool wasZero = FSingle.F1EqualF2((double)((Segment)currentElement).length, (double)0);
-                    bool becomesZero = FSingle.F1EqualF2((double)(float)length, (double)0);
+                    bool wasZero = FSingle.F1EqualF2(((Segment)currentElement).length, 0);
+                    bool becomesZero = FSingle.F1EqualF2((float)length, 0);
                     ((Segment)currentElement).SetLength((float)length);
                     // When the length reaches or leaves zero, the knot behind the segment is reset
                     // to its type's default. Zero-length segments use different knot kinds.
@@ -1310,7 +1309,7 @@ namespace ZENNEFEN
                 twoBind = (TwoBindPointElement)Elements[i];
                 if (twoBind.GetType().FullName == "ZENNEFEN.Segment")
                 {
-                    ((IVector3D)(object)twoBind).axonoVector.RemoveAllIntersectPoints();
+                    ((IVector3D)twoBind).axonoVector.RemoveAllIntersectPoints();
                     // OR then XOR clears both bits unconditionally.
                     twoBind.conditionType |= ConditionType.Intersected3D | ConditionType.Closeness3D;
                     twoBind.conditionType ^= ConditionType.Intersected3D | ConditionType.Closeness3D;
@@ -1321,7 +1320,7 @@ namespace ZENNEFEN
                 twoBind = (TwoBindPointElement)Elements[i];
                 if (twoBind.GetType().FullName == "ZENNEFEN.Segment")
                 {
-                    UpdateOverlapInfo((IVector3D)(object)twoBind, i + 1, true);
+                    UpdateOverlapInfo((IVector3D)twoBind, i + 1, true);
                 }
             }
         }
@@ -1699,7 +1698,7 @@ namespace ZENNEFEN
         private void subDraw(Graphics graphics, ref TwoBindPointElement[] rays, ref Color[] colors,
 			ref PointF3D startPointF3D, bool dirOpposite, ref ExtenceF fragmentExtence, ListDictionary listDictionary, bool isCurrent)
         {
-            Array arrayName;
+            Array group;
             Pen pen;
 
             float width = 0.3f;
@@ -1714,7 +1713,7 @@ namespace ZENNEFEN
             {
 				// Every ray starts at the same point, so several rays fan out from one spot.
 				tPointF3D = startPointF3D;
-                rays[iy].GetGroup(out arrayName);
+                rays[iy].GetGroup(out group);
 
 				if(dirOpposite){
 					firstCast = new FirstCast(this.firstCastR);
@@ -1728,10 +1727,10 @@ namespace ZENNEFEN
 
 
                 // lev counts positions from 1 and is passed to DrawInGroup as the level.
-                for (int ik = firstCast.Invoke(arrayName), lev=1; secondCast.Invoke(arrayName, ik); thirdCast.Invoke(ref ik), lev++)
+                for (int ik = firstCast.Invoke(group), lev=1; secondCast.Invoke(group, ik); thirdCast.Invoke(ref ik), lev++)
                 {
                     dir3D = dirOpposite? rays[iy].dir3D.opposite : rays[iy].dir3D;
-                    if (arrayName.GetValue(ik) == null)
+                    if (group.GetValue(ik) == null)
                     {
                         // Empty slots create a pen but draw nothing. colors must have at least as
                         // many entries as the group has slots.
@@ -1740,7 +1739,7 @@ namespace ZENNEFEN
                     else
                     {
                         pen = new Pen(colors[ik], width);                            
-                        ((IConnect)arrayName.GetValue(ik)).DrawInGroup(graphics,  ref tPointF3D, dir3D, 
+                        ((IConnect)group.GetValue(ik)).DrawInGroup(graphics,  ref tPointF3D, dir3D, 
 							pen, ref fragmentExtence, isCurrent, lev, true);
                     }
                     pen.Dispose();
@@ -1854,13 +1853,13 @@ namespace ZENNEFEN
 			}
 			uint i = 0;
 			IEnumerator enumerator;
-			bool flag;
+			bool isGroupFree;
 
-		beginer:
+		nextCandidate:
 			i++;
 
 			enumerator = Elements.GetEnumerator(0, Elements.Count);
-			flag = true;
+			isGroupFree = true;
 			while (enumerator.MoveNext())
 			{
 				if (enumerator.Current.GetType().FullName == "ZENNEFEN.Segment")
@@ -1869,12 +1868,12 @@ namespace ZENNEFEN
 					// Номер участка попадает в группу i..i+count-1 - группа с i занята.
 					if (i <= segment.number && segment.number <= i + count - 1)
 					{
-						flag = false;
+						isGroupFree = false;
 						break;
 					}
 				}
 			}
-			if (flag)
+			if (isGroupFree)
 			{
 				return i;
 			}
@@ -1883,7 +1882,7 @@ namespace ZENNEFEN
 				enumerator.Reset();
 				// Each clash restarts a full scan with the next candidate, so the cost grows with
 				// the square of the number of elements.
-				goto beginer;
+				goto nextCandidate;
 			}
 		}
 		#endregion заявка на следующий номер (или группу следующих номеров)
@@ -1911,9 +1910,9 @@ namespace ZENNEFEN
                 }
 
 				//обновляем Q по этодальней части //рекомендации для автомата - "от самого ближнего узла (О4) к самому дальнему"
-				float fqq = 0; object ooo = null;
+				float q = 0; object chgQ = null;
                 // Flow is recomputed from the surviving element with a 0 seed.
-                twoBindPointElementbeforeMK.setQ(true, ref fqq, ref ooo);
+                twoBindPointElementbeforeMK.setQ(true, ref q, ref chgQ);
 
                 SuspendSubDraw = true;
                 someChg();
@@ -1943,23 +1942,23 @@ namespace ZENNEFEN
 				AffectElement2[] AffectElement2Array = new AffectElement2[]{
 																				new AffectElement2(invokeSegment), null, null
 																			};
-				ArrayList arrrayList = new ArrayList();
-				object o = arrrayList;
+				ArrayList removedElements = new ArrayList();
+				object o = removedElements;
 				// Detaching the back link keeps the walk below inside the removed branch. All of
 				// it is then dropped from the list.
 				twoBindPointElement.backPath = null;
 				twoBindPointElement.DoUntilEnd(new string[] { "AddToTempArrayList", null, null }, AffectElement2Array, ref o);
 
 				//удаляем из коллекции this.elements все, что удалено в ветке
-				foreach (object oi in arrrayList)
+				foreach (object oi in removedElements)
 				{
 					Elements.Remove(oi);
 				}
 
 				SelectSegment(twoBindPointElementBeforeMK);
 				// The remaining network is recomputed starting from the last entered flow.
-				float fqq = conventionQ; object ooo = null;
-				twoBindPointElementBeforeMK.setQ(false, ref fqq, ref ooo);
+				float q = conventionQ; object chgQ = null;
+				twoBindPointElementBeforeMK.setQ(false, ref q, ref chgQ);
 
                 someChg();
 
@@ -2056,8 +2055,8 @@ namespace ZENNEFEN
                 segment.length = segment.length / 2;
                 Dir3D dir3D;
 				Dir3D.GetDir3D(PoluOs.pX , out  dir3D);
-                object o = null; o = true;
-                this.AddSegment(ref dir3D, ref o);
+                object isInsertBefore = true;
+                this.AddSegment(ref dir3D, ref isInsertBefore);
             }
             else
             {
@@ -2111,9 +2110,9 @@ namespace ZENNEFEN
 
             PointF intersectPoint;
 
-			TwoBindPointElement[] saledArray;
-			((TwoBindPointElement)(object)element).GetNeighbourhood(out saledArray);
-			IEnumerator saledEnumerator = saledArray.GetEnumerator();
+			TwoBindPointElement[] neighbours;
+			((TwoBindPointElement)element).GetNeighbourhood(out neighbours);
+			IEnumerator neighbourEnumerator = neighbours.GetEnumerator();
 
             while (iE.MoveNext())
             {
@@ -2121,19 +2120,19 @@ namespace ZENNEFEN
 
                 if (!ReferenceEquals(element, twoBind) && twoBind.GetType().FullName == "ZENNEFEN.Segment")
                 {
-                    saledEnumerator.Reset();
-                    bool flagNeib = false;
-                    while (saledEnumerator.MoveNext())
+                    neighbourEnumerator.Reset();
+                    bool isNeighbour = false;
+                    while (neighbourEnumerator.MoveNext())
                     {
-                        if (ReferenceEquals(saledEnumerator.Current, twoBind))
+                        if (ReferenceEquals(neighbourEnumerator.Current, twoBind))
                         {
-                            flagNeib = true;
+                            isNeighbour = true;
                             break;
                         }
                     }
-                    if (!flagNeib)
+                    if (!isNeighbour)
                     {
-                        switch (GetOverlapType3D(element, (IVector3D)(object)twoBind, out intersectPoint))
+                        switch (GetOverlapType3D(element, (IVector3D)twoBind, out intersectPoint))
                         {
                             case OverlapType3D.IsUnder://проходит под сегментом - либо удаление точки либо добавление
                                 if (IsAddPoints)
@@ -2154,11 +2153,11 @@ namespace ZENNEFEN
                                 }
                                 if (IsAddPoints)
                                 {
-									((IVector3D)(object)twoBind).axonoVector.AddIntersectPoint(intersectPoint);
+									((IVector3D)twoBind).axonoVector.AddIntersectPoint(intersectPoint);
                                 }
                                 else
                                 {
-									((IVector3D)(object)twoBind).axonoVector.RemoveIntersectPoint(intersectPoint);
+									((IVector3D)twoBind).axonoVector.RemoveIntersectPoint(intersectPoint);
                                 }
                                 if (SuspendSubDraw)
                                 {
@@ -2171,13 +2170,13 @@ namespace ZENNEFEN
                             case OverlapType3D.IsCloseness:
                                 if (IsAddPoints)
                                 {
-                                    ((Segment)(object)twoBind).ClosenessCount = ((Segment)(object)twoBind).ClosenessCount + 1;
-                                    ((Segment)(object)element).ClosenessCount = ((Segment)(object)element).ClosenessCount + 1;
+                                    ((Segment)twoBind).ClosenessCount = ((Segment)twoBind).ClosenessCount + 1;
+                                    ((Segment)element).ClosenessCount = ((Segment)element).ClosenessCount + 1;
                                 }
                                 else
                                 {
-                                    ((Segment)(object)twoBind).ClosenessCount = ((Segment)(object)twoBind).ClosenessCount - 1;
-                                    ((Segment)(object)element).ClosenessCount = ((Segment)(object)element).ClosenessCount - 1;
+                                    ((Segment)twoBind).ClosenessCount = ((Segment)twoBind).ClosenessCount - 1;
+                                    ((Segment)element).ClosenessCount = ((Segment)element).ClosenessCount - 1;
                                 }
                                 if (SuspendSubDraw)
                                 {
@@ -2188,13 +2187,13 @@ namespace ZENNEFEN
                             case OverlapType3D.IsIntersect:  //почти тоже pIsAbove
                                 if (IsAddPoints)
                                 {
-                                    ((Segment)(object)twoBind).IntersectionsCount += 1;
-                                    ((Segment)(object)element).IntersectionsCount = ((Segment)(object)element).IntersectionsCount + 1;
+                                    ((Segment)twoBind).IntersectionsCount += 1;
+                                    ((Segment)element).IntersectionsCount = ((Segment)element).IntersectionsCount + 1;
                                 }
                                 else
                                 {
-                                    ((Segment)(object)twoBind).IntersectionsCount = ((Segment)(object)twoBind).IntersectionsCount - 1;
-                                    ((Segment)(object)element).IntersectionsCount = ((Segment)(object)element).IntersectionsCount - 1;
+                                    ((Segment)twoBind).IntersectionsCount = ((Segment)twoBind).IntersectionsCount - 1;
+                                    ((Segment)element).IntersectionsCount = ((Segment)element).IntersectionsCount - 1;
                                 }
                                 if (!SuspendSubDraw)
                                 {
@@ -2226,7 +2225,7 @@ namespace ZENNEFEN
             PointF3D pointF3DFirst = firstVector.GetOverlapPointF3D(intersectPoint);
             PointF3D pointF3DSecond = secondVector.GetOverlapPointF3D(intersectPoint);
             //если есть пересечение, то можно высчитать положение точки в сегменте...
-			if (FSingle.F1EqualF2((double)pointF3DFirst.y, (double)pointF3DSecond.y))
+			if (FSingle.F1EqualF2(pointF3DFirst.y, pointF3DSecond.y))
 			{
 				return OverlapType3D.IsIntersect;
 			}
@@ -2320,23 +2319,23 @@ namespace ZENNEFEN
         /// </summary>
         private void DefineMinMaxF(TwoBindPointElement twoBindPointElement)
         {
-            int NumberZamenaVentilator_ = 1;
-            int NumberVentilator_;
+            int gateNumber = 1;
+            int ventilatorNumber;
             if (this.ventilator.pathP.forthTwoBind != null)
             {
-                NumberVentilator_ = this.ventilator.pathP.forthTwoBind.VNumber;
+                ventilatorNumber = this.ventilator.pathP.forthTwoBind.VNumber;
             }
             else
             {
-                NumberVentilator_ = 1;
+                ventilatorNumber = 1;
             }
 
             // зона неизвестного пока намерения по заданию скоростей
             VKoef[] arrayVkoefs =  new VKoef[]{
 				new VKoef(MyConfig.Instance.VOtherGateFrom, MyConfig.Instance.VOtherVentilatorFrom,
-				NumberZamenaVentilator_, NumberVentilator_, 1),
+				gateNumber, ventilatorNumber, 1),
 				new VKoef(MyConfig.Instance.VOtherGateTo, MyConfig.Instance.VOtherVentilatorTo,
-				NumberZamenaVentilator_, NumberVentilator_, 1)
+				gateNumber, ventilatorNumber, 1)
 			};
 
             AffectElement2[] AffectElement2Array = new AffectElement2[]{
@@ -2523,30 +2522,30 @@ namespace ZENNEFEN
 				null,
 				null
 			};
-			string[] strArr = new string[] { "SummDisbalance", "RatingSummDisbalance", "Count", "SMaterial" };
-			for (int i = 0; i < strArr.Length; i++)
+			string[] keys = new string[] { "SummDisbalance", "RatingSummDisbalance", "Count", "SMaterial" };
+			for (int i = 0; i < keys.Length; i++)
 			{
-				listDictionary[strArr[i]] = (float)0;
+				listDictionary[keys[i]] = (float)0;
 			}
 
 			startKnot.DoUntilEnd(new string[] { "Stat", null, null }, AffectElement2Array, ref o);
 
-			float[] flArr = new float[strArr.Length];
-			for (int i = 0; i < strArr.Length; i++)
+			float[] totals = new float[keys.Length];
+			for (int i = 0; i < keys.Length; i++)
 			{
-				object oi = listDictionary[strArr[i]];
-				flArr[i] = (oi != null) ? (float)oi : 0;
+				object oi = listDictionary[keys[i]];
+				totals[i] = (oi != null) ? (float)oi : 0;
 			}
 			CtrlUser.Instance.RaiseStatusMessageOccur(string.Format(
 				"Условная общая невязка: {0}, оценочная невязка: {1}, количество неувязанных тройников: {2}",
-				flArr[0].ToString("0", MyConfig.numberFormatInfo),
-				flArr[1].ToString("0", MyConfig.numberFormatInfo),
-				flArr[2].ToString("0", MyConfig.numberFormatInfo)
+				totals[0].ToString("0", MyConfig.numberFormatInfo),
+				totals[1].ToString("0", MyConfig.numberFormatInfo),
+				totals[2].ToString("0", MyConfig.numberFormatInfo)
 				)
 			);
             CtrlUser.Instance.RaiseStatusMessageOccur(string.Format(
 				"Площадь воздуховодов, м2 {0}",
-				(flArr[3]/1000).ToString("0", MyConfig.numberFormatInfo)
+				(totals[3]/1000).ToString("0", MyConfig.numberFormatInfo)
 				)
 			);
  
@@ -2598,7 +2597,7 @@ namespace ZENNEFEN
 		/// maximum sections. CalcType 1 starts at the ventilator and 2 at the current element. The
 		/// Calculate flag is cleared even on error.
 		/// </summary>
-		public bool PrepeareV(int CalcType)
+		public bool PrepareV(int CalcType)
 		{
 			bool isNotErrors = false;
 
@@ -2704,9 +2703,9 @@ namespace ZENNEFEN
 					break;
 			}
 			PRESENTATION.Chief.IsStatusBlink = false;
-			bool battleEnd = false;
+			bool isBalanced = false;
 
-            if (this.PrepeareV(CalcType))
+            if (this.PrepareV(CalcType))
             {
                 try
                 {
@@ -2736,17 +2735,17 @@ namespace ZENNEFEN
                     // Pass 0 picks minimum sections, pass 1 maximum sections on loaded branches,
                     // and passes 2 to BalancePassCount-1 optimize. Each pass is followed by a
                     // plain calculation and statistics.
-                    battleEnd = startKnot.Balance(0, true, ref worseKnot);
+                    isBalanced = startKnot.Balance(0, true, ref worseKnot);
                     this.SimpleCalc(0, elementToCalc);
 
 
-                    if (battleEnd)
+                    if (isBalanced)
                     {
                         if (SVent.BalancePassCount - 1 != 0)
                         {
                             _Stat(0, startKnot);
                             CtrlUser.Instance.RaiseStatusMessageOccur("Установка максимально-возможного сечения на наиболее нагруженные ветки");
-                            battleEnd = startKnot.Balance(1, true, ref worseKnot);
+                            isBalanced = startKnot.Balance(1, true, ref worseKnot);
                             this.SimpleCalc(1, elementToCalc);
                             _Stat(1, startKnot);
                             if (SVent.BalancePassCount - 1 != 1)
@@ -2755,7 +2754,7 @@ namespace ZENNEFEN
                                 {
                                     CtrlUser.Instance.RaiseStatusMessageOccur(string.Format(
                                         "Установка оптимальных сечений, осталось проходов {0}", SVent.BalancePassCount - i));
-                                    battleEnd = startKnot.Balance(i, true, ref worseKnot);
+                                    isBalanced = startKnot.Balance(i, true, ref worseKnot);
                                     this.SimpleCalc(i, elementToCalc);
                                     _Stat(i, startKnot);
                                 }
@@ -2763,7 +2762,7 @@ namespace ZENNEFEN
                         }
                     }
 
-                    if (battleEnd)
+                    if (isBalanced)
                     {
                         SelectSegmentAndFresh(keepCurrentElement);
                         CtrlUser.Instance.RaiseStatusMessageOccur("Расчет закончен успешно");
@@ -2806,15 +2805,15 @@ namespace ZENNEFEN
             timer["Usual"] = System.DateTime.Now.Ticks - (long)timer["Usual"];
             timer["SummUsual"] = (long)timer["SummUsual"] + (long)timer["Usual"];
 
-			return battleEnd;
+			return isBalanced;
 		}
 		
 
 		public void SimpleCalc2()
 		{
-            float k=0;
-            Object p=null;
-            this.ventilator.setQ(false, ref k, ref p);
+            float q=0;
+            Object chgQ=null;
+            this.ventilator.setQ(false, ref q, ref chgQ);
             
             this.SimpleCalc(0, ventilator);
 		}
@@ -3108,13 +3107,13 @@ namespace ZENNEFEN
 			SystemType systemType = selectedSystemType;
 			TwoBindPointElement twoBindPointElement = null;
 			TwoBindPointElement twoBindPointElementused = null;
-			int num  = 0, num2 = 0;
-            float f, f2, scale_ = 0f;
+			int currentNumber  = 0, currentSubNumber = 0;
+            float originX, originY, scale = 0f;
 			bool flagVentilatorInfo = false;
 			PointF pointF;
 			Knot knotLast = null;
 
-    		Stack knotHiris = new Stack(10);
+    		Stack openBranches = new Stack(10);
 
 			// Only significant whitespace is reported. Whitespace nodes are ignored below.
 			xmlReader.WhitespaceHandling = WhitespaceHandling.Significant;
@@ -3139,11 +3138,11 @@ namespace ZENNEFEN
 								{
 									if (xmlReader.MoveToAttribute("number"))
 									{
-										num = Convert.ToInt32(xmlReader.Value);
+										currentNumber = Convert.ToInt32(xmlReader.Value);
 									}
 									if (xmlReader.MoveToAttribute("subNumber"))
 									{
-										num2 = Convert.ToInt32(xmlReader.Value);
+										currentSubNumber = Convert.ToInt32(xmlReader.Value);
 									}
 								}
 								break;
@@ -3152,23 +3151,23 @@ namespace ZENNEFEN
                                 {
                                     break;
                                 }
-                                f = 0f; f2 = 0f;
+                                originX = 0f; originY = 0f;
                                 try
                                 {
                                     if (xmlReader.MoveToAttribute("Scale"))
                                     {
-                                        scale_ = Convert.ToSingle(xmlReader.Value, PRESENTATION.Chief.numberFormatInfo);
+                                        scale = Convert.ToSingle(xmlReader.Value, PRESENTATION.Chief.numberFormatInfo);
                                     }
                                     if (xmlReader.MoveToAttribute("OriginX"))
                                     {
-                                        f = Convert.ToSingle(xmlReader.Value, PRESENTATION.Chief.numberFormatInfo);
+                                        originX = Convert.ToSingle(xmlReader.Value, PRESENTATION.Chief.numberFormatInfo);
                                     }
                                     if (xmlReader.MoveToAttribute("OriginY"))
                                     {
-                                        f2 = Convert.ToSingle(xmlReader.Value, PRESENTATION.Chief.numberFormatInfo);
+                                        originY = Convert.ToSingle(xmlReader.Value, PRESENTATION.Chief.numberFormatInfo);
                                     }
-                                    pointF = new PointF(f, f2);
-                                    currentView = new object[] { scale_, f, f2 };
+                                    pointF = new PointF(originX, originY);
+                                    currentView = new object[] { scale, originX, originY };
                                 }
                                 catch
                                 {
@@ -3197,7 +3196,7 @@ namespace ZENNEFEN
 										switch (knotConvention_)
 										{
 											case "AnyBranch" :
-												knotHiris.Push(knotLast);
+												openBranches.Push(knotLast);
                                                 break;
 											case "Branch":
 												knotLast = new Branch(xmlReader, xmlReader.Value);
@@ -3235,9 +3234,9 @@ namespace ZENNEFEN
 											// current element is selected, then coordinates,
 											// overlaps and values are rebuilt. A Gate inside a
 											// branch resumes at the pushed branch knot.
-											if (knotHiris.Count == 0)
+											if (openBranches.Count == 0)
 											{
-                                                twoBindPointElementused = FindSegmentByNum(num, num2);
+                                                twoBindPointElementused = FindSegmentByNum(currentNumber, currentSubNumber);
                                                 if (twoBindPointElementused == null)
                                                 {
                                                     twoBindPointElementused = ventilator;
@@ -3249,7 +3248,7 @@ namespace ZENNEFEN
                                             }
 											else
 											{
-												knotLast = knotHiris.Pop() as Knot;
+												knotLast = openBranches.Pop() as Knot;
 											}
 										}
 									}
@@ -3342,21 +3341,21 @@ namespace ZENNEFEN
 		public static void ReadXml__(XmlTextReader xmlReader, TwoBindPointElement twoBindPointElement)
 		{
 			// The reader is left positioned on the attribute it read last.
-			uint num, num2, num3;
+			uint d, b, h;
 			string localname;
 			switch (localname = xmlReader.Name)
 			{
 				case "CutOutD":
 					xmlReader.MoveToAttribute("D");
-					num = Convert.ToUInt32(xmlReader.Value);
-					twoBindPointElement.cutOut = new CutOut(0, 0, (uint)num, true);
+					d = Convert.ToUInt32(xmlReader.Value);
+					twoBindPointElement.cutOut = new CutOut(0, 0, d, true);
 					break;
 				case "CutOutBxH":
 					xmlReader.MoveToAttribute("B");
-					num2 = Convert.ToUInt32(xmlReader.Value);
+					b = Convert.ToUInt32(xmlReader.Value);
 					xmlReader.MoveToAttribute("H");
-					num3 = Convert.ToUInt32(xmlReader.Value);
-					twoBindPointElement.cutOut = new CutOut((uint)num2, (uint)num3, 0, false);
+					h = Convert.ToUInt32(xmlReader.Value);
+					twoBindPointElement.cutOut = new CutOut(b, h, 0, false);
 					break;
 				case "Dir3D":
 					twoBindPointElement.dir3D = new Dir3D(xmlReader);
@@ -3542,7 +3541,7 @@ namespace ZENNEFEN
 				null
 			};
             SystemType systemType = SVent.selectedSystemType;
-            TwoBindPointElement tBind = currentElement;
+            TwoBindPointElement keepCurrentElement = currentElement;
             for (int i2 = 0; i2 <= 1; i2++)
             {
                 switch (i2)
@@ -3586,7 +3585,7 @@ namespace ZENNEFEN
                 xmlWriter.WriteEndElement();
             }
             this.systemType = systemType;
-            SelectSegmentAndFresh(tBind);
+            SelectSegmentAndFresh(keepCurrentElement);
         }
 		#endregion сохранение сохранения
 
@@ -3613,7 +3612,7 @@ namespace ZENNEFEN
 			_MaterialID = MaterialID; _isCircle = isCircle;
 
 			_CutOutList = new ArrayList();
-			foreach(System.Data.DataRow dr in PRESENTATION.Chief.Instance.materialsHolder.GetD_Or_BH((int)MaterialID,isCircle)){
+			foreach(System.Data.DataRow dr in PRESENTATION.Chief.Instance.materialsHolder.GetD_Or_BH(MaterialID,isCircle)){
 				CutOut ctOut;
 				if (isCircle){
 					ctOut = new CutOut(0, 0, (uint)dr["D"], isCircle);
@@ -3719,7 +3718,7 @@ namespace ZENNEFEN
 				new AffectElement2(invokeKnot), new AffectElement2(invokeKnot), new AffectElement2(invokeKnot)
 			};
 			CutOut cutOut2;
-			ArrayList arrayListCutOut = GetCutOutList((int)MaterialID, isCircle);
+			ArrayList arrayListCutOut = GetCutOutList(MaterialID, isCircle);
 			System.Collections.Specialized.ListDictionary ListDictionary = new System.Collections.Specialized.ListDictionary();
 			ArrayList arrayListResult = new ArrayList();
 
