@@ -163,8 +163,7 @@ namespace ZENNEFEN
 		}
 		public void ResetValid(ref object p)
 		{
-			bool val=(bool)p;
-			_Valid=val;
+			_Valid=(bool)p;
 		}
 
 		public virtual void Stat(ref object p)
@@ -262,7 +261,7 @@ namespace ZENNEFEN
 			return res;
 		}
 
-		public float getZ(object Object)
+		public float getZ(object key)
 		{
 			if(!query("getZ"))
 				return Single.NaN;
@@ -270,11 +269,11 @@ namespace ZENNEFEN
 				return Single.NaN;
 			try
 			{
-				return Convert.ToSingle(Kmc[Object]);
+				return Convert.ToSingle(Kmc[key]);
 			}
 			catch
 			{
-				string s=Kmc[Object].ToString();
+				string s=Kmc[key].ToString();
 				return Single.NaN;
 			}
 		}
@@ -363,7 +362,7 @@ namespace ZENNEFEN
 		/// </summary>
 		public virtual void setQ(bool Backward, ref float Q, ref object chgQ)
 		{
-			float Q_in=(float)0;
+			float Q_in=0;
 			if (Backward)
 			{
 				if((bool)chgQ)
@@ -373,7 +372,7 @@ namespace ZENNEFEN
 						ForbiddenF.Clear();
 				}
 				for (int i=1;i<=paths.Length-1; i++)
-					Q_in+=(paths[i]!=null) ? paths[i].forthTwoBind.q : (float)0;
+					Q_in+=(paths[i]!=null) ? paths[i].forthTwoBind.q : 0;
 				backPath.setQ(Backward,ref Q_in,ref chgQ);
 			}
 			else
@@ -603,9 +602,7 @@ namespace ZENNEFEN
 
         public virtual object GetIsRegulating()
         {
-            bool ret_val = true;
-            ret_val = MyConfig.testStatusFlag(StatusFlagType.IsRegulating);
-            return ret_val;
+            return MyConfig.testStatusFlag(StatusFlagType.IsRegulating);
         }
         public virtual object GetIsAffectNumber()
         {
@@ -651,17 +648,13 @@ namespace ZENNEFEN
         {
             string filter = "Type='{0}'";
             DataRow[] rows = Chief.Instance.knotsHolder.GroupTable.Select(String.Format(filter, knotConvention()));
-            string res = rows[0]["Subscript"].ToString();
-
-            return res;
+            return rows[0]["Subscript"].ToString();
         }
         public virtual object SpecificationString()
         {
             string filter = "Type='{0}'";
             DataRow[] rows = Chief.Instance.knotsHolder.GroupTable.Select(String.Format(filter, knotConvention()));
-            string res = rows[0]["Specification"].ToString();
-
-            return res;
+            return rows[0]["Specification"].ToString();
         }
 
         public virtual object DescriptionString()
@@ -672,9 +665,7 @@ namespace ZENNEFEN
         {
             string filter = "Type='{0}'";
             DataRow[] rows = Chief.Instance.knotsHolder.GroupTable.Select(String.Format(filter, knotConvention()));
-            string res = rows[0]["KnotPic"].ToString();
-
-            return res;
+            return rows[0]["KnotPic"].ToString();
         }
 		
 		/// <summary>
@@ -973,33 +964,33 @@ namespace ZENNEFEN
 
 			ListDictionary diction=p as ListDictionary;
 
-			string knotc=diction["knotconvention"].ToString();
+			string sampleConvention=diction["knotconvention"].ToString();
 
-			Segment sample_s=diction["sidelineTwoBind"] as Segment;
+			Segment sampleSideline=diction["sidelineTwoBind"] as Segment;
 
 			string errMess="";
 
 			CtrlUser.Instance.RaiseInnerCurrentChanged(backTwoBind);
 
-			if(knotc==knotConvention().ToString())
+			if(sampleConvention==knotConvention().ToString())
 			{
 				Knot copiedKnot=null;
 
-				System.IO.Stream _stream=diction["Stream"] as System.IO.Stream;
-				_stream.Position=0;
+				System.IO.Stream stream=diction["Stream"] as System.IO.Stream;
+				stream.Position=0;
 				try
 				{
 					if(bFormat)
 					{
 						System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf=
 							new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-						copiedKnot=bf.Deserialize(_stream) as Knot;
+						copiedKnot=bf.Deserialize(stream) as Knot;
 					}
 					else
 					{
 						System.Runtime.Serialization.Formatters.Soap.SoapFormatter sf = 
 							new System.Runtime.Serialization.Formatters.Soap.SoapFormatter();
-						copiedKnot=sf.Deserialize(_stream) as Knot;
+						copiedKnot=sf.Deserialize(stream) as Knot;
 					}
 				}
 				catch
@@ -1014,11 +1005,11 @@ namespace ZENNEFEN
 				{
 					KnotID=copiedKnot.KnotID;
 					ExtraParamList=copiedKnot.ExtraParamList;
-					Segment _ss=this.sidelineTwoBind as Segment;
-					if(_ss!=null && sample_s!=null)
+					Segment sideline=this.sidelineTwoBind as Segment;
+					if(sideline!=null && sampleSideline!=null)
 					{
-						_ss.materialID=sample_s.materialID;
-						_ss.cutOut=sample_s.cutOut;
+						sideline.materialID=sampleSideline.materialID;
+						sideline.cutOut=sampleSideline.cutOut;
 					}
 					errMess="";
 				}
@@ -1144,11 +1135,11 @@ namespace ZENNEFEN
 		private delegate int dgCompare(CutOut cutOutX, CutOut cutOutY);
 		event dgCompare evCompare
 		{
-			add {f+=value;}
-			remove {f-=value;}
+			add {compare+=value;}
+			remove {compare-=value;}
 		}
 
-		Compare2CutOut.dgCompare f;
+		Compare2CutOut.dgCompare compare;
 
 		/// <summary>
 		/// id 0 compares by area and id 1 by aspect ratio. Any other id throws.
@@ -1158,10 +1149,10 @@ namespace ZENNEFEN
 			switch (id)
 			{
 				case 0:
-					f=new Compare2CutOut.dgCompare(CompareArea);
+					compare=new Compare2CutOut.dgCompare(CompareArea);
 					break;
 				case 1:
-					f=new Compare2CutOut.dgCompare(CompareRelation);
+					compare=new Compare2CutOut.dgCompare(CompareRelation);
 					break;
 				default:
 					throw new ExProgrammer("Неизвестный параметр для сравнения сечений");
@@ -1171,7 +1162,7 @@ namespace ZENNEFEN
 		{
 			CutOut cutOutX=(CutOut)x;
 			CutOut cutOutY=(CutOut)y;
-			return f(cutOutX,cutOutY);
+			return compare(cutOutX,cutOutY);
 		}
 
 		/// <summary>
@@ -1203,9 +1194,9 @@ namespace ZENNEFEN
 				return CompareArea(cutOutX,cutOutY);
 			try
 			{
-				if(FSingle.F1EqualF2(Convert.ToSingle(cutOutX.B)/(float)cutOutX.H,Convert.ToSingle(cutOutY.B)/(float)cutOutY.H))
+				if(FSingle.F1EqualF2(Convert.ToSingle(cutOutX.B)/cutOutX.H,Convert.ToSingle(cutOutY.B)/cutOutY.H))
 					return 0;
-				else if (Convert.ToSingle(cutOutX.B)/(float)cutOutX.H < Convert.ToSingle(cutOutY.B)/(float)cutOutY.H)
+				else if (Convert.ToSingle(cutOutX.B)/cutOutX.H < Convert.ToSingle(cutOutY.B)/cutOutY.H)
 					return -1;
 				else
 					return 1;
