@@ -77,12 +77,12 @@ namespace ZENNEFEN
         public float FMin;
         [ NonSerialized()]
         public float FMax;
-		/// <summary>	TwoBainPointElementDB	 </summary>
+		/// <summary>	TwoBindPointElementDB	 </summary>
         [ NonSerialized()]
         protected XmlElement  TwoBindPointElementDB_ = null;
 		#endregion
 
-        #region Массивы símvolов
+        #region Массивы символов
         protected static string DzetaQuery="TwoBindPointElement[@TwoBindID=\"{0}\"]";
         #endregion
 
@@ -141,8 +141,7 @@ namespace ZENNEFEN
         /// </summary>
         public void ResetValid(ref Object p)
         {
-            bool Valid = (bool)p;
-            this._Valid = Valid;
+            this._Valid = (bool)p;
         }
         /// <summary>
         /// The where argument is not used; every property query triggers the same reload. After a
@@ -288,7 +287,7 @@ namespace ZENNEFEN
                 Valid = false;
             }
         }
-        protected virtual void FoolishE(string ParamToRemove)
+        protected virtual void RemoveExtraParam(string ParamToRemove)
         {
             // Without a stored extra parameter there is nothing to remove (the IsFixed setter
             // reaches it without a prior read).
@@ -310,7 +309,7 @@ namespace ZENNEFEN
             }
             // Fixing stores 0f (a float, as the panel stores it), which Convert.ToBoolean reads as
             // false, giving IsFixed true.
-            set { if (value) this["UnFixedCutOut"] = 0f;else FoolishE("UnFixedCutOut"); }
+            set { if (value) this["UnFixedCutOut"] = 0f;else RemoveExtraParam("UnFixedCutOut"); }
         }
 
         /// <summary>fullRL
@@ -904,7 +903,7 @@ namespace ZENNEFEN
         private float UchFromCast() { return q / (3600 * FMax); }
         private float UchToCast () { return q / (3600 * FMin); }
         private float HBToCast  () { return MyConfig.Instance.maxHDivBBDivH; }
-        private float HToCast   () { return (float)MyConfig.Instance.maxH; }
+        private float HToCast   () { return MyConfig.Instance.maxH; }
         /// <summary>
         /// Returns 1 when not fixed, matching the checkbox meaning of the UnFixedCutOut key.
         /// </summary>
@@ -945,7 +944,7 @@ namespace ZENNEFEN
                     if ((bool)controls[cb])
                     {
                         if (this[pArray[ind].ToString()] != null)
-                            FoolishE(pArray[ind].ToString());
+                            RemoveExtraParam(pArray[ind].ToString());
                     }
                     else
                     {
@@ -1023,7 +1022,7 @@ namespace ZENNEFEN
                         float inPFK = (float)controls[pno];
                         // Values are compared through FSingle.F1EqualF2 rather than ==, so float
                         // rounding between elements does not by itself mark a field as varies.
-                        if (!FSingle.F1EqualF2((double)inPFK, (double)inSeg))
+                        if (!FSingle.F1EqualF2(inPFK, inSeg))
                             controls[pno] = varies;
                     }
                     if (controls[cb].ToString() != varies)
