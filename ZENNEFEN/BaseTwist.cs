@@ -29,7 +29,7 @@ namespace ZENNEFEN
 		public override void ReloadCutOutCombination(Object p)
 		{
 			ListDictionary p_= p as ListDictionary;
-            int i = (int)System.Convert.ToInt32(p_["Pass"]);
+            int i = System.Convert.ToInt32(p_["Pass"]);
             if (CutOutCombinationPos == null || !(CutOutCombinationPos[i] is CutOut[]))
             {
                 p_["Succes"] = false;
@@ -222,7 +222,7 @@ namespace ZENNEFEN
 
 		public override Dir3D  backDir3D
 		{
-			get{return  ((IConnect)backPath).backDir3D;}
+			get{return  backPath.backDir3D;}
 		}
 
 		public override Dir3D forthDir3D
@@ -378,7 +378,7 @@ namespace ZENNEFEN
             CommonUse.MyConfig.stackVariantCount.Push(backTwoBind.number + "/" + this.CutOutCombination.Count);
             ZENNEFEN.CtrlUser.Instance.RaiseCountVariantsChanging(false);
             int[] errorsCount = new int[]{0,0,0};
-            int i = -1;
+            int forbiddenPos = -1;
             if (ForbiddenF == null)
                 ForbiddenF = new ArrayList(this.CutOutCombination.Count);
 
@@ -409,7 +409,7 @@ labelWhile:
                     //Выбрали сечения на выходах.
                     cutOuts = (CutOut[])CutOutCombination[p];
                     flagAllSucces = false;
-                    Boolean Succes = false;
+                    Boolean isForbidden = false;
                     for (int j = 1; j <= paths.Length - 1; j++)
                     {
                         if (!flagSucces[j])
@@ -425,8 +425,8 @@ labelWhile:
                                 // Slot 0 is overwritten with the current upstream section so that
                                 // the forbidden-list lookup compares full tuples.
                                 cutOuts[0] = backTwoBind.cutOut;
-                                i = this.FindForbiddenF(cutOuts, out Succes);
-                                if (Succes)
+                                forbiddenPos = this.FindForbiddenF(cutOuts, out isForbidden);
+                                if (isForbidden)
                                 {
                                     goto lFinish;
                                 }
@@ -492,8 +492,7 @@ labelWhile:
                         goto lFinish;
                     }
 lNext:
-                    CutOut[] cutOuts1 = (CutOut[])cutOuts.Clone();
-                    ForbiddenF.Insert(i, cutOuts1);
+                    ForbiddenF.Insert(forbiddenPos, (CutOut[])cutOuts.Clone());
 lFinish:
 
                     if (flagAllSucces)//Не было ошибок
@@ -505,7 +504,7 @@ lFinish:
                             savePresentCount = guiltyKnot.PresentCount;
                         }
                         else guiltyKnot = guiltyKnot.revert(savePresentCount);
-                        bool flag = true;
+                        bool allBalanced = true;
                         for (int jq = 1; jq <= paths.Length - 1; jq++)
                         {
                             if (!flagSucces[jq])
@@ -536,13 +535,13 @@ lFinish:
                                                 CutOutCombination.RemoveAt(l);
                                             else ++l;
                                         }
-                                        flag = false;
+                                        allBalanced = false;
                                         break;
                                     }
                                 }
                             }
                         }
-                        if (flag)
+                        if (allBalanced)
                         {
                             CutOutCombinationPos[pass] = CutOutCombination[p];
 
@@ -590,19 +589,19 @@ lFinish:
         /// </summary>
         protected virtual bool AllowCutOut(CutOut segmentcutOut, bool segmentSwapBxH, Dir3D segmentdir3D)
         {
-            bool isBranch = this.backTwoBind.dir3D == segmentdir3D;
+            bool isStraight = this.backTwoBind.dir3D == segmentdir3D;
             if (
                 this.backTwoBind.cutOut.isCircle && segmentcutOut.isCircle != false
                 )
             {
-                if (isBranch)
+                if (isStraight)
                     return true;
                 else return segmentcutOut.D <= this.backTwoBind.cutOut.D;
             }
-            if (isBranch)
+            if (isStraight)
                 return true;
             else
-                if (!isBranch
+                if (!isStraight
                     && Direction.Complanar(new Dir3D[4]
                     {
                         new Dir3D(PoluOs.pX),

@@ -44,8 +44,8 @@ namespace ZENNEFEN
                 float dq = this.paths[1].forthTwoBind.q == this.paths[2].forthTwoBind.q ? 1 : (Math.Min(this.paths[1].forthTwoBind.q, this.paths[2].forthTwoBind.q)) / Math.Max(this.paths[1].forthTwoBind.q, this.paths[2].forthTwoBind.q);
                 // Counts this tee as unbalanced when the imbalance is above 15 percent. The
                 // "Count" total therefore holds the number of such tees.
-                float dFlow = disb > 15 ? 1 : 0;
-                float[] value = { disb, disb * dq, dFlow };
+                float unbalanced = disb > 15 ? 1 : 0;
+                float[] value = { disb, disb * dq, unbalanced };
                 for (int i = 0; i < vect.Length; i++)
                 {
                     object x = stat[vect[i]];
@@ -244,7 +244,7 @@ namespace ZENNEFEN
                                     // The array is as long as paths so that its indexes match the
                                     // outlet numbers. Element 0 stays null and the outlets go in 1
                                     // and 2.
-                                    currentCut = new CutOut[(int)this.paths.Length];
+                                    currentCut = new CutOut[this.paths.Length];
                                     currentCut[1] = cutI;
                                     currentCut[2] = cutJ;
                                     this.CutOutCombination.Add(currentCut);
@@ -291,28 +291,28 @@ namespace ZENNEFEN
         {
             // True when the segment runs in the same direction as the trunk, so both
             // cross-sections face the same way and are compared side by side.
-            bool allowBack = this.backTwoBind.dir3D == segmentdir3D;
+            bool isStraight = this.backTwoBind.dir3D == segmentdir3D;
 
-            CutOut c1 = this.backTwoBind.cutOut;
-            bool c1c = c1.isCircle;
+            CutOut trunkCut = this.backTwoBind.cutOut;
+            bool trunkIsCircle = trunkCut.isCircle;
             bool result = true;
-            bool c2c = segmentcutOut.isCircle;
+            bool segmentIsCircle = segmentcutOut.isCircle;
             // A round section fits a round trunk when its diameter is no larger.
-            if (c1c && c2c)
+            if (trunkIsCircle && segmentIsCircle)
             {
                 result = segmentcutOut.D <= this.backTwoBind.cutOut.D;
             }
             else
-                if (allowBack)
+                if (isStraight)
                 {
-                    if (c1c)
+                    if (trunkIsCircle)
                     {
                         // A rectangle fits inside a round trunk only when its larger side does not
                         // exceed the diameter.
                         result = Math.Max(segmentcutOut.B, segmentcutOut.H) <= this.backTwoBind.cutOut.D;
                     }
                     else
-                        if (c2c)
+                        if (segmentIsCircle)
                         {
                             // A round section fits a rectangular trunk only when its diameter does
                             // not exceed the trunk's smaller side.
@@ -326,25 +326,25 @@ namespace ZENNEFEN
                         }
                 }
                 else
-                    if (!allowBack)
+                    if (!isStraight)
                     {
                         // Checks whether the segment and trunk directions lie in the plane of the
                         // X and Y half-axes. That decides which side of the branch section is
                         // compared with the trunk.
                         Dir3D[] dir3Ds = new Dir3D[] { new Dir3D(PoluOs.pX), segmentdir3D, new Dir3D(PoluOs.pY), this.backTwoBind.dir3D };
 
-                        bool Complanar = !allowBack && Direction.Complanar(dir3Ds);
+                        bool Complanar = !isStraight && Direction.Complanar(dir3Ds);
 
                         if (Complanar)
                         {
-                            if (c1c)
+                            if (trunkIsCircle)
                             {
                                 // In the coplanar case only the height H of the branch, or its
                                 // diameter, is limited by the trunk.
                                 result = segmentcutOut.H <= this.backTwoBind.cutOut.D;
                             }
                             else
-                                if (c2c)
+                                if (segmentIsCircle)
                                 {
                                     result = segmentcutOut.D <= this.backTwoBind.cutOut.H;
                                 }
@@ -355,12 +355,12 @@ namespace ZENNEFEN
                         }
                         else
                         {
-                            if (c1c)
+                            if (trunkIsCircle)
                             {
                                 result = segmentcutOut.B <= this.backTwoBind.cutOut.D;
                             }
                             else
-                                if (c2c)
+                                if (segmentIsCircle)
                                 {
                                     // Out of that plane, the width B is compared. A swapped B×H
                                     // orientation compares against the trunk's H instead of its B.
@@ -577,9 +577,7 @@ namespace ZENNEFEN
                 // returns null.
                 if (this.knotConvention().ToString() != "PseudoBranch")
                     return null;
-                Segment connectSecond = this.pathO as Segment;
-
-                return connectSecond;
+                return this.pathO as Segment;
             }
         }
 
@@ -799,22 +797,18 @@ namespace ZENNEFEN
             // GetFn and GetLn report the opposite outlet.
             if (this.Iteration == 0)
             {
-                CutOut cutOut = this.pathO.forthTwoBind.cutOut;
-                return cutOut.isCircle;
+                return this.pathO.forthTwoBind.cutOut.isCircle;
             }
-            CutOut cutOut1 = this.pathO2.forthTwoBind.cutOut;
-            return cutOut1.isCircle;
+            return this.pathO2.forthTwoBind.cutOut.isCircle;
         }
 
         public virtual object GetFo()
         {
             if (this.Iteration == 0)
             {
-                CutOut cutOut = this.pathO.forthTwoBind.cutOut;
-                return cutOut.Area;
+                return this.pathO.forthTwoBind.cutOut.Area;
             }
-            CutOut cutOut1 = this.pathO2.forthTwoBind.cutOut;
-            return cutOut1.Area;
+            return this.pathO2.forthTwoBind.cutOut.Area;
         }
 
         public virtual object GetUchastokNumber()
@@ -839,11 +833,9 @@ namespace ZENNEFEN
         {
             if (this.Iteration == 0)
             {
-                CutOut cutOut = this.pathO2.forthTwoBind.cutOut;
-                return cutOut.Area;
+                return this.pathO2.forthTwoBind.cutOut.Area;
             }
-            CutOut cutOut1 = this.pathO.forthTwoBind.cutOut;
-            return cutOut1.Area;
+            return this.pathO.forthTwoBind.cutOut.Area;
         }
 
         public virtual object GetLn()

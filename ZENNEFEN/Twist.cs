@@ -36,8 +36,7 @@ namespace ZENNEFEN
 		{
 			if (paths==null) return "Twist";
             Segment seg = forthTwoBind as Segment;
-            String conv = seg != null && seg.pathP.IsLast() && seg.length == 0 ? "PseudoTwist" : "Twist";
-            return conv;
+            return seg != null && seg.pathP.IsLast() && seg.length == 0 ? "PseudoTwist" : "Twist";
 		}
 
         /// <summary>
@@ -57,7 +56,7 @@ namespace ZENNEFEN
             else
                 KmcDictionary = Kmc;
             KmcDictionary.Clear();
-            KmcDictionary = (ListDictionary)((ComplectsHolder)Chief.Instance.knotsHolder).GetParams(KmcDictionary, this, KnotID,
+            KmcDictionary = ((ComplectsHolder)Chief.Instance.knotsHolder).GetParams(KmcDictionary, this, KnotID,
                 SetKnotID, new string[] { "Kmc0", "Kmc1", "Subscript", "KnotPic", "Description", "Specification" }, "Knot");
             // Placeholder keys. Every known system type replaces them.
             string[] kmcKeys=new string[]{"qq","ww"};
@@ -70,14 +69,14 @@ namespace ZENNEFEN
                     kmcKeys = new string[] { "Kmc1", "Kmc0" };
                     break;
             }
-            bool checkZZ=false;
+            bool kmcMissing=false;
             string sZ="";
             for (int qq=0; qq<=1; qq++)
             {
 
                 float kmc = Convert.ToSingle(KmcDictionary[kmcKeys[qq]]);
                 if (Single.IsNaN(kmc))
-                    checkZZ=true;//не надо паниковать- у вставных заглушек или у узлов исключенных в расчет могут быть не заполнены кмс
+                    kmcMissing=true;//не надо паниковать- у вставных заглушек или у узлов исключенных в расчет могут быть не заполнены кмс
                 float z;
                 if (qq == 0)
                 {
@@ -101,7 +100,7 @@ namespace ZENNEFEN
             }
             KmcDictionary.Add("Z()", sZ);
             if (!CommonUse.MyConfig.testStatusFlag(CommonUse.StatusFlagType.PRODUCTIVE_proizv))
-                if (checkZZ)
+                if (kmcMissing)
                         ZENNEFEN.CtrlUser.Instance.RaiseStatusMessageOccur(String.Format("Не посчиталось КМС отвода спереди участка {0}.{1}", this.backTwoBind.number, this.backTwoBind.subNumber()));
             return KmcDictionary;
         }
