@@ -145,21 +145,21 @@ namespace ZENNEFEN {
       double alfaRing = 0;
       System.IO.StreamWriter sw = p as System.IO.StreamWriter;
       string
-        bName = "kd_", l;
+        blockName = "kd_", lsp;
       if (sw != null) {
         try {
           #region осовка к которой вращать на кольце
-          TwoBindPointElement[] tbpe;
-          backTwoBind.GetBackNeighbourhood(out tbpe);
+          TwoBindPointElement[] backNeighbours;
+          backTwoBind.GetBackNeighbourhood(out backNeighbours);
           // With no back neighbours nothing beyond the common part is written.
-          if (tbpe.Length > 0) {
+          if (backNeighbours.Length > 0) {
             // Slots 0 and 1 are left free for the reference axis pair, neighbour directions fill
             // slots 2 to Length-2, and the last slot holds this fitting's own back direction.
             // Example: with 3 neighbours the array has 6 slots, neighbours go to 2..4 and the back
             // direction to 5.
-            Dir3D[] arrDir3Ds = new Dir3D[tbpe.Length + 2 + 1];
+            Dir3D[] arrDir3Ds = new Dir3D[backNeighbours.Length + 2 + 1];
             for (int i = 2; i < arrDir3Ds.Length - 1; i++) {
-              arrDir3Ds[i] = tbpe[i - 2].dir3D; // сосем соседей
+              arrDir3Ds[i] = backNeighbours[i - 2].dir3D; // сосем соседей
             }
             arrDir3Ds[arrDir3Ds.Length - 1] = backTwoBind.dir3D;
             ListDictionary
@@ -171,7 +171,7 @@ namespace ZENNEFEN {
             vectors.Keys.CopyTo(keys, 0);
             Object[] values = new Object[vectors.Keys.Count];
             vectors.Values.CopyTo(values, 0);
-            string bName2 = "";
+            string planeName = "";
             // The three axis pairs are tried in insertion order xy, xz, yz; the first plane that
             // holds all directions gives the block name suffix. If none is coplanar the suffix
             // stays empty and the name continues straight with the axis part.
@@ -182,11 +182,11 @@ namespace ZENNEFEN {
                 arrDir3Ds[j] = ((Dir3D[])values[i])[j];
               }
               if (Direction.Complanar(arrDir3Ds)) {
-                bName2 = keys[i];
+                planeName = keys[i];
                 break;
               }
             }
-            bName += bName2;
+            blockName += planeName;
             #endregion
             // The ring is left unrotated when the section narrows along the flow of a blower
             // system or widens in a suction system; otherwise it is turned by pi so the block
@@ -202,39 +202,39 @@ namespace ZENNEFEN {
             // direction with a reversed ring ends at 2*pi, the same orientation as zero.
             switch (backTwoBind.dir3D.poluOs) {
               case PoluOs.nX:
-                bName += "pX";
+                blockName += "pX";
                 alfaRing += Math.PI;
                 break;
               case PoluOs.pX:
-                bName += "pX";
+                blockName += "pX";
                 break;
               case PoluOs.nY:
-                bName += "pY";
+                blockName += "pY";
                 alfaRing += Math.PI;
                 break;
               case PoluOs.pY:
-                bName += "pY";
+                blockName += "pY";
                 break;
               case PoluOs.nZ:
-                bName += "pZ";
+                blockName += "pZ";
                 alfaRing += Math.PI;
                 break;
               case PoluOs.pZ:
-                bName += "pZ";
+                blockName += "pZ";
                 break;
             }
             // Numbers are formatted with the shared number format so the LISP text gets the
             // separator AutoCAD expects; the layer suffix is "s" for suction and "i" for any other
             // system type.
-            l = String.Format(PRESENTATION.Chief.numberFormatInfo,
+            lsp = String.Format(PRESENTATION.Chief.numberFormatInfo,
                 "(ru-block-insert-obj \"{0}\" (append FinVertex '(0)) sv-Gauge sv-Gauge sv-Gauge {1}) (vlax-put-property (vlax-ename->vla-object (entlast)) 'Layer \"sv-airway-{2}\")",
-                bName, alfaRing, SVent.selectedSystemType == SystemType.SuckSystem ? "s" : "i");
-            sw.Write(l);
+                blockName, alfaRing, SVent.selectedSystemType == SystemType.SuckSystem ? "s" : "i");
+            sw.Write(lsp);
             // The extra line attributes from edata() are appended to the entity just inserted, so
             // this must follow the block insert.
-            l = @"  (setq lw (entget (entlast)))" + String.Format(PRESENTATION.Chief.numberFormatInfo,
+            lsp = @"  (setq lw (entget (entlast)))" + String.Format(PRESENTATION.Chief.numberFormatInfo,
               "(entmod (append lw {0}))", edata());
-            sw.Write(l);
+            sw.Write(lsp);
           }
         } catch (Exception ex) {
           CtrlUser.Instance.RaiseStatusMessageOccur(string.Format("Ошибка при выводе в сценарий AutoCAD узла спереди участка {0}.{1}: {2}",
@@ -603,11 +603,11 @@ namespace ZENNEFEN {
       System.IO.StreamWriter sw = p as System.IO.StreamWriter;
 
       if (sw != null) {
-        string bName = "Shiber";
+        string blockName = "Shiber";
         // Every half-axis currently gives a zero rotation.
         double alfaBlockInsert = 0;
         try {
-          string l;
+          string lsp;
           switch (backTwoBind.dir3D.poluOs) {
             case PoluOs.nX:
               alfaBlockInsert = 0;
@@ -630,13 +630,13 @@ namespace ZENNEFEN {
           }
           // Вставка, слой и атрибуты блока - под if: без FinVertex ничего не вставляется и
           // последний объект чертежа не меняется.
-          l = String.Format(PRESENTATION.Chief.numberFormatInfo,
+          lsp = String.Format(PRESENTATION.Chief.numberFormatInfo,
                 "(if FinVertex (progn (ru-block-insert-obj \"{0}\" (append FinVertex '(0)) sv-Gauge sv-Gauge sv-Gauge {1}) (vlax-put-property (vlax-ename->vla-object (entlast)) 'Layer \"sv-airway-{2}\")))",
-                bName, alfaBlockInsert, SVent.selectedSystemType == SystemType.SuckSystem ? "s" : "i");
-          sw.Write(l);
-          l = @"  (if FinVertex (progn (setq lw (entget (entlast)))" + String.Format(PRESENTATION.Chief.numberFormatInfo,
+                blockName, alfaBlockInsert, SVent.selectedSystemType == SystemType.SuckSystem ? "s" : "i");
+          sw.Write(lsp);
+          lsp = @"  (if FinVertex (progn (setq lw (entget (entlast)))" + String.Format(PRESENTATION.Chief.numberFormatInfo,
             "(entmod (append lw {0}))))", edata());
-          sw.Write(l);
+          sw.Write(lsp);
         } catch (Exception ex) {
           CtrlUser.Instance.RaiseStatusMessageOccur(string.Format("Ошибка при выводе в сценарий AutoCAD узла спереди участка {0}.{1}: {2}",
             backTwoBind.number, backTwoBind.subNumber(), ex.Message));
@@ -656,7 +656,7 @@ namespace ZENNEFEN {
 				   // 3 - alone in neighbourhood
 			bool IsFragmentWindow) {
 				AxonoVector av;
-				PointF3D retVal = pointF3D;
+				PointF3D startPoint = pointF3D;
 				Knot.drawInGroup(graphics, out av, ref pointF3D,
 					paintDir3D.scaled(0.5F), pen, ref fragmentExtence,
 					IsFragmentWindow);
@@ -664,49 +664,49 @@ namespace ZENNEFEN {
 				// The stem mark is drawn only for the first element of the back neighbourhood.
 				if (first != 1) return;
 					// отрисовка "жепки"
-					av = new AxonoVector(pointF3D, retVal);
-					System.Drawing.PointF i, k, l;
+					av = new AxonoVector(pointF3D, startPoint);
+					System.Drawing.PointF outerPoint, strokeEnd1, strokeEnd2;
 					// The two strokes leave the outer point at 45 degrees off the duct line and pi
 					// apart, forming one straight bar across it.
 					double alfa = Math.PI / 4;
-					float lenght =
+					float length =
 						IsFragmentWindow ?
 							1 : // длина вех жепки
 							SVent.reverseScale * 12;
-					float lenghtR = // размер кружочка в конце жепки
-						lenght / 3;
-					double n = Math.Atan2(
+					float circleRadius = // размер кружочка в конце жепки
+						length / 3;
+					double lineAngle = Math.Atan2(
 						av.inPoint.Y - av.outPoint.Y,
 						av.inPoint.X - av.outPoint.X);
-					k = new System.Drawing.PointF(
+					strokeEnd1 = new System.Drawing.PointF(
 						av.outPoint.X +
-							(float)Math.Cos(n - alfa) *
-							lenght,
+							(float)Math.Cos(lineAngle - alfa) *
+							length,
 						av.outPoint.Y +
-							(float)Math.Sin(n - alfa) *
-							lenght);
-					l = new System.Drawing.PointF(
+							(float)Math.Sin(lineAngle - alfa) *
+							length);
+					strokeEnd2 = new System.Drawing.PointF(
 						av.outPoint.X +
-							(float)Math.Cos(n - alfa + Math.PI) *
-							lenght,
+							(float)Math.Cos(lineAngle - alfa + Math.PI) *
+							length,
 						av.outPoint.Y +
-							(float)Math.Sin(n - alfa + Math.PI) *
-							lenght);
-					i = av.outPoint;
+							(float)Math.Sin(lineAngle - alfa + Math.PI) *
+							length);
+					outerPoint = av.outPoint;
 					if (graphics != null) {
-						av = new AxonoVector(i, k);
+						av = new AxonoVector(outerPoint, strokeEnd1);
 						av.Draw(graphics, pen);
-						av = new AxonoVector(i, l);
+						av = new AxonoVector(outerPoint, strokeEnd2);
 						av.Draw(graphics, pen);
 						if (!IsFragmentWindow) // x, y, width, height,
 							graphics.DrawArc(
 								pen,
-								i.X -
-									lenghtR,
-								i.Y -
-									lenghtR,
-								lenghtR * 2,
-								lenghtR * 2,
+								outerPoint.X -
+									circleRadius,
+								outerPoint.Y -
+									circleRadius,
+								circleRadius * 2,
+								circleRadius * 2,
 								0,
 								360);
 					}
