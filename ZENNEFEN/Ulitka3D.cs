@@ -406,7 +406,7 @@ namespace ZENNEFEN{
 			sr.Write(8.ToString()+"\n");
 			sr.Write(0.ToString()+"\n");
 		}//endPLine
-		private void Vertex(System.IO.StreamWriter sr,PointF pontF){
+		private void Vertex(System.IO.StreamWriter sr,PointF pointF){
 			System.Globalization.NumberFormatInfo infoN=new System.Globalization.NumberFormatInfo();
 			infoN.NumberDecimalSeparator=".";
 			sr.Write(0.ToString()+"\n");
@@ -414,19 +414,19 @@ namespace ZENNEFEN{
 			sr.Write(8.ToString()+"\n");
 			sr.Write(0.ToString()+"\n");
 			sr.Write(10.ToString()+"\n");
-			sr.Write((ZenneFen.MultiplyUnits*pontF.X).ToString("0.000000",infoN)+"\n");
+			sr.Write((ZenneFen.MultiplyUnits*pointF.X).ToString("0.000000",infoN)+"\n");
 			sr.Write(20.ToString()+"\n");
 			// Y is negated because GDI+ Y grows downward while DXF Y grows upward.
-			sr.Write((ZenneFen.MultiplyUnits*(-pontF.Y)).ToString("0.000000",infoN)+"\n");
+			sr.Write((ZenneFen.MultiplyUnits*(-pointF.Y)).ToString("0.000000",infoN)+"\n");
 			sr.Write(30.ToString()+"\n");
 			sr.Write(0.0.ToString("0.0",infoN)+"\n");
 		}
-		private string mi_scX(PointF pointF){
+		private string scaledX(PointF pointF){
 			System.Globalization.NumberFormatInfo infoN=new System.Globalization.NumberFormatInfo();
 			infoN.NumberDecimalSeparator=".";
 			return (ZenneFen.MultiplyUnits*pointF.X).ToString("0.000000",infoN);
 		}
-		private string mi_scY(PointF pointF){
+		private string scaledY(PointF pointF){
 			System.Globalization.NumberFormatInfo infoN=new System.Globalization.NumberFormatInfo();
 			infoN.NumberDecimalSeparator=".";
 			return (-ZenneFen.MultiplyUnits*pointF.Y).ToString("0.000000",infoN);
@@ -459,18 +459,18 @@ namespace ZENNEFEN{
 						// break pairs are written even for short pieces; in DXF a short piece is
 						// skipped, as Draw skips it on screen.
 						if(j-1==0){
-							coordStr1="(setq AxStartList (append AxStartList (list '("+mi_scX(points[j-1])+" "+mi_scY(points[j-1])+"))))";
+							coordStr1="(setq AxStartList (append AxStartList (list '("+scaledX(points[j-1])+" "+scaledY(points[j-1])+"))))";
 							sr.Write(coordStr1);
 						}
 						if(j==n){
-							coordStr2="(setq AxFinList (append AxFinList (list '("+mi_scX(points[j])+" "+mi_scY(points[j])+"))))";
+							coordStr2="(setq AxFinList (append AxFinList (list '("+scaledX(points[j])+" "+scaledY(points[j])+"))))";
 							sr.Write(coordStr2);
 						}
 						else{
 							inPoint=new PointF(points[j].X-ZenneFen.conventionBreakDXF*axonoDir.x,points[j].Y-ZenneFen.conventionBreakDXF*axonoDir.y);
 							outPoint=new PointF(points[j].X+ZenneFen.conventionBreakDXF*axonoDir.x,points[j].Y+ZenneFen.conventionBreakDXF*axonoDir.y);
-							coordStr1="(setq breakStartList (append breakStartList (list '("+mi_scX(inPoint)+" "+mi_scY(inPoint)+"))))";
-							coordStr2="(setq breakFinList (append breakFinList (list '("+mi_scX(outPoint)+" "+mi_scY(outPoint)+"))))";
+							coordStr1="(setq breakStartList (append breakStartList (list '("+scaledX(inPoint)+" "+scaledY(inPoint)+"))))";
+							coordStr2="(setq breakFinList (append breakFinList (list '("+scaledX(outPoint)+" "+scaledY(outPoint)+"))))";
 							sr.Write(coordStr1+coordStr2);
 						}
 					}
@@ -485,8 +485,8 @@ namespace ZENNEFEN{
 					endPLine(sr);
 				}
 				else{
-					coordStr1="(setq AxStartList (append AxStartList (list '("+mi_scX(points[0])+" "+mi_scY(points[0])+"))))";
-					coordStr2="(setq AxFinList (append AxFinList (list '("+mi_scX(points[n])+" "+mi_scY(points[n])+"))))";
+					coordStr1="(setq AxStartList (append AxStartList (list '("+scaledX(points[0])+" "+scaledY(points[0])+"))))";
+					coordStr2="(setq AxFinList (append AxFinList (list '("+scaledX(points[n])+" "+scaledY(points[n])+"))))";
 					sr.Write(coordStr1+coordStr2);
 				}
 			}
@@ -506,7 +506,7 @@ namespace ZENNEFEN{
 			float penSize=0;
 			System.Drawing.Drawing2D.LineCap penStartCap=System.Drawing.Drawing2D.LineCap.Flat;
 			{
-				float[] curinvis = null;
+				float[] dashPattern = null;
 				if((twoBindPointElement.conditionType & ConditionType.Current)==ConditionType.Current){
 					penColor=Color.Green;
 					penSize=ZenneFen.reverseScale*2f;
@@ -522,10 +522,10 @@ namespace ZENNEFEN{
 				// a thin pen uses conventionBreak.
 				if((twoBindPointElement.conditionType & ConditionType.Selected)==ConditionType.Selected){
 					if(penSize !=0) {
-						curinvis = new float[] { 3, 3 };
+						dashPattern = new float[] { 3, 3 };
 					}
 					else{
-						curinvis = new float[]{ZenneFen.conventionBreak,ZenneFen.conventionBreak};
+						dashPattern = new float[]{ZenneFen.conventionBreak,ZenneFen.conventionBreak};
 					}
 				}
 				if((twoBindPointElement.conditionType & ConditionType.Invisible)==ConditionType.Invisible){
@@ -533,9 +533,9 @@ namespace ZENNEFEN{
 				}
 				result=new Pen(penColor,penSize);
 				result.StartCap=penStartCap;
-				if(curinvis != null) {
+				if(dashPattern != null) {
 					result.DashStyle=System.Drawing.Drawing2D.DashStyle.Custom;
-					result.DashPattern = curinvis;
+					result.DashPattern = dashPattern;
 				}
 			}
 			return result;
