@@ -70,18 +70,18 @@ public class Gate:Knot
 		{
 			return null;
 		}
-		ListDictionary _Kmc;
+		ListDictionary kmc;
 		if (this.KnotID!=KnotID)
 		{// другой узел
-			_Kmc = new ListDictionary();
+			kmc = new ListDictionary();
 		}
 		else
 		{// тот же узел
 			// For the same knot the cached Kmc is reused, so the Clear below also empties the
 			// knot's own cache.
-			_Kmc = Kmc;
+			kmc = Kmc;
 		}
-		_Kmc.Clear();
+		kmc.Clear();
 		
 		if (MyConfig.testStatusFlag(StatusFlagType.saveCalcResults))
 		{
@@ -91,7 +91,7 @@ public class Gate:Knot
 				this[this["RegulatorName"].ToString()] = null;
 		}
 		MyConfig.testStatusFlag(StatusFlagType.withoutBD);
-		_Kmc = Chief.Instance.knotsHolder.GetParams(_Kmc,this,KnotID,SetKnotID,new string[]{"Regulator","Kmc|Z","Vz","DBHConnectID","Subscript","KnotPic","Description","Specification"},"Knot");
+		kmc = Chief.Instance.knotsHolder.GetParams(kmc,this,KnotID,SetKnotID,new string[]{"Regulator","Kmc|Z","Vz","DBHConnectID","Subscript","KnotPic","Description","Specification"},"Knot");
 
 		// разбор рассчитанной регулировки 
 		if (MyConfig.testStatusFlag(StatusFlagType.saveCalcResults))
@@ -100,12 +100,11 @@ public class Gate:Knot
 			{
 				// A regulator is stored as "name|value", for example "Damper|3" sets
 				// this["Damper"]="3". Values without '|' are ignored.
-				if (_Kmc.Contains("Regulator") && _Kmc["Regulator"].ToString().IndexOf("|")!=-1)
+				if (kmc.Contains("Regulator") && kmc["Regulator"].ToString().IndexOf("|")!=-1)
 				{
-					string val = _Kmc["Regulator"].ToString();
-					string[] spit = val.Split('|');
-					this["RegulatorName"] = spit[0];
-					this[spit[0]] = spit[1];
+					string[] regulation = kmc["Regulator"].ToString().Split('|');
+					this["RegulatorName"] = regulation[0];
+					this[regulation[0]] = regulation[1];
 				}
 			}
 			catch
@@ -116,29 +115,29 @@ public class Gate:Knot
 			}
 		}
 
-		float _z = float.NaN;
-		if (_Kmc.Contains("Kmc"))
+		float z = float.NaN;
+		if (kmc.Contains("Kmc"))
 		{
 			// Kmc is taken first and scaled by sqrVrodiv2, for example Kmc 0.5 and sqrVrodiv2 20
 			// give Z 10. A raw Z is only used when no Kmc exists.
-			float fKmc = Convert.ToSingle(_Kmc["Kmc"]);
+			float fKmc = Convert.ToSingle(kmc["Kmc"]);
 			if (!float.IsNaN(fKmc))
 			{
-				_z = fKmc*this.backTwoBind.sqrVrodiv2;
+				z = fKmc*this.backTwoBind.sqrVrodiv2;
 			}
 		}
-		else if (_Kmc.Contains("Z"))
+		else if (kmc.Contains("Z"))
 		{
-			_z = Convert.ToSingle(_Kmc["Z"]);
+			z = Convert.ToSingle(kmc["Z"]);
 		}
 		// NaN is stored too, so Balance can read it back through getZ and report this knot.
-		_Kmc.Add(this.backTwoBind,_z);
+		kmc.Add(this.backTwoBind,z);
 		// In withoutBD mode a missing loss is expected, so no message is shown.
-		if (!MyConfig.testStatusFlag(StatusFlagType.withoutBD) && Single.IsNaN(_z))
+		if (!MyConfig.testStatusFlag(StatusFlagType.withoutBD) && Single.IsNaN(z))
 		{
 			CtrlUser.Instance.RaiseStatusMessageOccur(string.Format("Не посчиталось потери на местные сопротивления вх/вых спереди участка {0}.{1}",this.backTwoBind.number,this.backTwoBind.subNumber()));
 		}
-		return _Kmc;
+		return kmc;
 	}
 	#endregion оригинальные Z
 
@@ -234,10 +233,9 @@ base.GetAllowedParameters();
 	
 	public virtual object GetB()
 	{
-		CutOut _co = this.backTwoBind.cutOut;
 		// During the first run session, a B or H request on a round duct is allowed so scripts can
 		// be probed without a throw.
-		if (_co.isCircle && !MyConfig.testStatusFlag(StatusFlagType.FirstRunSession))
+		if (this.backTwoBind.cutOut.isCircle && !MyConfig.testStatusFlag(StatusFlagType.FirstRunSession))
 		{
 			throw new ExCalculation("Запрос ширины B у круглого воздуховода");
 		}
@@ -246,8 +244,7 @@ base.GetAllowedParameters();
 	
 	public virtual object GetH()
 	{
-		CutOut _co = this.backTwoBind.cutOut;
-		if (_co.isCircle && !MyConfig.testStatusFlag(StatusFlagType.FirstRunSession))
+		if (this.backTwoBind.cutOut.isCircle && !MyConfig.testStatusFlag(StatusFlagType.FirstRunSession))
 		{
 			throw new ExCalculation("Запрос высоты H у круглого воздуховода");
 		}
@@ -347,17 +344,17 @@ base.GetAllowedParameters();
 	/// </param>
 	public override bool AddSegment(TwoBindPointElement newSegment,TwoBindPointElement currentSegment,out IConnect newKnot)
 	{
-		Dir3D dir3D_1 = newSegment.backDir3D;
-		Dir3D dir3D_2 = currentSegment.backDir3D;
+		Dir3D newDir = newSegment.backDir3D;
+		Dir3D currentDir = currentSegment.backDir3D;
 		
 		try
 		{
 			// An invalid pair of directions throws ExConstruction, and it is rethrown below as
 			// "WrongTwist".
-			BaseTwist.Validate(new Dir3D[] {dir3D_2,dir3D_1});
+			BaseTwist.Validate(new Dir3D[] {currentDir,newDir});
 			// Equal directions need a straight insert (Grade or Shiber), while differing ones need
 			// an elbow (Twist or Turn). isAffectNumber decides whether numbering changes.
-			if (dir3D_2==dir3D_1)
+			if (currentDir==newDir)
 			{
 				if (isAffectNumber)
 				{
@@ -436,14 +433,14 @@ base.GetAllowedParameters();
 	/// </summary>
 	public override bool Balance(int pass,bool MostFraught, ref GuiltyKnot guiltyKnot)
 	{
-		bool test = false;
+		bool zComputed = false;
 		// The loss is recomputed on every pass, and a NaN marks this segment as the guilty one.
 		this.dzetaShot();
 		if (!Single.IsNaN(this.getZ(this.backTwoBind)))
 		{
-			test = true;
+			zComputed = true;
 		}
-		if (!test)
+		if (!zComputed)
 		{
 			guiltyKnot = guiltyKnot.fresh(this.backTwoBind);
 			return false;
@@ -458,13 +455,13 @@ base.GetAllowedParameters();
 	public override void OutLSPElementAx0(object p)
 	{
 		this._OutLSPElementAx0(p);
-		StreamWriter sw1 = p as StreamWriter;
-		if (sw1!=null)
+		StreamWriter sw = p as StreamWriter;
+		if (sw!=null)
 		{
 			TwoBindPointElement[] elements;
 			// The prefix is "s_" for suck systems and "i_" for inflate systems, and the plane and
 			// axis are appended below, for example "s_xy_pX".
-			string _ptype = SVent.selectedSystemType==SystemType.SuckSystem?"s_":"i_";
+			string blockName = SVent.selectedSystemType==SystemType.SuckSystem?"s_":"i_";
 
 			double angle = 0;
 			try
@@ -479,16 +476,16 @@ base.GetAllowedParameters();
 					for (int i=2;i<dirs.Length-1;i++)
 						dirs[i] = elements[i-2].dir3D;
 					dirs[dirs.Length-1] = this.backTwoBind.dir3D;
-					ListDictionary _ht = new ListDictionary();
-					_ht.Add("xy_",new Dir3D[] {new Dir3D(PoluOs.pX),new Dir3D(PoluOs.pY)});
-					_ht.Add("xz_",new Dir3D[] {new Dir3D(PoluOs.pX),new Dir3D(PoluOs.pZ)});
-					_ht.Add("yz_",new Dir3D[] {new Dir3D(PoluOs.pY),new Dir3D(PoluOs.pZ)});
+					ListDictionary planes = new ListDictionary();
+					planes.Add("xy_",new Dir3D[] {new Dir3D(PoluOs.pX),new Dir3D(PoluOs.pY)});
+					planes.Add("xz_",new Dir3D[] {new Dir3D(PoluOs.pX),new Dir3D(PoluOs.pZ)});
+					planes.Add("yz_",new Dir3D[] {new Dir3D(PoluOs.pY),new Dir3D(PoluOs.pZ)});
 					// массив ключей
-					string[] htKeys = new string[_ht.Keys.Count];
-					_ht.Keys.CopyTo(htKeys,0);
+					string[] htKeys = new string[planes.Keys.Count];
+					planes.Keys.CopyTo(htKeys,0);
 					// массив массивов вариантов
-					object[] htValues = new object[_ht.Keys.Count];
-					_ht.Values.CopyTo(htValues,0);
+					object[] htValues = new object[planes.Keys.Count];
+					planes.Values.CopyTo(htValues,0);
 					string surfName = "";
 					for (int j=0;j<htKeys.Length;j++)
 					{
@@ -507,32 +504,32 @@ base.GetAllowedParameters();
 					}
 					// получили плоскость для развёртки
 					#endregion связка последнего участка и его следующего участка свечами и позициями в массиве
-					_ptype += surfName;
+					blockName += surfName;
 					// Negative axes use the positive block name rotated by pi.
 					switch (this.backTwoBind.dir3D.poluOs)
 					{// по завиткам расставить
 						case PoluOs.nX:
-							_ptype += "pX";
+							blockName += "pX";
 							angle = Math.PI;
 							break;
 						case PoluOs.pX:
-							_ptype += "pX";
+							blockName += "pX";
 							angle = 0;
 							break;
 						case PoluOs.nY:
-							_ptype += "pY";
+							blockName += "pY";
 							angle = Math.PI;
 							break;
 						case PoluOs.pY:
-							_ptype += "pY";
+							blockName += "pY";
 							angle = 0;
 							break;
 						case PoluOs.nZ:
-							_ptype += "pZ";
+							blockName += "pZ";
 							angle = Math.PI;
 							break;
 						case PoluOs.pZ:
-							_ptype += "pZ";
+							blockName += "pZ";
 							angle = 0;
 							break;
 					}
@@ -540,15 +537,15 @@ base.GetAllowedParameters();
 					string str = string.Format(Chief.numberFormatInfo,
 							"(ru-block-insert-obj \"{0}\" (append FinVertex '(0)) sv-Gauge sv-Gauge sv-Gauge {1})"+
 							" (vlax-put-property (vlax-ename->vla-object (entlast)) 'Layer \"sv-airway-{2}\")",
-							_ptype,angle,(SVent.selectedSystemType==SystemType.SuckSystem?"s":"i")
+							blockName,angle,(SVent.selectedSystemType==SystemType.SuckSystem?"s":"i")
 							);
-					sw1.Write(str);
+					sw.Write(str);
 					#endregion перейти на плоскости планом
 					#region назначить извлечение пользовательских данных для блока со второго показа видимого XData (таблицы)
 					// The extended data from edata is appended to the block just inserted.
 					str = @"  (setq lw (entget (entlast)))"+
 							 string.Format(Chief.numberFormatInfo,@"(entmod (append lw {0}))",this.edata());
-					sw1.Write(str);
+					sw.Write(str);
 					#endregion назначить извлечение пользовательских данных для блока со второго показа видимого XData (таблицы)
 				}
 			}
@@ -561,7 +558,7 @@ base.GetAllowedParameters();
 		{
 			// Only a StreamWriter target is supported.
 			throw new ExProgrammer("Должен быть передан StreamWriter");
-		}// else (sw1!=null)
+		}// else (sw!=null)
 	}// OutLSPElementAx0
 }// Gate
 }// namespace

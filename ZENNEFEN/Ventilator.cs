@@ -131,7 +131,7 @@ namespace ZENNEFEN
                 GraphicsContainer gc = graphics.BeginContainer();
                 // Translating to the origin, scaling by 0.25 and translating back shrinks the
                 // volute about its anchor point, so its position stays unchanged.
-                graphics.TranslateTransform(-(float)pointF.X, -(float)pointF.Y, System.Drawing.Drawing2D.MatrixOrder.Append);
+                graphics.TranslateTransform(-pointF.X, -pointF.Y, System.Drawing.Drawing2D.MatrixOrder.Append);
                 graphics.ScaleTransform(0.25f, 0.25f, System.Drawing.Drawing2D.MatrixOrder.Append);
                 graphics.TranslateTransform(pointF.X, pointF.Y, System.Drawing.Drawing2D.MatrixOrder.Append);
                 new AxonoUlitka(this.ulitka3D.axonoUlitka, pointF.X, pointF.Y).Draw(graphics, pen);
@@ -367,7 +367,7 @@ namespace ZENNEFEN
         }
         public override void DrawSelf(System.Drawing.Graphics graphics)
         {
-            System.Drawing.Pen pen = SVent.pens[this] as System.Drawing.Pen;
+            System.Drawing.Pen pen = SVent.pens[this];
             pen.StartCap = LineCap.NoAnchor;
             System.Drawing.Drawing2D.GraphicsContainer gc = graphics.BeginContainer();
             // The reverse scale is multiplied by 3 so the volute is drawn at a fixed size however
