@@ -11,17 +11,16 @@ namespace CommonUse
 
         public static bool F1EqualF2(double F1, double F2)
         {
-            double a = F1 - F2;
-            if (Math.Abs(a) <= conventionEquality)
+            if (Math.Abs(F1 - F2) <= conventionEquality)
                 return true;
             else
                 return false;
         }
 
         /// <summary>
-        /// Despite the name this is "greater or equal within tolerance".
+        /// Greater or equal within tolerance.
         /// </summary>
-        public static bool F1GTF2(double F1, double F2)
+        public static bool F1GEF2(double F1, double F2)
         {
             if (F1EqualF2(F1, F2) || F1 > F2)
                 return true;

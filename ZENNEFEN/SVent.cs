@@ -541,12 +541,12 @@ namespace ZENNEFEN
         public static bool IsPointFBelongToVector(PointF pointF, PointF inPoint, PointF outPoint)
         {
             // Bounding-box test, per axis, between inPoint and outPoint. Both bounds are inclusive
-            // (F1GTF2 is "greater or equal"). Comparisons go through FSingle's
+            // (F1GEF2 is "greater or equal"). Comparisons go through FSingle's
             // tolerance helpers, not raw float operators.
-            return (FSingle.F1GTF2((double)pointF.X, (double)outPoint.X) && FSingle.F1LEF2((double)pointF.X, (double)inPoint.X)
-                    || FSingle.F1LEF2((double)pointF.X, (double)outPoint.X) && FSingle.F1GTF2((double)pointF.X, (double)inPoint.X))
-                && (FSingle.F1GTF2((double)pointF.Y, (double)outPoint.Y) && FSingle.F1LEF2((double)pointF.Y, (double)inPoint.Y)
-                    || FSingle.F1LEF2((double)pointF.Y, (double)outPoint.Y) && FSingle.F1GTF2((double)pointF.Y, (double)inPoint.Y));
+            return (FSingle.F1GEF2((double)pointF.X, (double)outPoint.X) && FSingle.F1LEF2((double)pointF.X, (double)inPoint.X)
+                    || FSingle.F1LEF2((double)pointF.X, (double)outPoint.X) && FSingle.F1GEF2((double)pointF.X, (double)inPoint.X))
+                && (FSingle.F1GEF2((double)pointF.Y, (double)outPoint.Y) && FSingle.F1LEF2((double)pointF.Y, (double)inPoint.Y)
+                    || FSingle.F1LEF2((double)pointF.Y, (double)outPoint.Y) && FSingle.F1GEF2((double)pointF.Y, (double)inPoint.Y));
         }
 
 		public static float conventionBreak
