@@ -148,7 +148,7 @@ namespace CommonUse
                 string Result = (GnrlP["InitialDirectory"] ?? "").ToString();
                 if (!System.IO.Directory.Exists(Result))
                 {
-                    return this.prgPath2;
+                    return this.userDataPath;
                 }
                 return System.IO.Path.GetDirectoryName(Result) + System.IO.Path.DirectorySeparatorChar;
             }
@@ -182,13 +182,12 @@ namespace CommonUse
             }
         }
 
-        public string prgPath2
+        public string userDataPath
         {
             get
             {
                 // работает на разных ОС
-                string result= Application.UserAppDataPath.Replace(System.IO.Path.DirectorySeparatorChar + Application.ProductVersion, "") + System.IO.Path.DirectorySeparatorChar;
-                return result;
+                return Application.UserAppDataPath.Replace(System.IO.Path.DirectorySeparatorChar + Application.ProductVersion, "") + System.IO.Path.DirectorySeparatorChar;
             }
         }
 
@@ -228,9 +227,9 @@ namespace CommonUse
 
         public string lspGenFilename
         {
-            // Names built on prgPath2 are per-user. Names built on prgPath sit next to the
+            // Names built on userDataPath are per-user. Names built on prgPath sit next to the
             // executable.
-            get { return this.prgPath2 + "LSPOut_data.lsp"; }
+            get { return this.userDataPath + "LSPOut_data.lsp"; }
         }
 
         public string lspLibFilename
@@ -240,31 +239,31 @@ namespace CommonUse
 
         public string dwgLibFilename
         {
-            get { return this.prgPath2 + "DWGlib.dwg"; }
+            get { return this.userDataPath + "DWGlib.dwg"; }
         }
 
         public string tempBranchFilename
         {
-            get { return this.prgPath2 + "tempBranch.$$$"; }
+            get { return this.userDataPath + "tempBranch.$$$"; }
         }
 
         public string wordShablonFilename
         {
-            get { return this.prgPath2 + "spec2.doc"; }
+            get { return this.userDataPath + "spec2.doc"; }
         }
         public string OOShablonFilename
         {
-            get { return this.prgPath2 + "spec2.odt"; }
+            get { return this.userDataPath + "spec2.odt"; }
         }
 
         public string dxfFilename
         {
-            get { return this.prgPath2 + "DXFOut_data.dxf"; }
+            get { return this.userDataPath + "DXFOut_data.dxf"; }
         }
 
         public string xmlFilename
         {
-            get { return this.prgPath2 + "XSLTOut_data.xml"; }
+            get { return this.userDataPath + "XSLTOut_data.xml"; }
         }
 
         public string xsltFilename
@@ -274,17 +273,17 @@ namespace CommonUse
 
         public string resultFilename
         {
-            get { return this.prgPath2 + "Out.htm"; }
+            get { return this.userDataPath + "Out.htm"; }
         }
 
         public string configFilename
         {
-            get { return this.prgPath2 + "SVent.ini"; }
+            get { return this.userDataPath + "SVent.ini"; }
         }
 
         public string bridgeFilename
         {
-            get { return this.prgPath2 + "Bridge.cfg"; }
+            get { return this.userDataPath + "Bridge.cfg"; }
         }
 
         public string cursorFilename

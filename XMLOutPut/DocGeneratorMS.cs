@@ -247,7 +247,7 @@ namespace XMLOutPut
 
 					// The save name has no extension and no time stamp, so each run overwrites the
 					// previous file.
-					object Filename2 = MyConfig.Instance.prgPath2 + "spec";
+					object Filename2 = MyConfig.Instance.userDataPath + "spec";
 					doc.SaveAs(ref Filename2, ref _wdFormatDocument, ref Missing, ref Missing, ref Missing, ref Missing, ref Missing, ref Missing, ref Missing, ref Missing, ref Missing, ref Missing, ref Missing, ref Missing, ref Missing, ref Missing);
 
 				}//try

@@ -338,11 +338,11 @@ namespace XMLOutPut
 					Object xDocument = Invoke(Desktop, "loadComponentFromUrl", BindingFlags.InvokeMethod, doc_params);
 					ZENNEFEN.CtrlUser.Instance.RaiseStatusMessageOccur(xDocument != null ? xDocument.ToString() : "doc+InteractionHandler не удалось");
 
-					// Target name is prgPath2 + "spec_" + hour ("HH", 24-hour clock) + minutes +
+					// Target name is userDataPath + "spec_" + hour ("HH", 24-hour clock) + minutes +
 					// [day.month], with the template's extension. Runs within the same minute
 					// produce the same name, and Overwrite=true replaces the earlier file.
 					string fileSaveName = String.Format("{0}{1}_{2:HH}ч.{2:mm}мин.[{2:dd}.{2:MM}]{3}",
-						MyConfig.Instance.prgPath2, "spec", now, MyConfig.Instance.getExt(MyConfig.Instance.OOShablonFilename));
+						MyConfig.Instance.userDataPath, "spec", now, MyConfig.Instance.getExt(MyConfig.Instance.OOShablonFilename));
 
 					object[] save_params = new object[2];
 					save_params[0] = convertToURL("file:///", fileSaveName);

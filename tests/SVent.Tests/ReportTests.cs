@@ -11,7 +11,7 @@ namespace SVent.Tests
 {
 	/// <summary>
 	/// Расчет → Отчет по всей системе и сводные отчеты по нескольким схемам: XSLTOut_data.xml →
-	/// XSLTOut.xsl → Out.htm, затем спецификация (заменитель Word пишет строки таблицы в prgPath2/spec).
+	/// XSLTOut.xsl → Out.htm, затем спецификация (заменитель Word пишет строки таблицы в userDataPath/spec).
 	/// Out.htm открывается через Process.Start; без браузера программа показывает свое сообщение,
 	/// его закрывает Scheme.Boxes.
 	/// </summary>
@@ -66,7 +66,7 @@ namespace SVent.Tests
 
 		static string[] Specification(MainForm form, string a, string b, string mode)
 		{
-			string spec = MyConfig.Instance.prgPath2 + "spec";
+			string spec = MyConfig.Instance.userDataPath + "spec";
 			File.Delete(spec);
 			using (new Scheme.Boxes())
 				App.Call(form, "PrintDoc", new[] { a, b }, mode);
