@@ -60,28 +60,27 @@ namespace CommonUse
                 Type t = Type.GetTypeFromProgID("AutoCAD.Application");
                 object objTyped = Marshal.CreateWrapperOfType(objAcad, t);
                    
-                PropertyInfo oConsole = t.GetProperty("Name");
-                object oConsoleObj = oConsole.GetValue(objTyped, (Object[])null);
+                PropertyInfo nameProperty = t.GetProperty("Name");
+                object appName = nameProperty.GetValue(objTyped, null);
                 // AppActivate takes a window title, so the application's Name property is used to
                 // bring AutoCAD forward before points are picked.
-                Interaction.AppActivate(oConsoleObj.ToString());
+                Interaction.AppActivate(appName.ToString());
 
-                PropertyInfo cad = t.GetProperty("ActiveDocument");
+                PropertyInfo activeDocumentProperty = t.GetProperty("ActiveDocument");
 
-                object cadd = cad.GetValue(objTyped, (Object[])null);
+                object activeDocument = activeDocumentProperty.GetValue(objTyped, null);
                 // Once this is set, a later failure is reported as AutoCAD being busy with a
                 // command rather than with the exception text.
                 b_activeAutocad = true;
 
-                PropertyInfo utility = cadd.GetType().GetProperty("Utility");
-                object u1 = utility.GetValue(cadd, (Object[])null);
-                MethodInfo gp = u1.GetType().GetMethod("GetPoint");
-                var m0 =u1.GetType().GetMethods();
+                PropertyInfo utilityProperty = activeDocument.GetType().GetProperty("Utility");
+                object utility = utilityProperty.GetValue(activeDocument, null);
+                MethodInfo getPoint = utility.GetType().GetMethod("GetPoint");
 
                 // POINTS becomes the flat X,Y vertex list passed to AddLightWeightPolyline for the
                 // area; Z is dropped.
                 double[] POINTS = new double[3];
-                int uz = 1;
+                int lastY = 1;
                 dist = 0;
                 try
                 {
@@ -89,7 +88,7 @@ namespace CommonUse
                     double[] result;
                     //результат метода -> пересчет -> проверка
                     while (FSingle.F1EqualF2(
-                        (result = ((double[])gp.Invoke(u1, val)))[0], 
+                        (result = ((double[])getPoint.Invoke(utility, val)))[0], 
                         0.0) &&
                         FSingle.F1EqualF2(
                             result[1],
@@ -105,26 +104,26 @@ namespace CommonUse
                     vX = result[0]; 
                     vY = result[1]; 
                     vZ = result[2];
-                    uz = 1;
+                    lastY = 1;
                     // After the first point POINTS holds two values, X at index 0 and Y at index
                     // 1.
-                    Array.Resize<double>(ref POINTS, uz + 1);
+                    Array.Resize<double>(ref POINTS, lastY + 1);
                     //повтор запроса на новую точку
                     val = new object[] { result, "Следующая точка(Next point): " };
                     // Passing the previous point makes AutoCAD draw a rubber-band line from it;
                     // cancelling throws, and the empty catch below ends input with the points
                     // collected so far.
-                    object obj = gp.Invoke(u1, val);
+                    object obj = getPoint.Invoke(utility, val);
                     while (obj != null)
                     {
                         double[] res = (double[])obj;
                         //в массив записали точки
-                        uz += 2;
-                        // Each new point adds two values, so uz is always the index of the last Y:
+                        lastY += 2;
+                        // Each new point adds two values, so lastY is always the index of the last Y:
                         // 1, 3, 5, and so on.
-                        Array.Resize<double>(ref POINTS, uz + 1);
-                        POINTS[uz - 1] = res[0]; 
-                        POINTS[uz] = res[1];
+                        Array.Resize<double>(ref POINTS, lastY + 1);
+                        POINTS[lastY - 1] = res[0]; 
+                        POINTS[lastY] = res[1];
                         
                     //перерасчет. длин отрезков в <b_seg> и суммарной longs
                         //X координаты
@@ -149,7 +148,7 @@ namespace CommonUse
                         vZ = res[2];
                         //Повторный запрос на новую точку
                         obj = null;
-                        obj = gp.Invoke(u1, new object[] { 
+                        obj = getPoint.Invoke(utility, new object[] { 
                             res, 
                             "Следующая точка(Next point): " });
                     }
@@ -163,27 +162,27 @@ namespace CommonUse
                 if (what == "Area")
                 {
                     /*Пространство ModelSpace Автокада.*/
-                    PropertyInfo cad_model = cadd.GetType().GetProperty("ModelSpace"); 
-                    var u2 = cad_model.GetValue(cadd, null);
-                    MethodInfo gMSpace = u2.GetType().GetMethod("AddLightWeightPolyline");
+                    PropertyInfo modelSpaceProperty = activeDocument.GetType().GetProperty("ModelSpace"); 
+                    var modelSpace = modelSpaceProperty.GetValue(activeDocument, null);
+                    MethodInfo addPolyline = modelSpace.GetType().GetMethod("AddLightWeightPolyline");
                     object[] par = new object[] {POINTS};
-                    var u3 = gMSpace.Invoke(u2, par);
+                    var polyline = addPolyline.Invoke(modelSpace, par);
                     
                     //Устанавливает или определяет, является ли полилиния закрытой.
-                    PropertyInfo pcada = u3.GetType().GetProperty("Closed");
+                    PropertyInfo closedProperty = polyline.GetType().GetProperty("Closed");
                     // Closing the polyline adds the edge from the last point back to the first, so
                     // the area covers the whole contour.
-                    pcada.SetValue(u3, true, null);
+                    closedProperty.SetValue(polyline, true, null);
                     
-                    MethodInfo m3 = u3.GetType().GetMethod("Update");
-                    m3.Invoke(u3, null);
+                    MethodInfo update = polyline.GetType().GetMethod("Update");
+                    update.Invoke(polyline, null);
                     
-                    PropertyInfo area = u3.GetType().GetProperty("Area");
+                    PropertyInfo areaProperty = polyline.GetType().GetProperty("Area");
 
-                    object o1 = area.GetValue(u3, null);
+                    object area = areaProperty.GetValue(polyline, null);
                     
                     //Возвращает площадь свойства
-                    dist = Math.Pow(Mashtab, 2) * Convert.ToDouble(o1);
+                    dist = Math.Pow(Mashtab, 2) * Convert.ToDouble(area);
                 }
            
                 // Focus goes back to the calling window on success; after an error only the

@@ -17,8 +17,7 @@ namespace CommonUse
         /// <returns></returns>
         public static Array createArray(ref object source, int lowerIndex)
         {
-            Type t = typeof(object);
-            Array dest = Array.CreateInstance(t,
+            Array dest = Array.CreateInstance(typeof(object),
                 new int[] { ((Array)source).GetLength(0) },
                 new int[] { lowerIndex });
             // Целевой индекс - lowerIndex плюс смещение i от нижней границы источника, так что
@@ -39,8 +38,7 @@ namespace CommonUse
         /// <returns></returns>
         public static Array createArray(object source, int lowerIndex)
         {
-            Type t = typeof(object);
-                        Array dest = Array.CreateInstance(t,
+                        Array dest = Array.CreateInstance(typeof(object),
                 new int[] { ((Array)source).GetLength(0) },
                 new int[] { lowerIndex });
             for (int i = ((Array)source).GetLowerBound(0);

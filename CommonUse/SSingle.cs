@@ -45,8 +45,7 @@ namespace CommonUse
             object F1, object F2, object F3, 
             LessOrMore dg, out object[] m0m1)
         {
-            object[] p = new object[2];
-            m0m1 = p;
+            m0m1 = new object[2];
 
             // Only F1 against F3 is tested through dg; F2 is used only for the first distance.
             if (dg(F1, F3))
@@ -79,8 +78,7 @@ namespace CommonUse
             double F1 = (double)oF1,
                 F2 = (double)oF2,F22=(double)oF22,
                 F33 = (double)oF33, F3 = (double)oF3;
-            object[] p = new object[2];
-            m0m1 = p;
+            m0m1 = new object[2];
 
             // F2 and F3 are range ends in either order; F3 >= F2 means an ascending range.
             if (F3 >= F2)
