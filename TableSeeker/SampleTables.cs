@@ -3,7 +3,7 @@ using CommonUse;
 
 namespace TableSeeker
 {
-    public class Class1
+    public class SampleTables
     {
         /// <summary>
         /// Signature shared with thirdCast, so that method can be bound to this delegate.
@@ -15,11 +15,11 @@ namespace TableSeeker
         /// </summary>
         public void thirdCast(ref Array counter, int index) { counter.SetValue(counter.GetValue(index), index); }
 
-        public Class1()
+        public SampleTables()
         {
         }
 
-        public void init38s30(out Array indDe,out Array a3De)
+        public void init38s30(out Array indexGrids,out Array valueTables)
         {
             object[] tables;
             object indexData; 
@@ -29,7 +29,7 @@ namespace TableSeeker
             new object[] { 0.1, 0.2, 0.3, 0.4, 0.5, 0.6, 0.7, 0.8, 0.9 }};
             // Only this method passes its grid set through createArray; init4639s30 declares the
             // same three grids and returns them as plain nested object arrays.
-            indDe = CSingle.createArray(ref indexData, 0);
+            indexGrids = CSingle.createArray(ref indexData, 0);
             // One block per value of the first grid (nine blocks for nine values). Blocks hold 3,
             // 4, 4, 6, 7, 5, 5, 5 and 5 rows, never more than the seven points of the second grid.
             // Every row has nine entries, one per value of the third grid.
@@ -109,36 +109,31 @@ namespace TableSeeker
             converted[6] = CSingle.createArray(ref tables[6], 0);
             converted[7] = CSingle.createArray(ref tables[7], 0);
             converted[8] = CSingle.createArray(ref tables[8], 0);
-            // a3De receives the converted blocks, not the raw literals.
-            tables = converted;
-            a3De = tables;
+            // valueTables receives the converted blocks, not the raw literals.
+            valueTables = converted;
         }
 
-        public void init1s(out Array indDe,out Array a3De)
+        public void init1s(out Array indexGrids,out Array valueTables)
         {
-            object[] indexData;
             // A single grid of seven points, paired one to one with the seven coefficients below.
             // For example, grid value 0.05 at position 3 gives 0.65.
-            indexData = new object[] { new object[] { 0d, 0.002, 0.01, 0.05, 0.2, 0.5, 1d }  };
-            indDe = indexData;
+            indexGrids = new object[] { new object[] { 0d, 0.002, 0.01, 0.05, 0.2, 0.5, 1d }  };
             // The last two coefficients are equal (0.72), so the curve is flat between grid values
             // 0.5 and 1.
-            a3De = new object[] { 0.5, 0.51, 0.52, 0.65, 0.66, 0.72, 0.72 };
+            valueTables = new object[] { 0.5, 0.51, 0.52, 0.65, 0.66, 0.72, 0.72 };
         }
 
-        public void init3(out Array indDe,out Array a3De)
+        public void init3(out Array indexGrids,out Array valueTables)
         {
-            object[] indexData;
-            // The first grid has eight values, one per row of a3De. The second has nine values,
+            // The first grid has eight values, one per row of valueTables. The second has nine values,
             // one per column.
-            indexData = new object[] {
+            indexGrids = new object[] {
                   new object[] { 0.025, 0.05, 0.075, 0.1, 0.15, 0.25, 0.6, 1d }, 
                   new object[] { 0d, 10d, 20d, 30d, 40d, 60d, 100d, 140d, 180d }
               };
-            indDe = indexData;
             // An 8 x 9 table read as row by first grid and column by second grid. For example, 0.1
             // and 40 give 0.48. Every row starts at 1.0 for 0 and ends at 0.5 for 180.
-            a3De = new object[] {
+            valueTables = new object[] {
                         new object[] { 1.0, 0.96, 0.93, 0.9, 0.86, 0.8, 0.69, 0.59, 0.5 }, 
                         new object[] { 1.0, 0.93, 0.86, 0.80, 0.75, 0.67, 0.59, 0.53, 0.5 }, 
                         new object[] { 1.0, 0.87, 0.75, 0.65, 0.58, 0.5, 0.48, 0.49, 0.5 }, 
@@ -150,34 +145,32 @@ namespace TableSeeker
                     };
         }
 
-        public void init44i(out Array indDe,out Array a3De)
+        public void init44i(out Array indexGrids,out Array valueTables)
         {
-            object[] indexData;
             // Nine values in the first grid, one per row below. The second grid has seven values,
             // but rows hold only two to six entries.
-            indexData = new object[] { new object[] { 1.5, 2.0, 2.5, 3.0, 3.5, 4.0, 4.5, 5d, 6d}, new object[] { 1.6, 1.8, 2.2, 2.6, 3.0, 3.4, 3.8 } };
-            indDe = indexData;
+            indexGrids = new object[] { new object[] { 1.5, 2.0, 2.5, 3.0, 3.5, 4.0, 4.5, 5d, 6d}, new object[] { 1.6, 1.8, 2.2, 2.6, 3.0, 3.4, 3.8 } };
             // Rows grow from two to six entries and then drop back to five. The first four are
             // stored as raw object arrays. The last five go through createArray with argument 1,
             // except the final row, which uses 2.
-            a3De = new object[] {
+            valueTables = new object[] {
                                          new object[] { 0.13, 0.20 }, 
                                          new object[] { 0.12, 0.15, 0.28 }, 
                                          new object[] { 0.08, 0.12, 0.20, 0.35 }, 
                                          new object[] { 0.07, 0.10, 0.17, 0.27, 0.38 }, 
-                                         CSingle.createArray((object)new object[] { 0.08, 0.14, 0.22, 0.32, 0.43}, 1),
-                                         CSingle.createArray((object)new object[] { 0.08, 0.12, 0.17, 0.25, 0.35, 0.45 }, 1), 
-                                         CSingle.createArray((object)new object[] { 0.08, 0.10, 0.13, 0.18, 0.25, 0.34 }, 1), 
-                                         CSingle.createArray((object)new object[] { 0.08, 0.10, 0.13, 0.18, 0.25, 0.34 }, 1), 
-                                         CSingle.createArray((object)new object[] { 0.08, 0.11, 0.13, 0.17, 0.20 }, 2)
+                                         CSingle.createArray(new object[] { 0.08, 0.14, 0.22, 0.32, 0.43}, 1),
+                                         CSingle.createArray(new object[] { 0.08, 0.12, 0.17, 0.25, 0.35, 0.45 }, 1), 
+                                         CSingle.createArray(new object[] { 0.08, 0.10, 0.13, 0.18, 0.25, 0.34 }, 1), 
+                                         CSingle.createArray(new object[] { 0.08, 0.10, 0.13, 0.18, 0.25, 0.34 }, 1), 
+                                         CSingle.createArray(new object[] { 0.08, 0.11, 0.13, 0.17, 0.20 }, 2)
                                  };
         }
 
-        public void init4639s30(out Array indDe,out Array a3De)
+        public void init4639s30(out Array indexGrids,out Array valueTables)
         {
             object[] tables;
             // Same three grids as init38s30, but returned without passing through createArray.
-            indDe = new object[] { new object[] { 0.2, 0.3, 0.4, 0.5, 0.6, 0.7, 0.8, 0.9, 1.0 }, new object[] { 0.2, 0.3, 0.4, 0.5, 0.6, 0.7, 0.8 }, 
+            indexGrids = new object[] { new object[] { 0.2, 0.3, 0.4, 0.5, 0.6, 0.7, 0.8, 0.9, 1.0 }, new object[] { 0.2, 0.3, 0.4, 0.5, 0.6, 0.7, 0.8 }, 
             new object[] { 0.1, 0.2, 0.3, 0.4, 0.5, 0.6, 0.7, 0.8, 0.9 }};
             // Nine blocks, one per value of the first grid, holding 3, 3, 3, 6, 5, 5, 5, 5 and 5
             // rows. Some rows in the later blocks have only six or seven entries, while the
@@ -254,8 +247,7 @@ namespace TableSeeker
             converted[6] = CSingle.createArray(ref tables[6], 0);
             converted[7] = CSingle.createArray(ref tables[7], 0);
             converted[8] = CSingle.createArray(ref tables[8], 0);
-            tables = converted;
-            a3De = tables;
+            valueTables = converted;
         }
 
         /// <summary>
@@ -265,7 +257,7 @@ namespace TableSeeker
         /// returning. Nothing is returned or printed, so the only observable effects are the
         /// exceptions listed below.
         /// </summary>
-        public static void PrintValues(ref Array myArr, ref int[] indexes, int regular)
+        public static void DescendByIndexes(ref Array myArr, ref int[] indexes, int regular)
         {
             // Precondition: regular must start at or below the upper bound. Starting above it
             // skips this exit, and the recursion continues until an indexes access falls out of
@@ -281,7 +273,7 @@ namespace TableSeeker
                 Array subArray = (Array)myArr.GetValue(indexes[regular]);
                 // The pre-increment passes the next level down. A post-increment would pass the
                 // same value and never reach the exit.
-                TableSeeker.Class1.PrintValues(ref subArray, ref indexes, ++regular);
+                TableSeeker.SampleTables.DescendByIndexes(ref subArray, ref indexes, ++regular);
             }
         }
 
