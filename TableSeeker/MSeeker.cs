@@ -59,80 +59,80 @@ namespace TableSeeker
         /// при совпадении Х с узлом MidIndex содержит индекс узла, остальные поля пусты</returns>
         public static Bracket getInd(object[] xValues, ref System.Array ind, ref System.Array table, int deepCount)
         {
-            Bracket tempStruct;
-            object _Fee = xValues[deepCount];
-            System.Array _ind = (System.Array)ind.GetValue(deepCount);
-            object _wForSearch;
-            object[] _rfl1min;
-            int _Lown;
-            int _Upn;
+            Bracket bracket;
+            object x = xValues[deepCount];
+            System.Array nodes = (System.Array)ind.GetValue(deepCount);
+            object comparer;
+            object[] distances;
+            int low;
+            int high;
 
             // In the last dimension the search stops at the table's own bounds rather than the
             // index array's. A value row may be shorter than its node list.
             if (deepCount == xValues.Length - 1)
             {
-                _Lown = table.GetLowerBound(0);
-                _Upn = table.GetUpperBound(0);
+                low = table.GetLowerBound(0);
+                high = table.GetUpperBound(0);
             }
             else
             {
-                _Lown = _ind.GetLowerBound(0);
-                _Upn = _ind.GetUpperBound(0);
+                low = nodes.GetLowerBound(0);
+                high = nodes.GetUpperBound(0);
             }
 
-            // A null result means X lies within the outer span of the index. _rfl1min then holds
+            // A null result means X lies within the outer span of the index. distances then holds
             // the distances to the first and last nodes. Otherwise the result tells the loop below
             // which way to compare.
-            _wForSearch = SSingle.F1OutF2F3(_Fee, _ind.GetValue(_Lown),
-              _ind.GetValue(_Lown + 1) , _ind.GetValue(_Upn - 1),
-              _ind.GetValue(_Upn), out _rfl1min);
+            comparer = SSingle.F1OutF2F3(x, nodes.GetValue(low),
+              nodes.GetValue(low + 1) , nodes.GetValue(high - 1),
+              nodes.GetValue(high), out distances);
 
-            if (_wForSearch == null)
+            if (comparer == null)
             {
                 // A zero left distance means X equals the first node. The bracket then carries
                 // only that node in MidIndex.
-                if (FSingle.F1EqualF2((double)_rfl1min[0], 0))
+                if (FSingle.F1EqualF2((double)distances[0], 0))
                 {
-                    tempStruct = new Bracket(null, null, null, _Lown, null);
+                    bracket = new Bracket(null, null, null, low, null);
                 }
-                else if (FSingle.F1EqualF2((double)_rfl1min[1], 0))
+                else if (FSingle.F1EqualF2((double)distances[1], 0))
                 {
-                    tempStruct = new Bracket(null, null, null, _Upn, null);
+                    bracket = new Bracket(null, null, null, high, null);
                 }
                 else
                 {
                     // X is stored as a double in MidIndex. Callers tell this apart from a node hit
                     // by its type, not its value.
-                    tempStruct = new Bracket(_rfl1min[0], _rfl1min[1], _Lown, (double)_Fee, _Upn);
+                    bracket = new Bracket(distances[0], distances[1], low, (double)x, high);
                 }
             }
             else
             {
                 // Returns the first cell that brackets X. A hit on either edge of that cell is
                 // reported as a node rather than as a cell.
-                for (int i = _Lown; i < _Upn; i++)
+                for (int i = low; i < high; i++)
                 {
-                    if (SSingle.F1BetwF2F3(_Fee, _ind.GetValue(i), _ind.GetValue(i + 1), (LessOrMore)_wForSearch, out _rfl1min))
+                    if (SSingle.F1BetwF2F3(x, nodes.GetValue(i), nodes.GetValue(i + 1), (LessOrMore)comparer, out distances))
                     {
-                        if (FSingle.F1EqualF2((double)_rfl1min[0], 0))
+                        if (FSingle.F1EqualF2((double)distances[0], 0))
                         {
-                            tempStruct = new Bracket( null, null, null, i, null);
-                            return tempStruct;
+                            bracket = new Bracket( null, null, null, i, null);
+                            return bracket;
                         }
-                        if (FSingle.F1EqualF2((double)_rfl1min[1], 0))
+                        if (FSingle.F1EqualF2((double)distances[1], 0))
                         {
-                            tempStruct = new Bracket(null, null, null, i + 1, null);
-                            return tempStruct;
+                            bracket = new Bracket(null, null, null, i + 1, null);
+                            return bracket;
                         }
-                        tempStruct = new Bracket(_rfl1min[0], _rfl1min[1], i, (double)_Fee, i + 1);
-                        return tempStruct;
+                        bracket = new Bracket(distances[0], distances[1], i, (double)x, i + 1);
+                        return bracket;
                     }
                 }
                 // When no cell matched, every field is null.
-                tempStruct = new Bracket(null, null, null, null, null);
+                bracket = new Bracket(null, null, null, null, null);
             }
 
-            return tempStruct;
+            return bracket;
         }
 
 
@@ -158,25 +158,25 @@ namespace TableSeeker
             {
                 System.Array tableTemp;
                 object _resL;
-                System.Array tmrtb_left;
+                System.Array tableHigh;
                 object _resR;
-                object _resSelect;
+                object lambda;
                 System.Array array_Y_0;
                 System.Array array_Y_1;
                 object wR_temp;
-                System.Array tmrtb_Left;
-                System.Array tmrtb_Right;
-                object[] x0AndX1int;
+                System.Array sliceNodes;
+                System.Array sliceValues;
+                object[] edgeParams;
                 System.Array tarrInd;
                 System.Array tarrTab;
                 int i;
                 int K;
-                System.Array tmrb_L;
-                System.Array tmrb_R;
+                System.Array boundsLow;
+                System.Array boundsHigh;
                 object _wBounds;
                 object[] _rflBounds;
-                double tTabl;
-                double tTabln;
+                double edgeValueLow;
+                double edgeValueHigh;
                 double lBorderTabl = 0;
                 double rBorderTabl = 0;
                 double lBorderInd = 0;
@@ -188,26 +188,26 @@ namespace TableSeeker
 
                     case ProviderFlag.Single:
 
-                        Bracket extStruct = getInd(xValues, ref indSo, ref tableSo, deepCount);
+                        Bracket bracket = getInd(xValues, ref indSo, ref tableSo, deepCount);
 
                         // An exact node needs no interpolation. Recursion continues into that
                         // sub-table, or the stored value is returned in the last dimension.
-                        if (extStruct.MidIndex.GetType() == typeof(int))
+                        if (bracket.MidIndex.GetType() == typeof(int))
                         {
                             // The index can be longer than this slice of the table. A node past
                             // the slice's end has no value, so null is returned.
-                            if (tableSo.GetLowerBound(0) > (int)extStruct.MidIndex ||
-                                    tableSo.GetUpperBound(0) < (int)extStruct.MidIndex)
+                            if (tableSo.GetLowerBound(0) > (int)bracket.MidIndex ||
+                                    tableSo.GetUpperBound(0) < (int)bracket.MidIndex)
                             {
                                 return null;
                             }
 
                             if (xValues.GetLength(0) == deepCount + 1)
                             {
-                                return (double)tableSo.GetValue((int)extStruct.MidIndex);
+                                return (double)tableSo.GetValue((int)bracket.MidIndex);
                             }
 
-                            tableTemp = (System.Array)tableSo.GetValue((int)extStruct.MidIndex);
+                            tableTemp = (System.Array)tableSo.GetValue((int)bracket.MidIndex);
                             return CalcDzeta(ProviderFlag.Single, LPValues, RPValues, xValues, ref indSo, ref tableTemp, deepCount + 1);
                         }
 
@@ -219,35 +219,35 @@ namespace TableSeeker
                         while(true)
                         {
                             // шаг 1. сдвинули границы сетки
-                            if ((double)extStruct.SlopeLeft < 0)
+                            if ((double)bracket.SlopeLeft < 0)
                             {
-                                if (tableSo.GetLowerBound(0) > (int)extStruct.LowIndex)
+                                if (tableSo.GetLowerBound(0) > (int)bracket.LowIndex)
                                 {
                                     return null;
                                 }
                                 // A negative SlopeLeft means X is left of LowIndex. For example,
                                 // an overshoot of 1 against a cell width of 10 gives 0.1, which
                                 // must not exceed LPValues[deepCount].
-                                if (System.Math.Abs((double)extStruct.SlopeLeft / (double)extStruct.SlopeRight) > (double)LPValues[deepCount])
+                                if (System.Math.Abs((double)bracket.SlopeLeft / (double)bracket.SlopeRight) > (double)LPValues[deepCount])
                                 {
                                     return null;
                                 }
                                 // The cell is collapsed to the first two nodes, so the line
                                 // through them is extended leftwards.
-                                extStruct.HighIndex = (int)extStruct.LowIndex + 1;
+                                bracket.HighIndex = (int)bracket.LowIndex + 1;
                                 break;
                             }
-                            else if ((double)extStruct.SlopeRight < 0)
+                            else if ((double)bracket.SlopeRight < 0)
                             {
-                                if (tableSo.GetUpperBound(0) < (int)extStruct.HighIndex)
+                                if (tableSo.GetUpperBound(0) < (int)bracket.HighIndex)
                                 {
                                     return null;
                                 }
-                                if (System.Math.Abs((double)extStruct.SlopeRight / (double)extStruct.SlopeLeft) > (double)RPValues[deepCount])
+                                if (System.Math.Abs((double)bracket.SlopeRight / (double)bracket.SlopeLeft) > (double)RPValues[deepCount])
                                 {
                                     return null;
                                 }
-                                extStruct.LowIndex = (int)extStruct.HighIndex - 1;
+                                bracket.LowIndex = (int)bracket.HighIndex - 1;
                                 break;
                             }
                             else
@@ -256,19 +256,19 @@ namespace TableSeeker
                                 // one node. The old right distance becomes a negative left
                                 // distance, and SlopeRight becomes the width of the new cell. The
                                 // loop then rechecks the LP limit.
-                                if (tableSo.GetLowerBound(0) > (int)extStruct.LowIndex)
+                                if (tableSo.GetLowerBound(0) > (int)bracket.LowIndex)
                                 {
-                                    extStruct.LowIndex = (int)extStruct.LowIndex + 1;
-                                    extStruct.HighIndex = (int)extStruct.HighIndex + 1;
-                                    extStruct.SlopeLeft = -System.Math.Abs((double)extStruct.SlopeRight);
-                                    extStruct.SlopeRight = System.Math.Abs((double)((System.Array)indSo.GetValue(deepCount)).GetValue((int)extStruct.HighIndex) - (double)((System.Array)indSo.GetValue(deepCount)).GetValue((int)extStruct.LowIndex));
+                                    bracket.LowIndex = (int)bracket.LowIndex + 1;
+                                    bracket.HighIndex = (int)bracket.HighIndex + 1;
+                                    bracket.SlopeLeft = -System.Math.Abs((double)bracket.SlopeRight);
+                                    bracket.SlopeRight = System.Math.Abs((double)((System.Array)indSo.GetValue(deepCount)).GetValue((int)bracket.HighIndex) - (double)((System.Array)indSo.GetValue(deepCount)).GetValue((int)bracket.LowIndex));
                                 }
-                                else if (tableSo.GetUpperBound(0) < (int)extStruct.HighIndex)
+                                else if (tableSo.GetUpperBound(0) < (int)bracket.HighIndex)
                                 {
-                                    extStruct.LowIndex = (int)extStruct.LowIndex - 1;
-                                    extStruct.HighIndex = (int)extStruct.HighIndex - 1;
-                                    extStruct.SlopeRight = -System.Math.Abs((double)extStruct.SlopeLeft);
-                                    extStruct.SlopeLeft = System.Math.Abs((double)((System.Array)indSo.GetValue(deepCount)).GetValue((int)extStruct.HighIndex) - (double)((System.Array)indSo.GetValue(deepCount)).GetValue((int)extStruct.LowIndex));
+                                    bracket.LowIndex = (int)bracket.LowIndex - 1;
+                                    bracket.HighIndex = (int)bracket.HighIndex - 1;
+                                    bracket.SlopeRight = -System.Math.Abs((double)bracket.SlopeLeft);
+                                    bracket.SlopeLeft = System.Math.Abs((double)((System.Array)indSo.GetValue(deepCount)).GetValue((int)bracket.HighIndex) - (double)((System.Array)indSo.GetValue(deepCount)).GetValue((int)bracket.LowIndex));
                                 }
                                 else
                                 {
@@ -282,9 +282,9 @@ namespace TableSeeker
 
                         if (xValues.GetLength(0) == deepCount + 1)
                         {
-                            object[] InterpParams = new object[] {((System.Array)indSo.GetValue(deepCount)).GetValue((int)extStruct.LowIndex),
-                            tableSo.GetValue((int)extStruct.LowIndex), ((System.Array)indSo.GetValue(deepCount)).GetValue((int)extStruct.HighIndex),
-                            tableSo.GetValue((int)extStruct.HighIndex), extStruct.MidIndex};
+                            object[] InterpParams = new object[] {((System.Array)indSo.GetValue(deepCount)).GetValue((int)bracket.LowIndex),
+                            tableSo.GetValue((int)bracket.LowIndex), ((System.Array)indSo.GetValue(deepCount)).GetValue((int)bracket.HighIndex),
+                            tableSo.GetValue((int)bracket.HighIndex), bracket.MidIndex};
 
                             return LinearInterpolate(InterpParams);
                         }
@@ -292,45 +292,45 @@ namespace TableSeeker
                         // Both neighbouring slices are evaluated at the remaining X values. If
                         // both succeed, this dimension is a plain linear interpolation between
                         // them.
-                        tableTemp = (System.Array)tableSo.GetValue((int)extStruct.LowIndex);
+                        tableTemp = (System.Array)tableSo.GetValue((int)bracket.LowIndex);
                         _resL = CalcDzeta(ProviderFlag.Single, LPValues, RPValues, xValues, ref indSo, ref tableTemp, deepCount + 1);
-                        tmrtb_left = (System.Array)tableSo.GetValue((int)extStruct.HighIndex);
-                        _resR = CalcDzeta(ProviderFlag.Single, LPValues, RPValues, xValues, ref indSo, ref tmrtb_left, deepCount + 1);
+                        tableHigh = (System.Array)tableSo.GetValue((int)bracket.HighIndex);
+                        _resR = CalcDzeta(ProviderFlag.Single, LPValues, RPValues, xValues, ref indSo, ref tableHigh, deepCount + 1);
 
                         if (_resL != null && _resR != null)
                         {
-                            object[] InterpParams = new object[] {((System.Array)indSo.GetValue(deepCount)).GetValue((int)extStruct.LowIndex),
-                            _resL, ((System.Array)indSo.GetValue(deepCount)).GetValue((int)extStruct.HighIndex), _resR,
-                            extStruct.MidIndex};
+                            object[] InterpParams = new object[] {((System.Array)indSo.GetValue(deepCount)).GetValue((int)bracket.LowIndex),
+                            _resL, ((System.Array)indSo.GetValue(deepCount)).GetValue((int)bracket.HighIndex), _resR,
+                            bracket.MidIndex};
 
                             return LinearInterpolate(InterpParams);
                         }
 
-                        // Only one neighbour could be computed. _resSelect becomes the weight
+                        // Only one neighbour could be computed. lambda becomes the weight
                         // ratio later passed to ComplexInterp as Lambda. Inside a cell it is
                         // SlopeLeft/SlopeRight. For example, distances 2 and 8 give 0.25.
                         if (_resR != null || _resL != null)
                         {
-                            if ((double)extStruct.SlopeLeft < 0)
+                            if ((double)bracket.SlopeLeft < 0)
                             {
                                 // This branch is for extrapolation to the left. It gives a
                                 // negative ratio of the overshoot to the distance from X to the
                                 // far node.
-                                _resSelect = (double)extStruct.SlopeLeft / ((double)extStruct.SlopeRight - (double)extStruct.SlopeLeft);
+                                lambda = (double)bracket.SlopeLeft / ((double)bracket.SlopeRight - (double)bracket.SlopeLeft);
                             }
-                            else if ((double)extStruct.SlopeRight < 0)
+                            else if ((double)bracket.SlopeRight < 0)
                             {
                                 // Справа зеркально: расстояние от дальнего узла, деленное на
                                 // отрицательный выход за край.
-                                _resSelect = ((double)extStruct.SlopeLeft - (double)extStruct.SlopeRight) / (double)extStruct.SlopeRight;
+                                lambda = ((double)bracket.SlopeLeft - (double)bracket.SlopeRight) / (double)bracket.SlopeRight;
                             }
-                            else if ((double)extStruct.SlopeLeft > 0 && (double)extStruct.SlopeRight > 0)
+                            else if ((double)bracket.SlopeLeft > 0 && (double)bracket.SlopeRight > 0)
                             {
-                                _resSelect = (double)extStruct.SlopeLeft / (double)extStruct.SlopeRight;
+                                lambda = (double)bracket.SlopeLeft / (double)bracket.SlopeRight;
                             }
                             else
                             {
-                                _resSelect = 0;
+                                lambda = 0;
                             }
                         }
                         else
@@ -343,7 +343,7 @@ namespace TableSeeker
                         array_Y_0 = (System.Array)CalcDzeta(ProviderFlag.Multiple, LPValues, RPValues, xValues, ref indSo,
                                                                             ref tableTemp, deepCount + 1);
                         array_Y_1 = (System.Array)CalcDzeta(ProviderFlag.Multiple, LPValues, RPValues, xValues, ref indSo,
-                                                                            ref tmrtb_left, deepCount + 1);
+                                                                            ref tableHigh, deepCount + 1);
 
                         // If either slice yields nothing computable, no blend is possible.
                         if (array_Y_1 == null || array_Y_0 == null)
@@ -351,7 +351,7 @@ namespace TableSeeker
                             return null;
                         }
 
-                        wR_temp = ComplexInterp(ref array_Y_0, ref array_Y_1, _resSelect, (double)LPValues[deepCount + 1],
+                        wR_temp = ComplexInterp(ref array_Y_0, ref array_Y_1, lambda, (double)LPValues[deepCount + 1],
                                                                                         (double)RPValues[deepCount + 1]);
 
                         tarrInd = (System.Array)wR_temp;
@@ -378,19 +378,19 @@ namespace TableSeeker
 
                         // Both arrays keep the slice's lower bound, so position i0 lines up with
                         // the index and with the table.
-                        tmrtb_Left = System.Array.CreateInstance(typeof(System.Object), new int[] { tableSo.GetLength(0) },
+                        sliceNodes = System.Array.CreateInstance(typeof(System.Object), new int[] { tableSo.GetLength(0) },
                                                                                 new int[] { tableSo.GetLowerBound(0) });
-                        tmrtb_Right = System.Array.CreateInstance(typeof(System.Object), new int[] { tableSo.GetLength(0) },
+                        sliceValues = System.Array.CreateInstance(typeof(System.Object), new int[] { tableSo.GetLength(0) },
                                                                                 new int[] { tableSo.GetLowerBound(0) });
 
                         // Each sub-slice is evaluated at the remaining X values. Entries come back
                         // null where that evaluation fails.
                         for (int i0 = tableSo.GetLowerBound(0); i0 <= tableSo.GetUpperBound(0); i0++)
                         {
-                            tmrtb_Left.SetValue(((System.Array)indSo.GetValue(deepCount)).GetValue(i0), i0);
+                            sliceNodes.SetValue(((System.Array)indSo.GetValue(deepCount)).GetValue(i0), i0);
 
                             tableTemp = (System.Array)tableSo.GetValue(i0);
-                            tmrtb_Right.SetValue(CalcDzeta(ProviderFlag.Single, LPValues, RPValues, xValues,
+                            sliceValues.SetValue(CalcDzeta(ProviderFlag.Single, LPValues, RPValues, xValues,
                                                                     ref indSo, ref tableTemp, deepCount + 1), i0);
                         }
 
@@ -400,20 +400,20 @@ namespace TableSeeker
                         {
 
                             // LEFT
-                            if ((tmrtb_Right.GetValue(j0) == null && tmrtb_Right.GetValue(j0 + 1) != null) ||
-                                    (tmrtb_Right.GetValue(j0) != null && tmrtb_Right.GetValue(j0 + 1) == null))
+                            if ((sliceValues.GetValue(j0) == null && sliceValues.GetValue(j0 + 1) != null) ||
+                                    (sliceValues.GetValue(j0) != null && sliceValues.GetValue(j0 + 1) == null))
                             {
 
                                 tableTemp = (System.Array)tableSo.GetValue(j0);
-                                tmrb_L = (System.Array)CalcDzeta(ProviderFlag.Bounds, LPValues, RPValues, xValues, ref indSo,
+                                boundsLow = (System.Array)CalcDzeta(ProviderFlag.Bounds, LPValues, RPValues, xValues, ref indSo,
                                                                                 ref tableTemp, deepCount + 1);
 
                                 tableTemp = (System.Array)tableSo.GetValue(j0 + 1);
-                                tmrb_R = (System.Array)CalcDzeta(ProviderFlag.Bounds, LPValues, RPValues, xValues, ref indSo,
+                                boundsHigh = (System.Array)CalcDzeta(ProviderFlag.Bounds, LPValues, RPValues, xValues, ref indSo,
                                                                                 ref tableTemp, deepCount + 1);
                                 // Края есть только у последнего измерения; в более глубокой
                                 // таблице пропуск не заполняется и ниже отбрасывается.
-                                if (tmrb_L == null || tmrb_R == null)
+                                if (boundsLow == null || boundsHigh == null)
                                     continue;
 
                                 // For l = 0 and l = 1, the pair below compares the first-node edge
@@ -422,8 +422,8 @@ namespace TableSeeker
 
                                 for (int l = 0; l < 2; l++)
                                 {
-                                    lBorderTabl = (double)((System.Array)tmrb_L.GetValue(l)).GetValue(0);
-                                    rBorderTabl = (double)((System.Array)tmrb_R.GetValue(l)).GetValue(0);
+                                    lBorderTabl = (double)((System.Array)boundsLow.GetValue(l)).GetValue(0);
+                                    rBorderTabl = (double)((System.Array)boundsHigh.GetValue(l)).GetValue(0);
 
                                     lBorderInd = (double)((System.Array)indSo.GetValue(deepCount))
                                                     .GetValue(j0);
@@ -432,9 +432,9 @@ namespace TableSeeker
 
 
 
-                                    tTabl = (double)((System.Array)tmrb_L.GetValue(l)).GetValue(1);
+                                    edgeValueLow = (double)((System.Array)boundsLow.GetValue(l)).GetValue(1);
 
-                                    tTabln = (double)((System.Array)tmrb_R.GetValue(l)).GetValue(1);
+                                    edgeValueHigh = (double)((System.Array)boundsHigh.GetValue(l)).GetValue(1);
 
                                     // The edge is used only when the next X lies between the two
                                     // neighbours' edge nodes. Otherwise that edge is skipped.
@@ -453,61 +453,61 @@ namespace TableSeeker
                                                                 lBorderInd * rBorderTabl - lBorderInd * (double)wR_temp) / 
                                                                                 (rBorderTabl - lBorderTabl);
 
-                                    x0AndX1int = new object[] { lBorderTabl, tTabl, rBorderTabl, tTabln, wR_temp };
+                                    edgeParams = new object[] { lBorderTabl, edgeValueLow, rBorderTabl, edgeValueHigh, wR_temp };
 
-                                    object _resY = LinearInterpolate(x0AndX1int);
+                                    object _resY = LinearInterpolate(edgeParams);
 
                                     // The gap is filled with the crossing position as its node and
                                     // the interpolated edge value as its value. When l = 1 also
                                     // succeeds, it overwrites the result of l = 0.
-                                    if (tmrtb_Right.GetValue(j0) == null)//LEFT hoop
+                                    if (sliceValues.GetValue(j0) == null)//LEFT hoop
                                     {
-                                        tmrtb_Left.SetValue(indInner, j0);
-                                        tmrtb_Right.SetValue(_resY, j0);
+                                        sliceNodes.SetValue(indInner, j0);
+                                        sliceValues.SetValue(_resY, j0);
                                     }
-                                    else if (tmrtb_Right.GetValue(j0 + 1) == null)//Right hoop
+                                    else if (sliceValues.GetValue(j0 + 1) == null)//Right hoop
                                     {
-                                        tmrtb_Left.SetValue(indInner, j0 + 1);
-                                        tmrtb_Right.SetValue(_resY, j0 + 1);
+                                        sliceNodes.SetValue(indInner, j0 + 1);
+                                        sliceValues.SetValue(_resY, j0 + 1);
                                     }
                                 }
                             }
                         }
 
                         // если чередования уже нет массивы совпадают все рассчитано успешно
-                        int _cntNull = 0;
-                        for (int h = tmrtb_Right.GetLowerBound(0); h <= tmrtb_Right.GetUpperBound(0); h++)
+                        int nullCount = 0;
+                        for (int h = sliceValues.GetLowerBound(0); h <= sliceValues.GetUpperBound(0); h++)
                         {
-                            if (tmrtb_Right.GetValue(h) == null)
+                            if (sliceValues.GetValue(h) == null)
                             {
-                                _cntNull += 1;
+                                nullCount += 1;
                             }
                         }
 
 
                         // не удалось посчитать.
-                        if (_cntNull == tmrtb_Right.Length)
+                        if (nullCount == sliceValues.Length)
                         {
                             return null;
                         }
 
                         // хотя бы одно значение не было рассчитано
-                        if (_cntNull > 0)
+                        if (nullCount > 0)
                         {
                             // The null entries are dropped, and the survivors are packed into
                             // zero-based arrays in their original order. K-- together with i++
                             // skips a null without using a slot.
-                            tarrInd = System.Array.CreateInstance(typeof(System.Object), new int[] { tmrtb_Right.GetLength(0) -
-                                                                                                                    _cntNull }, new int[] { 0 });
-                            tarrTab = System.Array.CreateInstance(typeof(System.Object), new int[] { tmrtb_Right.GetLength(0) -
-                                                                                                                    _cntNull }, new int[] { 0 });
+                            tarrInd = System.Array.CreateInstance(typeof(System.Object), new int[] { sliceValues.GetLength(0) -
+                                                                                                                    nullCount }, new int[] { 0 });
+                            tarrTab = System.Array.CreateInstance(typeof(System.Object), new int[] { sliceValues.GetLength(0) -
+                                                                                                                    nullCount }, new int[] { 0 });
                             K = tarrInd.GetLowerBound(0);
-                            for (i = tmrtb_Right.GetLowerBound(0); K <= tarrInd.GetUpperBound(0); K++)
+                            for (i = sliceValues.GetLowerBound(0); K <= tarrInd.GetUpperBound(0); K++)
                             {
-                                if (tmrtb_Right.GetValue(i) != null)
+                                if (sliceValues.GetValue(i) != null)
                                 {
-                                    tarrInd.SetValue(tmrtb_Left.GetValue(i), K);
-                                    tarrTab.SetValue(tmrtb_Right.GetValue(i), K);
+                                    tarrInd.SetValue(sliceNodes.GetValue(i), K);
+                                    tarrTab.SetValue(sliceValues.GetValue(i), K);
                                 }
                                 else
                                 {
@@ -518,7 +518,7 @@ namespace TableSeeker
                             return new object[] { tarrInd, tarrTab };
                         }
 
-                        return new object[] { tmrtb_Left, tmrtb_Right };
+                        return new object[] { sliceNodes, sliceValues };
 
                     #endregion
 
@@ -695,84 +695,84 @@ namespace TableSeeker
         /// </summary>
         public Bracket[] getInds(object[] values, ref System.Array ind)
         {
-            Bracket[] retV = (Bracket[])System.Array
+            Bracket[] brackets = (Bracket[])System.Array
                                 .CreateInstance(typeof(Bracket), values.GetLength(0));//в список
 
-            System.Array tempv;
+            System.Array nodes;
 
-            object tempf;
+            object fraction;
 
             for (int i = 0; i < values.Length; i++)//проходим по всем значения
             {
-                tempv = (System.Array)ind.GetValue(i);//полюс со значениями
+                nodes = (System.Array)ind.GetValue(i);//полюс со значениями
 
-                tempf = SSingle.F1CompF2(values[i], tempv.GetValue(
-                                                    tempv.GetLowerBound(0)),
-                                                    tempv.GetValue(
-                                                    tempv.GetLowerBound(0) + 1),
+                fraction = SSingle.F1CompF2(values[i], nodes.GetValue(
+                                                    nodes.GetLowerBound(0)),
+                                                    nodes.GetValue(
+                                                    nodes.GetLowerBound(0) + 1),
                                                     SSingle.Less);//если меньше первого в
                 //обоих массивах то мы в плохих границах
 
-                if (tempf != null)
+                if (fraction != null)
                 {
                     // Below the first pair, the result carries the value and the first two
                     // positions, with HighIndex left null.
-                    retV[i] = new Bracket(
-                                    (double)tempf, tempv.GetLowerBound(0),
-                                                tempv.GetLowerBound(0) + 1, null);
+                    brackets[i] = new Bracket(
+                                    (double)fraction, nodes.GetLowerBound(0),
+                                                nodes.GetLowerBound(0) + 1, null);
                     continue;
                 }
 
 
-                tempf = SSingle.F1CompF3(values[i],
-                                    tempv.GetValue(
-                                tempv.GetUpperBound(0) - 1),
-                                    tempv.GetValue(
-                                tempv.GetUpperBound(0)), SSingle.More);
+                fraction = SSingle.F1CompF3(values[i],
+                                    nodes.GetValue(
+                                nodes.GetUpperBound(0) - 1),
+                                    nodes.GetValue(
+                                nodes.GetUpperBound(0)), SSingle.More);
 
-                if (tempf != null)
+                if (fraction != null)
                 {
                     // Above the last pair, the result carries the value and the last two
                     // positions, with LowIndex left null.
-                    retV[i] = new Bracket(
-                                    (double)tempf, null, tempv.GetUpperBound(0) - 1,
-                                                tempv.GetUpperBound(0));
+                    brackets[i] = new Bracket(
+                                    (double)fraction, null, nodes.GetUpperBound(0) - 1,
+                                                nodes.GetUpperBound(0));
                     continue;
                 }
 
-                for (int j = tempv.GetLowerBound(0); j < tempv.GetUpperBound(0); j++)// проходим цикл по
+                for (int j = nodes.GetLowerBound(0); j < nodes.GetUpperBound(0); j++)// проходим цикл по
                     //элементам, начиная с минимального
 
                 {
-                    tempf = SSingle.F1CompF3(values[i],
-                                    tempv.GetValue(j),
-                                    tempv.GetValue(j + 1), SSingle.Less);
+                    fraction = SSingle.F1CompF3(values[i],
+                                    nodes.GetValue(j),
+                                    nodes.GetValue(j + 1), SSingle.Less);
 
-                    if (tempf != null)//в данном случае всегда истина
+                    if (fraction != null)//в данном случае всегда истина
                     {
                         // Results 1 and 0 mark a hit on the left or right node. Only that node is
                         // kept, in MidIndex.
-                        if (FSingle.F1EqualF2((double)tempf, 1))
+                        if (FSingle.F1EqualF2((double)fraction, 1))
                             //в момент равенства с левм значением
                         {
-                            retV[i] = new Bracket(tempf, null, j, null);
+                            brackets[i] = new Bracket(fraction, null, j, null);
                             break;
                         }
-                        if (FSingle.F1EqualF2((double)tempf, 0))
+                        if (FSingle.F1EqualF2((double)fraction, 0))
                             //в момент равенства с правм значением
                         {
-                            retV[i] = new Bracket(
-                                            (double)tempf, null, j + 1, null);
+                            brackets[i] = new Bracket(
+                                            (double)fraction, null, j + 1, null);
                             break;
                         }
-                        retV[i] = new Bracket((double)tempf, j,
+                        brackets[i] = new Bracket((double)fraction, j,
                                                   null, j + 1);
                         break;
 
                     }
                 }
             }
-            return retV;
+            return brackets;
         }
 
         public void Start()
