@@ -142,20 +142,18 @@ namespace XMLOutPut
 					Microsoft.Office.Interop.Word.Row RowIns;
 					//бежим по группам
 					XPathNavigator xNavigator = xmlSpecification.CreateNavigator();
-					XPathNodeIterator xanode = xNavigator.Select("//hidden");
-					while (xanode.MoveNext())
+					XPathNodeIterator groupNodes = xNavigator.Select("//hidden");
+					while (groupNodes.MoveNext())
 					{
-						string groupName = "";
-
-						groupName = xanode.Current.GetAttribute("Description", "");
+						string groupName = groupNodes.Current.GetAttribute("Description", "");
 						// summ must parse as a boolean, otherwise the whole fill is aborted and
 						// reported in a message box.
-						bool summ = Convert.ToBoolean(xanode.Current.GetAttribute("summ", ""));
+						bool summ = Convert.ToBoolean(groupNodes.Current.GetAttribute("summ", ""));
 						// concat() puts each apostrophe of the description in its own "'" literal,
 						// so the XPath stays well formed.
 						string addPath = (summ) ? "" : String.Format("@Description=concat('{0}', '') and ", groupName.Replace("'", "', \"'\", '"));
 
-						string[] arTables = { 
+						string[] tableQueries = { 
 												String.Format("//table[{0} @name9='InflateSystem' and @Group='Gate']", addPath), 
 												String.Format("//table[{0} @name9='InflateSystem' and @Group='Shiber']", addPath), 
 												String.Format("//table[{0} @name9='SuckSystem' and @Group='Gate']", addPath), 
@@ -163,9 +161,9 @@ namespace XMLOutPut
 												String.Format("//table[{0} @name9='Segments']", addPath) 
 											};
 
-						foreach (string myTables in arTables)
+						foreach (string tableQuery in tableQueries)
 						{
-							XPathNavigator xtable = xNavigator.SelectSingleNode(myTables); //"//table[@name9='InflateSystem']"
+							XPathNavigator xtable = xNavigator.SelectSingleNode(tableQuery); //"//table[@name9='InflateSystem']"
 							if (xtable != null)
 							{
 								XPathNodeIterator xnodes = xtable.Select("tr[not(@name='Itogo')]"); //"//table[@name9='InflateSystem']"

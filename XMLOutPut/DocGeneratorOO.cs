@@ -204,17 +204,17 @@ namespace XMLOutPut
 				object urlStruct = Invoke(xServiceManager, "Bridge_GetStruct", BindingFlags.InvokeMethod, new Object[] { "com.sun.star.util.URL" });
 				urlStruct.GetType().InvokeMember("Complete", BindingFlags.PutDispProperty, null, urlStruct, new Object[] { input }, System.Globalization.CultureInfo.CurrentCulture);
 
-				object[] ppp = { urlStruct };
+				object[] parseArgs = { urlStruct };
 				// Marks the single argument as by-ref, so the struct that parseStrict fills in is
-				// written back into ppp[0].
+				// written back into parseArgs[0].
 				ParameterModifier[] pmodifier = new ParameterModifier[] { new ParameterModifier(1) };
 				pmodifier[0][0] = true;
 				urlTransformer.GetType().InvokeMember("parseStrict", System.Reflection.BindingFlags.InvokeMethod, null,
-					urlTransformer, ppp, pmodifier, System.Globalization.CultureInfo.CurrentCulture, null);
-				ppp[0].GetType().InvokeMember("Complete", System.Reflection.BindingFlags.GetProperty, null, ppp[0], new Object[] { }, System.Globalization.CultureInfo.CurrentCulture);
-				ppp[0].GetType().InvokeMember("Path", System.Reflection.BindingFlags.GetProperty, null, ppp[0], new Object[] { }, System.Globalization.CultureInfo.CurrentCulture);
+					urlTransformer, parseArgs, pmodifier, System.Globalization.CultureInfo.CurrentCulture, null);
+				parseArgs[0].GetType().InvokeMember("Complete", System.Reflection.BindingFlags.GetProperty, null, parseArgs[0], new Object[] { }, System.Globalization.CultureInfo.CurrentCulture);
+				parseArgs[0].GetType().InvokeMember("Path", System.Reflection.BindingFlags.GetProperty, null, parseArgs[0], new Object[] { }, System.Globalization.CultureInfo.CurrentCulture);
 
-				return ppp[0];
+				return parseArgs[0];
 			}//try
 			catch (Exception e)
 			{
@@ -237,8 +237,8 @@ namespace XMLOutPut
 				{
 					// The cell is named from the column letter and row number, for example col 2
 					// and row 4 give "B4".
-					object cellB5 = Invoke(firstTable, "getCellByName", BindingFlags.InvokeMethod, new Object[] { WordToOOColumn[col - 1] + row.ToString() });
-					Invoke(cur, "gotoRange", BindingFlags.InvokeMethod, new Object[] { cellB5, false });
+					object cell = Invoke(firstTable, "getCellByName", BindingFlags.InvokeMethod, new Object[] { WordToOOColumn[col - 1] + row.ToString() });
+					Invoke(cur, "gotoRange", BindingFlags.InvokeMethod, new Object[] { cell, false });
 					Invoke(cur, "gotoEndOfLine", BindingFlags.InvokeMethod, new Object[] { false });
 				}//if firstTable
 
@@ -308,7 +308,7 @@ namespace XMLOutPut
 			if (Is9)
 			{
 				Object xServiceManager = this["ServiceManager"];
-				object[] emp = new Object[0];
+				object[] noArgs = new Object[0];
 
 				//зоголовок таблицы
 				int OORow = 3;
@@ -353,20 +353,20 @@ namespace XMLOutPut
 
 					Invoke(xDocument, "storeAsUrl", BindingFlags.InvokeMethod, save_params);
 
-					object textTables = Invoke(xDocument,"getTextTables", BindingFlags.InvokeMethod, emp);
+					object textTables = Invoke(xDocument,"getTextTables", BindingFlags.InvokeMethod, noArgs);
 
 					// Only the first table of the template is filled.
 					object firstTable = Invoke(textTables, "getByIndex", BindingFlags.InvokeMethod, new object[] {0});
 
 					//rows
-					object firstTableRows = Invoke(firstTable,"getRows", BindingFlags.InvokeMethod,emp);				
+					object firstTableRows = Invoke(firstTable,"getRows", BindingFlags.InvokeMethod,noArgs);				
 
 					//cursor
-					object xModel = Invoke(xDocument, "CurrentController", BindingFlags.GetProperty, new object[] { });
-					object cur = Invoke(xModel, "getViewCursor", BindingFlags.InvokeMethod, new object[] { });
+					object xController = Invoke(xDocument, "CurrentController", BindingFlags.GetProperty, new object[] { });
+					object cur = Invoke(xController, "getViewCursor", BindingFlags.InvokeMethod, new object[] { });
 
 					//frame                    
-					object                    xframe = Invoke(xModel, "Frame", BindingFlags.GetProperty, new object[] { });
+					object                    xframe = Invoke(xController, "Frame", BindingFlags.GetProperty, new object[] { });
 
 					// Paragraph styles TitleCell and UsualCell must exist in the template. Family
 					// 2 is passed as the style family.
@@ -391,22 +391,20 @@ namespace XMLOutPut
 					// DefaultNumbering with On=false turns list numbering off in the cell where
 					// the cursor is.
 					object numberingOff = URLtransformer(".uno:DefaultNumbering");
-					object NUMBERPROP = MakeProps(new object[] { "On" }, new object[] { false });
+					object numberingProps = MakeProps(new object[] { "On" }, new object[] { false });
 					object                    dispNumberingOff = Invoke(xframe, "queryDispatch", BindingFlags.InvokeMethod, new object[] { numberingOff, "_self", 0 });
 					ZENNEFEN.CtrlUser.Instance.RaiseStatusMessageOccur(dispNumberingOff != null ? dispNumberingOff.ToString() : "xdispatcherNumbering не удалось");
 
 					XPathNavigator xNavigator = xmlSpecification.CreateNavigator();
 					// Each hidden element is a group. Its Description is used in the headings and,
 					// unless summ is true, in the table filters.
-					XPathNodeIterator xanode = xNavigator.Select("//hidden");
-					while (xanode.MoveNext())
+					XPathNodeIterator groupNodes = xNavigator.Select("//hidden");
+					while (groupNodes.MoveNext())
 					{
-						string groupName = "";
-
-						groupName = xanode.Current.GetAttribute("Description", "");
+						string groupName = groupNodes.Current.GetAttribute("Description", "");
 						// The summ attribute must be "True" or "False". An empty or missing value
 						// throws, which aborts the whole fill.
-						bool summ = Convert.ToBoolean(xanode.Current.GetAttribute("summ", ""));
+						bool summ = Convert.ToBoolean(groupNodes.Current.GetAttribute("summ", ""));
 						// When summ is false, tables are filtered by Description; concat() puts
 						// each apostrophe of the description in its own "'" literal, so the XPath
 						// stays well formed. When summ is true there is no
@@ -416,7 +414,7 @@ namespace XMLOutPut
 
 						// The order of this array sets the order of the sections in the output
 						// table.
-						string[] arTables = { 
+						string[] tableQueries = { 
 												String.Format("//table[{0} @name9='InflateSystem' and @Group='Gate']", addPath), 
 												String.Format("//table[{0} @name9='InflateSystem' and @Group='Shiber']", addPath), 
 												String.Format("//table[{0} @name9='SuckSystem' and @Group='Gate']", addPath), 
@@ -424,9 +422,9 @@ namespace XMLOutPut
 												String.Format("//table[{0} @name9='Segments']", addPath) 
 											};
 
-						foreach (string myTables in arTables)
+						foreach (string tableQuery in tableQueries)
 						{
-							XPathNavigator xtable = xNavigator.SelectSingleNode(myTables); //"//table[@name9='InflateSystem']"
+							XPathNavigator xtable = xNavigator.SelectSingleNode(tableQuery); //"//table[@name9='InflateSystem']"
 							if (xtable != null)
 							{
 								// First pass goes over the ordinary rows. For a Segments table, a
@@ -450,7 +448,7 @@ namespace XMLOutPut
 										ZENNEFEN.CtrlUser.Instance.RaiseStatusMessageOccur(propText != null ? propText.ToString() : "propText не удалось");
 
 										OOInsertTextOrStyle(firstTable, cur, dispInsText, new object[] { insText, propText }, OORow, 2);
-										OOInsertTextOrStyle(firstTable, cur, dispNumberingOff, new object[] { numberingOff, NUMBERPROP }, OORow, 1);
+										OOInsertTextOrStyle(firstTable, cur, dispNumberingOff, new object[] { numberingOff, numberingProps }, OORow, 1);
 										
 										OORow++;
 
@@ -493,7 +491,7 @@ namespace XMLOutPut
                                                     // in column 1.
                                                     if (text.LastIndexOf("Итого ") != -1)
                                                     {
-                                                        OOInsertTextOrStyle(firstTable, cur, dispNumberingOff, new object[] { numberingOff, NUMBERPROP }, OORow, 1);
+                                                        OOInsertTextOrStyle(firstTable, cur, dispNumberingOff, new object[] { numberingOff, numberingProps }, OORow, 1);
                                                     }
 
 												}//foreach tdNodes
