@@ -39,16 +39,13 @@ namespace ZENNEFEN.DataSets
 
     public override IXsltContextFunction ResolveFunction(string prefix, string name, XPathResultType[] ArgTypes)
     {
-      XPathStringExtensionFunctions func = null;
       initResolveFunction = true;
-      func = new XPathStringExtensionFunctions(name, ArgTypes, stack.Peek().ToString());
-      return func;
+      return new XPathStringExtensionFunctions(name, ArgTypes, stack.Peek().ToString());
     }
 
     public override IXsltContextVariable ResolveVariable(string prefix, string name)
     {
-      XPathExtensionVariable variable = new XPathExtensionVariable(name);
-      return variable;
+      return new XPathExtensionVariable(name);
     }
 
     public override bool PreserveWhitespace(XPathNavigator node)
@@ -66,7 +63,7 @@ namespace ZENNEFEN.DataSets
       get { return true; }
     }
 
-    static class Vspomo
+    static class MessageBuilder
     {
       public static string convertMessage(string eMessage, out string ErPar)
       {
@@ -86,7 +83,7 @@ namespace ZENNEFEN.DataSets
         return "";
       }
 
-      public static string convertMessage2(Stack stack, ListDictionary currentListDic)
+      public static string stoppedChainMessage(Stack stack, ListDictionary currentListDic)
       {
         System.Text.StringBuilder strMess = new System.Text.StringBuilder(200);
         foreach (string sTag in stack)
@@ -113,8 +110,8 @@ namespace ZENNEFEN.DataSets
           indexEnd = strMessA.ToString().IndexOf("\")", index);
           // The parameter name starts six characters after the match: four for "D2IE" plus the
           // opening bracket and quote; indexEnd points at the closing quote-bracket pair.
-          string paramParam = strMessA.ToString().Substring(index + 6, indexEnd - (index + 6));
-          ParamForKmc localParam = currentListDic[paramParam] as ParamForKmc;
+          string paramName = strMessA.ToString().Substring(index + 6, indexEnd - (index + 6));
+          ParamForKmc localParam = currentListDic[paramName] as ParamForKmc;
           string ValueOfKey;
           switch (localParam.typeParam)
           {
@@ -145,12 +142,12 @@ namespace ZENNEFEN.DataSets
               break;
           }
           //формирование одноуровневой строки: indexKey + ValueOfKey
-          int localMax = Math.Max(ValueOfKey.Length, paramParam.Length);
-          string indexKeyFormat = paramParam;
+          int localMax = Math.Max(ValueOfKey.Length, paramName.Length);
+          string indexKeyFormat = paramName;
           string ValueOfKeyFormat = ValueOfKey;
           indexKeyFormat = string.Format("{0," + localMax + "}", indexKeyFormat);
           ValueOfKeyFormat = string.Format("{0," + localMax + "}", ValueOfKeyFormat);
-          strMessA.Replace(string.Format("D2IE(\"{0}\")", paramParam), indexKeyFormat);
+          strMessA.Replace(string.Format("D2IE(\"{0}\")", paramName), indexKeyFormat);
           boxA.Add(indexKeyFormat, ValueOfKeyFormat);
         } //while
         strMess.AppendFormat(" = \r\n {0} ", strMessA.ToString());
@@ -159,13 +156,13 @@ namespace ZENNEFEN.DataSets
         foreach (DictionaryEntry local_dicEntry in boxA)
         {
           strMessA.Replace(
-            ((System.Collections.DictionaryEntry)local_dicEntry).Key.ToString(),
-            ((System.Collections.DictionaryEntry)local_dicEntry).Value.ToString());
+            local_dicEntry.Key.ToString(),
+            local_dicEntry.Value.ToString());
         }
         strMess.AppendFormat("\r\n={0},{1} ", strMessA.ToString(), eParam.LastFunc);
         return string.Format(strMess.ToString());
       }
-    } //Vspomo class
+    } //MessageBuilder class
 
     /// <summary>
     /// Вычисление запрошенных параметров узла
@@ -379,7 +376,7 @@ namespace ZENNEFEN.DataSets
                 if (!eParam.Success)
                 {
                   if (!initResolveFunction && !MyConfig.testStatusFlag(StatusFlagType.Stop))
-                    CtrlUser.Instance.RaiseStatusMessageOccur(Vspomo.convertMessage2(stack, currentListDic));
+                    CtrlUser.Instance.RaiseStatusMessageOccur(MessageBuilder.stoppedChainMessage(stack, currentListDic));
                 }
                 else if (altWhoIsID != "-1")
                 {
@@ -424,7 +421,7 @@ namespace ZENNEFEN.DataSets
                             arrayList[arrayList.Count - 1] = 0;
                             if (!MyConfig.testStatusFlag(StatusFlagType.Stop))
                             {
-                              CtrlUser.Instance.RaiseStatusMessageOccur(Vspomo.convertMessage2(stack, currentListDic));
+                              CtrlUser.Instance.RaiseStatusMessageOccur(MessageBuilder.stoppedChainMessage(stack, currentListDic));
                               eParam.Value = float.NaN;
                             }
                           }
@@ -455,7 +452,7 @@ namespace ZENNEFEN.DataSets
                       {
                         arrayList[arrayList.Count - 1] = 0;
                         if (!MyConfig.testStatusFlag(StatusFlagType.Stop))
-                          CtrlUser.Instance.RaiseStatusMessageOccur(Vspomo.convertMessage2(stack, currentListDic));
+                          CtrlUser.Instance.RaiseStatusMessageOccur(MessageBuilder.stoppedChainMessage(stack, currentListDic));
                       }
                     }
                     else
@@ -502,7 +499,7 @@ namespace ZENNEFEN.DataSets
       ParamForKmc eParam = (ParamForKmc)currentListDic[param];
       bool isDefault = eParam.Default;
       // The name stays on the stack when evaluation fails, so the stack then shows the failing
-      // chain for convertMessage2.
+      // chain for stoppedChainMessage.
       stack.Push(param);
       int freshIndex = 0;
       bool failed = false;
@@ -681,7 +678,7 @@ namespace ZENNEFEN.DataSets
     /// </summary>
     public void getParams(ref string formula, ListDictionary listDic)
     {
-      bool b = false;
+      bool inQuotes = false;
       // "format-number" contains '-', which the tokenizer treats as a delimiter; it is renamed for
       // the duration of the scan and restored at the end.
       bool bFormatNumber = formula.IndexOf("format-number") != -1;
@@ -697,10 +694,10 @@ namespace ZENNEFEN.DataSets
         if (formula[i1] == "\"".ToCharArray()[0])
         {
           formulaRec = formulaRec + formula[i1];
-          b = !b;
+          inQuotes = !inQuotes;
           continue;
         }
-        if (b)
+        if (inQuotes)
         { //если внутри кавычек, то все копируем
           // Slashes inside quotes are masked so that the later global "/"→"div" replacement spares
           // string literals.
@@ -869,55 +866,55 @@ namespace ZENNEFEN.DataSets
     /// <param name="listDic">Выходной список</param>
     private void ReadParam(XmlNode ParamNode, ListDictionary listDic)
     { //ParamNode - узел, описывающий текущий параметр
-      XmlNode EksNode, ResultNode, IstNode;
+      XmlNode restrictionsNode, ResultNode, textNode;
       string expr;
       bool res = false;
-      ParamForKmc temp;
+      ParamForKmc param;
 
       //Процедура получения/разбора/названия параметра
 
-      temp = listDic[ParamNode.Name] as ParamForKmc;
-      CommonSet sat_node;
-      if (temp == null)
+      param = listDic[ParamNode.Name] as ParamForKmc;
+      CommonSet variant;
+      if (param == null)
       { //Если его нет в списке
-        temp = new ParamForKmc();
-        temp.flagParam = FlagParam.Extra;
+        param = new ParamForKmc();
+        param.flagParam = FlagParam.Extra;
         if (ParamNode.Attributes["Fresh"] != null)
-          temp.flagParam = FlagParam.ExtraFresh;
+          param.flagParam = FlagParam.ExtraFresh;
 
-        temp.typeParam = ResolveType(ParamNode);
-        listDic.Add(ParamNode.Name, temp);
-        sat_node = temp.сommonSet;
+        param.typeParam = ResolveType(ParamNode);
+        listDic.Add(ParamNode.Name, param);
+        variant = param.сommonSet;
       }
-      else if (temp.flagParam == FlagParam.Intra)
+      else if (param.flagParam == FlagParam.Intra)
       {
         // A name first met in a formula as Intra is promoted to Extra once its own definition is
         // read.
-        temp.flagParam = FlagParam.Extra;
+        param.flagParam = FlagParam.Extra;
         if (ParamNode.Attributes["Fresh"] != null)
-          temp.flagParam = FlagParam.ExtraFresh;
+          param.flagParam = FlagParam.ExtraFresh;
 
-        temp.typeParam = ResolveType(ParamNode);
-        sat_node = temp.сommonSet;
+        param.typeParam = ResolveType(ParamNode);
+        variant = param.сommonSet;
       }
       else
       {
         // A repeated element of an already defined Extra parameter adds another variant to the end
         // of its CommonSet chain.
-        sat_node = temp.сommonSet;
-        while (sat_node.next != null)
+        variant = param.сommonSet;
+        while (variant.next != null)
         {
-          sat_node = (CommonSet)sat_node.next;
+          variant = (CommonSet)variant.next;
         }
         CommonSet newSet = new CommonSet();
-        sat_node.SetNext(newSet);
-        sat_node = newSet;
+        variant.SetNext(newSet);
+        variant = newSet;
       }
-      XmlAttribute newAttribute1 = ParamNode.Attributes["Iteration"];
+      XmlAttribute iterationAttribute = ParamNode.Attributes["Iteration"];
       int intParse;
-      if (newAttribute1 != null && int.TryParse(newAttribute1.Value, out intParse))
+      if (iterationAttribute != null && int.TryParse(iterationAttribute.Value, out intParse))
       {
-        temp.Iteration = intParse;
+        param.Iteration = intParse;
       }
 
       // Пример: Sigma>1,4 or Kmc='s2' Then Sigma=1,4 Else Sigma=Sigma xForm
@@ -963,7 +960,7 @@ namespace ZENNEFEN.DataSets
         if (XsltDataNode != null)
         { //***Загрузка XSL трансформации из БД
           System.Text.StringBuilder tempXSltBuilder = new System.Text.StringBuilder(XsltDataNode.InnerXml.Length);
-          string strMethod = temp.typeParam == TypeParam.TNodeSet ? "html" : "text";
+          string strMethod = param.typeParam == TypeParam.TNodeSet ? "html" : "text";
           // NodeSet parameters get html output and all others get text, so a scalar result comes
           // out as plain text.
           tempXSltBuilder.AppendFormat(@"<xsl:stylesheet xmlns:xsl=""http://www.w3.org/1999/XSL/Transform"" version=""1.0"" xmlns:msxsl=""urn:schemas-microsoft-com:xslt""><xsl:output method=""{0}""/>", strMethod);
@@ -985,7 +982,7 @@ namespace ZENNEFEN.DataSets
           if (IsOneTemplateAttribute != null) bool.TryParse(IsOneTemplateAttribute.Value, out IsOneTemplate);
           tempXSltBuilder.AppendFormat(@"{0}{1}{2}{3}",
             IsOneTemplate ? @"<xsl:template match=""/"">" : "",
-            IsOneTemplate ? (string)XsltDataNode.OuterXml : (string)XsltDataNode.InnerXml,
+            IsOneTemplate ? XsltDataNode.OuterXml : XsltDataNode.InnerXml,
             IsOneTemplate ? @"</xsl:template>" : "",
             @"</xsl:stylesheet>"
             );
@@ -997,12 +994,12 @@ namespace ZENNEFEN.DataSets
 
 
       //формирование''''''''''''''''''''''''''''''''''''
-      EksNode = ParamNode.SelectSingleNode("Restrictions");
-      if (EksNode != null)
+      restrictionsNode = ParamNode.SelectSingleNode("Restrictions");
+      if (restrictionsNode != null)
       { //Если есть секция Restrictions
         XPathExpression xpA;
         res = true;
-        expr = EksNode.InnerText;
+        expr = restrictionsNode.InnerText;
         getParams(ref expr, listDic);
 
         try
@@ -1013,14 +1010,14 @@ namespace ZENNEFEN.DataSets
         {
           throw new SVException(string.Format("Невозможно обработать формулу : {0}, Результат секции <Restrictions> параметра {1} должен быть логическим значением: истина или ложь", ex.Message, ParamNode.Name));
         }
-        sat_node.SetRest(xpA);
+        variant.SetRest(xpA);
       }
 
-      IstNode = ParamNode.SelectSingleNode("Text");
-      if (IstNode != null)
+      textNode = ParamNode.SelectSingleNode("Text");
+      if (textNode != null)
       {
-        sat_node.Set(IstNode.InnerXml);
-        temp.typeParam = TypeParam.TString;
+        variant.Set(textNode.InnerXml);
+        param.typeParam = TypeParam.TString;
       }
       else
       {//если строка то, то обрабатываем следующий параметр
@@ -1057,7 +1054,7 @@ namespace ZENNEFEN.DataSets
           {
             throw new SVException(string.Format("Невозможно обработать формулу : {0}, Если это некий текст, напишите: <{1}><Text>некий текст</Text></{1}>", ex.Message, ParamNode.Name));
           }
-          sat_node.Set(xpB);
+          variant.Set(xpB);
         }//if (ResultNode != null)
       }//else
     }//ReadParam
@@ -1065,19 +1062,19 @@ namespace ZENNEFEN.DataSets
     public static Array createArray(string[] source, int lowerIndex)
     {
       bool bIndicator = true; //индикатор (пробелом символ закончен?)
-      int b = 0;
+      int runCount = 0;
       int lowerIndex2 = 0;
       int length = source.Length; //реальное число выбранных элементов
       // The first pass stops before the last element, so a blank final entry is not subtracted
-      // from length; with b counting runs, values must form one contiguous run, and b > 2 means a
-      // gap in the middle. Leading blanks shift the lower bound.
+      // from length; with runCount counting runs, values must form one contiguous run, and
+      // runCount > 2 means a gap in the middle. Leading blanks shift the lower bound.
       for (int i = source.GetLowerBound(0); i < source.GetUpperBound(0); i++)
       {
         if (source[i].Trim() == "")
         {//строка является пробелом
           if (!bIndicator)
           {//если до пробела был элемент, то прибавляем 
-            b++;
+            runCount++;
             bIndicator = true;
           }
           else
@@ -1088,11 +1085,11 @@ namespace ZENNEFEN.DataSets
         { //строка не пробел
           if (bIndicator)
           {
-            b++;
+            runCount++;
             bIndicator = false;
           }
         }
-        if (b > 2)
+        if (runCount > 2)
         {
           throw (new SVException("Не соблюдается непрерывность числового ряда (пропуски в середине): позиция <" + i + ">"));
         }
@@ -1133,18 +1130,18 @@ namespace ZENNEFEN.DataSets
     public Array DeepToXmlNode(XmlNode node, string xPath)
     {
       Array returnArray;
-      XmlNodeList nltemp = node.SelectNodes(xPath);
-      if (nltemp.Count != 0)
+      XmlNodeList nodes = node.SelectNodes(xPath);
+      if (nodes.Count != 0)
       {//это списки таблиц
         returnArray = Array.CreateInstance(
           typeof(Object),
-          new int[] { nltemp.Count },
+          new int[] { nodes.Count },
           new int[] { 0 });
         for (int loop = returnArray.GetLowerBound(0); loop <= returnArray.GetUpperBound(0); loop++)
         {
           // Nested elements of the same name produce jagged arrays; a leaf is parsed as a
           // comma-separated list of numbers.
-          returnArray.SetValue(DeepToXmlNode(nltemp[loop], xPath), loop);
+          returnArray.SetValue(DeepToXmlNode(nodes[loop], xPath), loop);
         }
       }
       else
@@ -1156,8 +1153,7 @@ namespace ZENNEFEN.DataSets
         {
           try
           {
-            string temp = LowIndexAttr.InnerText;
-            lowIndex = Int32.Parse(temp);
+            lowIndex = Int32.Parse(LowIndexAttr.InnerText);
           }
           catch (Exception)
           {
@@ -1181,23 +1177,23 @@ namespace ZENNEFEN.DataSets
     public ListDictionary getParamsDic(ref string XPathQuery, ref string[] XPathAttrs, string AltWhoIsIDTag, ref System.Xml.XmlElement ElementDB)
     {
       string sQueryKmc = "";
-      ListDictionary _currentListDic = null;
+      ListDictionary listDic = null;
       for (int i = XPathAttrs.GetLowerBound(0); i <= (XPathAttrs.GetUpperBound(0)); i++)
       {
-        _currentListDic = (ListDictionary)_Dictionaries[XPathAttrs[i]];
-        if (_currentListDic != null)
+        listDic = (ListDictionary)_Dictionaries[XPathAttrs[i]];
+        if (listDic != null)
         {
           // A dictionary found under a fallback key is also cached under the primary key.
           if (i > XPathAttrs.GetLowerBound(0))
           {
-            _Dictionaries[XPathAttrs[0]] = _currentListDic;
+            _Dictionaries[XPathAttrs[0]] = listDic;
           }
           break;
         }
       } //for
-      if ((_currentListDic == null) || (ElementDB == null))
+      if ((listDic == null) || (ElementDB == null))
       {
-        bool b = true;
+        bool notFound = true;
         try
         {
           for (int i = XPathAttrs.GetLowerBound(0); i <= XPathAttrs.GetUpperBound(0); i++)
@@ -1209,39 +1205,39 @@ namespace ZENNEFEN.DataSets
             {
               XmlDocumentFragment node = xmlDataDocument.CreateDocumentFragment();
               XmlNode eNode = nlKMCNodes.Item(0);
-              XmlNode eNode2 = eNode.SelectSingleNode(".//*[@common]");
+              XmlNode commonNode = eNode.SelectSingleNode(".//*[@common]");
 
               // Each element with a common attribute is replaced by the content of the single node
               // its XPath selects; the loop repeats because inserted content may itself contain
               // more of them.
-              while (eNode2 != null)
+              while (commonNode != null)
               {
-                string exp = (eNode2.Attributes["common"]).Value;
+                string exp = (commonNode.Attributes["common"]).Value;
                 XmlNodeList nl = xmlDataDocument.DocumentElement.SelectNodes(exp);
                 if (nl.Count > 1)
                   throw new SVException("Не уникален узел по запросу <" + exp + ">");
                 node.InnerXml = nl.Item(0).InnerXml;
-                XmlNode parent = eNode2.ParentNode;
-                parent.InsertAfter(node, eNode2);
-                parent.RemoveChild(eNode2);
-                eNode2 = eNode.SelectSingleNode(".//*[@common]");
+                XmlNode parent = commonNode.ParentNode;
+                parent.InsertAfter(node, commonNode);
+                parent.RemoveChild(commonNode);
+                commonNode = eNode.SelectSingleNode(".//*[@common]");
               }
               ElementDB = eNode as XmlElement;
-              getParamsDicExact(out _currentListDic, eNode);
-              _Dictionaries[XPathAttrs[i]] = _currentListDic;
+              getParamsDicExact(out listDic, eNode);
+              _Dictionaries[XPathAttrs[i]] = listDic;
               if (i != XPathAttrs.GetLowerBound(0))
               {
-                _Dictionaries[XPathAttrs[0]] = _currentListDic;
+                _Dictionaries[XPathAttrs[0]] = listDic;
               }
-              if (b)
+              if (notFound)
               { //Делаем definalt: alt_whois_id (AltWhoIsIDTag)
                 XmlDocumentFragment nodeAltWhoIsID = xmlDataDocument.CreateDocumentFragment();
                 // Every node gets a default alternative-node value of "-1" (no switch); it is
                 // added after the node's own definitions, so a definition in the node comes first
                 // in the variant chain.
                 nodeAltWhoIsID.InnerXml = string.Format("<{0}><Text>-1</Text></{0}>", AltWhoIsIDTag);
-                ReadParam(nodeAltWhoIsID.FirstChild, _currentListDic);
-                b = false;
+                ReadParam(nodeAltWhoIsID.FirstChild, listDic);
+                notFound = false;
               }
               break;
             }
@@ -1250,8 +1246,8 @@ namespace ZENNEFEN.DataSets
               throw new SVException("Не уникален узел по запросу <" + sQueryKmc + ">");
             }
           }//for
-          // b is still true only when no query matched exactly one node.
-          if (b)
+          // notFound is still true only when no query matched exactly one node.
+          if (notFound)
             throw new SVException("Не найден узел по запросу <" + sQueryKmc + ">");
         }
         catch (Exception ex)
@@ -1264,7 +1260,7 @@ namespace ZENNEFEN.DataSets
           CtrlUser.Instance.RaiseStatusMessageOccur(message);
         }//end-catch
       }
-      return _currentListDic;
+      return listDic;
     }
 
     public void getParamsDicExact(out ListDictionary listDictionary, XmlNode KMCNode)
@@ -1278,11 +1274,11 @@ namespace ZENNEFEN.DataSets
         // Row 0 holds InSet arrays and row 1 OutSet arrays; the column is the table index written
         // into TableIndex.
         Tables = (object[,])Array.CreateInstance(typeof(System.Object), 2, DictInSet.Count);
-        ParamForKmc tempParam2 = new ParamForKmc();
-        tempParam2.flagParam = FlagParam.Special;
-        tempParam2.typeParam = TypeParam.TAny;
-        tempParam2.Value = Tables;
-        listDictionary.Add("Tables", tempParam2);
+        ParamForKmc tablesParam = new ParamForKmc();
+        tablesParam.flagParam = FlagParam.Special;
+        tablesParam.typeParam = TypeParam.TAny;
+        tablesParam.Value = Tables;
+        listDictionary.Add("Tables", tablesParam);
         for (int i = 0; i < DictInSet.Count; i++)
         {
           XmlElement eElement = (XmlElement)DictInSet[i];
@@ -1294,16 +1290,16 @@ namespace ZENNEFEN.DataSets
           }
           // Gives each table a Result formula Interpolation(index, leftPrecision, rightPrecision,
           // value per InSet); the precisions default to 0.1.
-          String vvalue = "Interpolation(" + i;
+          String formula = "Interpolation(" + i;
           XmlNodeList nl = eElement.SelectNodes("InSet");
           foreach (XmlElement nlElement in nl)
           {
             String lpStr = (nlElement.HasAttribute("LeftBoundPrecision") ? nlElement.Attributes["LeftBoundPrecision"].Value : "0.1");
             String rpStr = (nlElement.HasAttribute("RightBoundPrecision") ? nlElement.Attributes["RightBoundPrecision"].Value : "0.1");
-            vvalue += "," + lpStr + "," + rpStr + "," + nlElement.Attributes["value"].Value;
+            formula += "," + lpStr + "," + rpStr + "," + nlElement.Attributes["value"].Value;
           }
-          vvalue += ")";
-          eResultNode.InnerText = vvalue;
+          formula += ")";
+          eResultNode.InnerText = formula;
 
           eResultNode = eElement.SelectSingleNode("TableIndex") as XmlElement;
           if (eResultNode == null)
@@ -1321,11 +1317,11 @@ namespace ZENNEFEN.DataSets
       if (DictXMLXSL.Count != 0)
       {
         XMLXSLData = (object[,])Array.CreateInstance(typeof(System.Object), 2, DictXMLXSL.Count);
-        ParamForKmc tempParam3 = new ParamForKmc();
-        tempParam3.flagParam = FlagParam.Special;
-        tempParam3.typeParam = TypeParam.TAny;
-        tempParam3.Value = XMLXSLData;
-        listDictionary.Add("XMLXSLData", tempParam3);
+        ParamForKmc xmlXslParam = new ParamForKmc();
+        xmlXslParam.flagParam = FlagParam.Special;
+        xmlXslParam.typeParam = TypeParam.TAny;
+        xmlXslParam.Value = XMLXSLData;
+        listDictionary.Add("XMLXSLData", xmlXslParam);
         for (int i = 0; i < DictXMLXSL.Count; i++)
         {
           XmlElement eElement = (XmlElement)DictXMLXSL[i];
@@ -1335,21 +1331,21 @@ namespace ZENNEFEN.DataSets
             eResultNode = xmlDataDocument.CreateElement("Result");
             eElement.PrependChild(eResultNode);
           }
-          String vvalue = "Transformation(" + i;
+          String formula = "Transformation(" + i;
 
-          XmlNode eResultNode2 = eElement.SelectSingleNode("XmlParams");
-          if (eResultNode2 != null)
+          XmlNode xmlParamsNode = eElement.SelectSingleNode("XmlParams");
+          if (xmlParamsNode != null)
           {
             // The parameter list is passed twice: once quoted, as the names, and once unquoted, so
             // that the formula tokenizer turns each name into a D2IE value.
-            vvalue += ",\"" + eResultNode2.InnerText + "\"," + eResultNode2.InnerText;
+            formula += ",\"" + xmlParamsNode.InnerText + "\"," + xmlParamsNode.InnerText;
           }
           else
           {
-            vvalue += ",\"\"";
+            formula += ",\"\"";
           }
-          vvalue += ")";
-          eResultNode.InnerText = vvalue;
+          formula += ")";
+          eResultNode.InnerText = formula;
 
           eResultNode = eElement.SelectSingleNode("XMLXSLDataIndex") as XmlElement;
           if (eResultNode == null)
@@ -1381,21 +1377,21 @@ namespace ZENNEFEN.DataSets
       }//foreach (XmlNode attrEach in attributeNames)
 
 
-      string[] stockKeys1 = new string[listDictionary.Keys.Count];
-      listDictionary.Keys.CopyTo(stockKeys1, 0);
-      object[] stockKeys = new object[listDictionary.Keys.Count];
-      listDictionary.Values.CopyTo(stockKeys, 0);
+      string[] keys = new string[listDictionary.Keys.Count];
+      listDictionary.Keys.CopyTo(keys, 0);
+      object[] values = new object[listDictionary.Keys.Count];
+      listDictionary.Values.CopyTo(values, 0);
       for (int i = 0; i < listDictionary.Keys.Count; i++)
       { //проверка объекта ListDictionary на записи с суффиксом _Default_ , связь с записью без суффикса
         // Links each name_Default_ entry with its base parameter in both directions through
         // sat_sp.
-        if (stockKeys1[i].ToString().IndexOf("_Default_") != -1)
+        if (keys[i].ToString().IndexOf("_Default_") != -1)
         {
-          ParamForKmc paramBase = listDictionary[stockKeys1[i].ToString().Replace("_Default_", "")] as ParamForKmc;
+          ParamForKmc paramBase = listDictionary[keys[i].ToString().Replace("_Default_", "")] as ParamForKmc;
           if (paramBase != null)
           {
-            paramBase.sat_sp = (ParamForKmc)stockKeys[i];
-            ((ParamForKmc)stockKeys[i]).sat_sp = paramBase;
+            paramBase.sat_sp = (ParamForKmc)values[i];
+            ((ParamForKmc)values[i]).sat_sp = paramBase;
           }
         }
       }//for
