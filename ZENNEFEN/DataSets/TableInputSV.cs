@@ -101,8 +101,8 @@ namespace ZENNEFEN.DataSets
         {
             // The top of the holder's stack names the parameter now being calculated. Every
             // function records its progress on that parameter.
-            string isCalc = ((ComplectsHolder)xsltContext).stack.Peek().ToString();
-            ParamForKmc param = (ParamForKmc)((ComplectsHolder)xsltContext).currentListDic[isCalc];
+            string calcName = ((ComplectsHolder)xsltContext).stack.Peek().ToString();
+            ParamForKmc param = (ParamForKmc)((ComplectsHolder)xsltContext).currentListDic[calcName];
             // Once the calling parameter has failed, later functions in the same expression return
             // failure at once and are not evaluated.
             if (!param.Success) return param.SendFail();
@@ -187,9 +187,9 @@ namespace ZENNEFEN.DataSets
                             // The function is first evaluated at both ends. cur holds f(min), and
                             // fmax holds f(max).
                             currentParam.Value = min;
-                            object tryer = ((ComplectsHolder)xsltContext).DiveIntoExpression(paramName);
+                            object evaluated = ((ComplectsHolder)xsltContext).DiveIntoExpression(paramName);
                             if (prm.Success)
-                                cur = Convert.ToSingle(tryer);
+                                cur = Convert.ToSingle(evaluated);
                             else
                             {
                                 ret = currentParam.SendFail();
@@ -197,10 +197,10 @@ namespace ZENNEFEN.DataSets
                             }
                             currentParam.Value = max;
                             currentParam.LastFunc = String.Format("Iterate({0}({1}))",paramName,max);
-                            tryer = ((ComplectsHolder)xsltContext).DiveIntoExpression(paramName);
+                            evaluated = ((ComplectsHolder)xsltContext).DiveIntoExpression(paramName);
                             float fmax;
                             if (prm.Success)
-                                fmax = Convert.ToSingle(tryer);
+                                fmax = Convert.ToSingle(evaluated);
                             else
                             {
                                 ret = currentParam.SendFail();
@@ -231,10 +231,10 @@ namespace ZENNEFEN.DataSets
                                         float middle = (min + max) / 2f;
                                         currentParam.Value = middle;
                                         currentParam.LastFunc = String.Format("Iterate({0}({1}))",paramName,middle);
-                                        tryer = ((ComplectsHolder)xsltContext).DiveIntoExpression(paramName);
+                                        evaluated = ((ComplectsHolder)xsltContext).DiveIntoExpression(paramName);
                                         float fmiddle;
                                         if (prm.Success)
-                                            fmiddle = Convert.ToSingle(tryer);
+                                            fmiddle = Convert.ToSingle(evaluated);
                                         else
                                         {
                                             ret = currentParam.SendFail();
@@ -260,7 +260,7 @@ namespace ZENNEFEN.DataSets
                                         }
                                     }
                                     // Only the first format argument is used in the message.
-                                    currentParam.LastFunc = String.Format("Поиск {0} остановлен из-за превышения лимита итераций", isCalc, paramName);
+                                    currentParam.LastFunc = String.Format("Поиск {0} остановлен из-за превышения лимита итераций", calcName, paramName);
                                     ret = currentParam.SendFail();
                                     goto done;
                                 }
@@ -329,7 +329,7 @@ namespace ZENNEFEN.DataSets
                         float wish = 0;
                         // NaN marks that no candidate has been accepted yet. The first numeric
                         // candidate is then taken without comparison.
-                        float distancetoneed = float.NaN;
+                        float bestValue = float.NaN;
                         // wish is read only when there is a parameter to compare against it.
                         if (neededName != "")
                             try { wish = Convert.ToSingle(args[2]); }
@@ -339,7 +339,7 @@ namespace ZENNEFEN.DataSets
                         else
                         {
                             //all preparations have been successfully fullfiled
-                            string vert = null;
+                            string bestDescription = null;
                             XPathNodeIterator iter = nodeSet.Select("*[@Description]");
                             while (iter.MoveNext())
                             {
@@ -361,15 +361,15 @@ namespace ZENNEFEN.DataSets
                                             float val = Convert.ToSingle(need.Value);
                                             // Ties keep the earlier candidate, because replacement
                                             // needs a strictly smaller distance to wish.
-                                            if (float.IsNaN(distancetoneed))
+                                            if (float.IsNaN(bestValue))
                                             {
-                                                distancetoneed = val;
-                                                vert = (string)description;
+                                                bestValue = val;
+                                                bestDescription = (string)description;
                                             }
-                                            else if (Math.Abs(distancetoneed - wish) > Math.Abs(val - wish))
+                                            else if (Math.Abs(bestValue - wish) > Math.Abs(val - wish))
                                             {
-                                                distancetoneed = val;
-                                                vert = (string)description;
+                                                bestValue = val;
+                                                bestDescription = (string)description;
                                             }
                                         }
                                         catch
@@ -392,11 +392,11 @@ namespace ZENNEFEN.DataSets
                             }
                             // When no candidate succeeded, the result is failure and the calling
                             // parameter keeps the last description tried.
-                            if (vert == null)
+                            if (bestDescription == null)
                                 ret = currentParam.SendFail();
                             else
                             {
-                                currentParam.Value = vert;
+                                currentParam.Value = bestDescription;
                                 ret = currentParam.SendSuccess();
                             }
                         doneokstart:
@@ -421,25 +421,25 @@ namespace ZENNEFEN.DataSets
                         bool IsOld = false; //XSLTransform
                         ParamForKmc XMLXSLDataParam = (ParamForKmc)((ComplectsHolder)xsltContext).currentListDic["XMLXSLData"];
                         object[,] arrayDataXMLXSL = (object[,])XMLXSLDataParam.Value;
-                        XmlDocument F = arrayDataXMLXSL[0, Convert.ToInt16(args[0])] as XmlDocument;
-                        XmlDocument file = arrayDataXMLXSL[1, Convert.ToInt16(args[0])] as XmlDocument;
-                        XslTransform xsla = new XslTransform();
-                        XslCompiledTransform xslb = new XslCompiledTransform();
-                        if (F != null && file == null)
+                        XmlDocument sourceDoc = arrayDataXMLXSL[0, Convert.ToInt16(args[0])] as XmlDocument;
+                        XmlDocument stylesheetDoc = arrayDataXMLXSL[1, Convert.ToInt16(args[0])] as XmlDocument;
+                        XslTransform oldTransform = new XslTransform();
+                        XslCompiledTransform compiledTransform = new XslCompiledTransform();
+                        if (sourceDoc != null && stylesheetDoc == null)
                         {
-                            param.Value = F.DocumentElement.CreateNavigator();
+                            param.Value = sourceDoc.DocumentElement.CreateNavigator();
                             return param.SendSuccess();
                         }
-                        if (file != null)
+                        if (stylesheetDoc != null)
                         {
                             if (IsOld == true)
                             {
                                 MyConfig.SpecTimer["old"] = DateTime.Now.Ticks;
-                                xsla.Load(file.DocumentElement, null);
+                                oldTransform.Load(stylesheetDoc.DocumentElement, null);
                                 MyConfig.SpecTimer["old"] = DateTime.Now.Ticks - (long)MyConfig.SpecTimer["old"];
                             }
                             else
-                                xslb.Load(file.DocumentElement);
+                                compiledTransform.Load(stylesheetDoc.DocumentElement);
                             XsltArgumentList argList = new XsltArgumentList();
                             string paramNames = Convert.ToString(args[1]);
                             // names is a comma list. The i-th name takes the value args[i + 2]. A
@@ -453,7 +453,6 @@ namespace ZENNEFEN.DataSets
                                     string paramName = paramsN[i].Trim();
                                     if (paramName != "")
                                     {
-                                        object val = args[i + 2];
                                         argList.AddParam(paramName, "", args[i + 2]);
                                     }
                                 }
@@ -461,10 +460,10 @@ namespace ZENNEFEN.DataSets
                             XmlDocument tempdoc;
                             // Without a source document, the stylesheet runs against an empty
                             // document.
-                            if (F == null)
+                            if (sourceDoc == null)
                                 tempdoc = new XmlDocument();
                             else
-                                tempdoc = F;
+                                tempdoc = sourceDoc;
                             XmlDocument docOut = new XmlDocument();
                             XmlDocument docresultXSLTn = new XmlDocument();
                             if (IsOld == true)
@@ -475,7 +474,7 @@ namespace ZENNEFEN.DataSets
                                 // and LastFunc reads "Transform".
                                 param.Success = false;
                                 param.LastFunc = "Transform";
-                                docOut.Load(xsla.Transform(tempdoc, argList));
+                                docOut.Load(oldTransform.Transform(tempdoc, argList));
                                 param.Success = true;
                                 MyConfig.SpecTimer["old"] = DateTime.Now.Ticks - (long)MyConfig.SpecTimer["old"];
                             }
@@ -492,7 +491,7 @@ namespace ZENNEFEN.DataSets
                                 {
                                     param.Success = false;
                                     param.LastFunc = "Transform";
-                                    xslb.Transform(tempdoc, argList, writer);
+                                    compiledTransform.Transform(tempdoc, argList, writer);
                                     param.Success = true;
                                     writer.Close();
                                 }
@@ -580,7 +579,7 @@ namespace ZENNEFEN.DataSets
                 case "Power":
                     typeParam = TypeParam.TSingle;
                     if (args.Length == 2)
-                        return param.SendSuccess(Math.Pow((double)Convert.ToSingle(args[0], CommonUse.MyConfig.numberFormatInfo), (double)Convert.ToSingle(args[1], CommonUse.MyConfig.numberFormatInfo)));
+                        return param.SendSuccess(Math.Pow(Convert.ToSingle(args[0], CommonUse.MyConfig.numberFormatInfo), Convert.ToSingle(args[1], CommonUse.MyConfig.numberFormatInfo)));
                     else
                         throw new SVException("Для данной функции допустимо ровно 2 аргумента: число1 в степени число2=Power(,число2)");
 
