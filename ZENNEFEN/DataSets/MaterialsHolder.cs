@@ -57,12 +57,12 @@ namespace ZENNEFEN.DataSets
 				// Расставим признаки IncludeFlag в таблице CutOutBxH: первое сечение каждой ширины B,
 				// как и при обновлении материала 4
 				foreach (DataRow dr in materialsXmlDoc.DataSet.Tables["Material"].Rows)
-				{	object H = ""; 
+				{	object prevB = ""; 
 					DataRow[] childHs = dr.GetChildRows("Material_CutOutBxH");
 					foreach (DataRow drH in childHs)
-					{	if (!drH["B"].Equals(H)) {
+					{	if (!drH["B"].Equals(prevB)) {
 							drH["IncludeFlag"] = true;
-							H = drH["B"];
+							prevB = drH["B"];
 						}
 						else
 							drH["IncludeFlag"] = false;
@@ -133,7 +133,7 @@ namespace ZENNEFEN.DataSets
 				ctrlMater4.InnerXml = sourceDBH.InnerXml;
 				// Если в узле DBH нет признаков включения сечения, выставим их
 				if (sourceDBH.Attributes["IncludeFlag"] == null)
-				{	object H = ""; 
+				{	object prevB = ""; 
 					foreach (XmlNode ctrlNode in ctrlMater4.ChildNodes)
 					{
 						if (ctrlNode.NodeType == XmlNodeType.Element)
@@ -141,9 +141,9 @@ namespace ZENNEFEN.DataSets
 							if (ctrlNode.Name == "CutOutD") continue;
 							
 							DataRow drH = materialsXmlDoc.GetRowFromElement((XmlElement)ctrlNode);
-							if (!drH["B"].Equals(H)) {
+							if (!drH["B"].Equals(prevB)) {
 								drH["IncludeFlag"] = true;
-								H = drH["B"];
+								prevB = drH["B"];
 							}
 							else
 								drH["IncludeFlag"] = false;
@@ -275,24 +275,24 @@ namespace ZENNEFEN.DataSets
 			{
 				// KnotID goes into the XPath unquoted, so it is compared as a number.
 				filter = string.Format("Material[@MaterialID = {0}]", KnotID);
-				XmlNode m = materialsXmlDoc.DocumentElement.SelectSingleNode(filter);
-				if (m != null)
+				XmlNode material = materialsXmlDoc.DocumentElement.SelectSingleNode(filter);
+				if (material != null)
 				{
-					XmlNode xXmlDataOfInterest  = m.SelectSingleNode("CutOutBxH");
-					XmlNode xXmlDataOfContra    = m.SelectSingleNode("CutOutD");
-					if (xXmlDataOfInterest != null & xXmlDataOfContra != null)
+					XmlNode bxhNode  = material.SelectSingleNode("CutOutBxH");
+					XmlNode dNode    = material.SelectSingleNode("CutOutD");
+					if (bxhNode != null & dNode != null)
 					{
 						returnedValue = 2;
 					}
 					else
-						if (xXmlDataOfInterest != null)
+						if (bxhNode != null)
 					{
 						returnedValue = 1;
 						// isCircle stays true when the result is 0 or 2.
 						isCircle = false;
 					}
 					else
-						if (xXmlDataOfContra != null)
+						if (dNode != null)
 					{
 						returnedValue = 1;
 						isCircle = true;
@@ -319,7 +319,6 @@ namespace ZENNEFEN.DataSets
 			string filter;
 			uint dmax;
 			XmlNode CutOut;
-			DataRow CutOutRow;
 			
 			try
 			{
@@ -336,8 +335,7 @@ namespace ZENNEFEN.DataSets
 				CutOut = materialsXmlDoc.DocumentElement.SelectSingleNode(filter);
 				if (CutOut != null)
 				{
-					CutOutRow = materialsXmlDoc.GetRowFromElement((XmlElement)CutOut);
-					return CutOutRow;
+					return materialsXmlDoc.GetRowFromElement((XmlElement)CutOut);
 				}
 				else
 				{

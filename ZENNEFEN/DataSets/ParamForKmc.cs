@@ -84,8 +84,7 @@ namespace ZENNEFEN.DataSets
 				case TypeParam.TBool :
 					// Numbers, text and flags are shown as text using MyConfig.numberFormatInfo,
 					// so 1.5f appears with that format's decimal separator.
-					string ss=Convert.ToString(_SValue,MyConfig.numberFormatInfo) ;
-					return ss;
+					return Convert.ToString(_SValue,MyConfig.numberFormatInfo) ;
 				case TypeParam.TNodeSet :
 					return _SValue;
 				case TypeParam.TAny :
@@ -233,10 +232,10 @@ namespace ZENNEFEN.DataSets
 				switch(typeParam)
 				{
 					case TypeParam.TNodeSet :
-						XPathNavigator xx=_Value as XPathNavigator;
-						if(xx!=null)
+						XPathNavigator navigator=_Value as XPathNavigator;
+						if(navigator!=null)
 						{
-							SValue=xx;
+							SValue=navigator;
 						}
 						break;
 					default: 
