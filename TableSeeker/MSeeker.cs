@@ -218,7 +218,7 @@ namespace TableSeeker
                         // fraction of the cell width.
                         while(true)
                         {
-                            // шаг 1. сдвинули границы сетки
+                            // сдвинули границы сетки
                             if ((double)bracket.SlopeLeft < 0)
                             {
                                 if (tableSo.GetLowerBound(0) > (int)bracket.LowIndex)
