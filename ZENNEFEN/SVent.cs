@@ -541,12 +541,12 @@ namespace ZENNEFEN
         public static bool IsPointFBelongToVector(PointF pointF, PointF inPoint, PointF outPoint)
         {
             // Bounding-box test, per axis, between inPoint and outPoint. Both bounds are inclusive
-            // (F1GTF2 is "greater or equal"). Comparisons go through FSingle's
+            // (F1GEF2 is "greater or equal"). Comparisons go through FSingle's
             // tolerance helpers, not raw float operators.
-            return (FSingle.F1GTF2(pointF.X, outPoint.X) && FSingle.F1LEF2(pointF.X, inPoint.X)
-                    || FSingle.F1LEF2(pointF.X, outPoint.X) && FSingle.F1GTF2(pointF.X, inPoint.X))
-                && (FSingle.F1GTF2(pointF.Y, outPoint.Y) && FSingle.F1LEF2(pointF.Y, inPoint.Y)
-                    || FSingle.F1LEF2(pointF.Y, outPoint.Y) && FSingle.F1GTF2(pointF.Y, inPoint.Y));
+            return (FSingle.F1GEF2(pointF.X, outPoint.X) && FSingle.F1LEF2(pointF.X, inPoint.X)
+                    || FSingle.F1LEF2(pointF.X, outPoint.X) && FSingle.F1GEF2(pointF.X, inPoint.X))
+                && (FSingle.F1GEF2(pointF.Y, outPoint.Y) && FSingle.F1LEF2(pointF.Y, inPoint.Y)
+                    || FSingle.F1LEF2(pointF.Y, outPoint.Y) && FSingle.F1GEF2(pointF.Y, inPoint.Y));
         }
 
 		public static float conventionBreak
