@@ -860,7 +860,7 @@ namespace ZENNEFEN.DataSets
     private ListDictionary funcList = new ListDictionary();
 
     /// <summary>
-    /// Разбор XML-узла каждого параметра и запись его значения в списoк
+    /// Разбор XML-узла каждого параметра и запись его значения в список
     /// </summary>
     /// <param name="ParamNode">XML-узел</param>
     /// <param name="listDic">Выходной список</param>
