@@ -335,8 +335,8 @@ namespace PRESENTATION
 							if (AltCaptured)
 							{
 								sVent.SetSegmentLengthOrDir3D(twoBindPointElement.length, null);
-								Object obj_result = twoBindPointElement.cutOut;
-								sVent.SetCutOut(ref obj_result);
+								Object cutOut = twoBindPointElement.cutOut;
+								sVent.SetCutOut(ref cutOut);
 								break;
 							}
 						}
