@@ -103,7 +103,7 @@ namespace PRESENTATION
             this.bt_ApZ.Name = "bt_ApZ";
             this.bt_ApZ.Size = new System.Drawing.Size(50, 23);
             this.bt_ApZ.TabIndex = 0;
-            this.bt_ApZ.Click += new System.EventHandler(this.btnAddXXX_Click);
+            this.bt_ApZ.Click += new System.EventHandler(this.btDirection_Click);
             // 
             // bt_ApY
             // 
@@ -112,7 +112,7 @@ namespace PRESENTATION
             this.bt_ApY.Name = "bt_ApY";
             this.bt_ApY.Size = new System.Drawing.Size(50, 23);
             this.bt_ApY.TabIndex = 0;
-            this.bt_ApY.Click += new System.EventHandler(this.btnAddXXX_Click);
+            this.bt_ApY.Click += new System.EventHandler(this.btDirection_Click);
             // 
             // bt_ApX
             // 
@@ -121,7 +121,7 @@ namespace PRESENTATION
             this.bt_ApX.Name = "bt_ApX";
             this.bt_ApX.Size = new System.Drawing.Size(50, 23);
             this.bt_ApX.TabIndex = 0;
-            this.bt_ApX.Click += new System.EventHandler(this.btnAddXXX_Click);
+            this.bt_ApX.Click += new System.EventHandler(this.btDirection_Click);
             // 
             // bt_AnX
             // 
@@ -130,7 +130,7 @@ namespace PRESENTATION
             this.bt_AnX.Name = "bt_AnX";
             this.bt_AnX.Size = new System.Drawing.Size(50, 23);
             this.bt_AnX.TabIndex = 0;
-            this.bt_AnX.Click += new System.EventHandler(this.btnAddXXX_Click);
+            this.bt_AnX.Click += new System.EventHandler(this.btDirection_Click);
             // 
             // bt_AnY
             // 
@@ -139,7 +139,7 @@ namespace PRESENTATION
             this.bt_AnY.Name = "bt_AnY";
             this.bt_AnY.Size = new System.Drawing.Size(50, 23);
             this.bt_AnY.TabIndex = 0;
-            this.bt_AnY.Click += new System.EventHandler(this.btnAddXXX_Click);
+            this.bt_AnY.Click += new System.EventHandler(this.btDirection_Click);
             // 
             // bt_AnZ
             // 
@@ -148,7 +148,7 @@ namespace PRESENTATION
             this.bt_AnZ.Name = "bt_AnZ";
             this.bt_AnZ.Size = new System.Drawing.Size(50, 23);
             this.bt_AnZ.TabIndex = 0;
-            this.bt_AnZ.Click += new System.EventHandler(this.btnAddXXX_Click);
+            this.bt_AnZ.Click += new System.EventHandler(this.btDirection_Click);
             // 
             // uc_Directions
             // 
@@ -161,7 +161,7 @@ namespace PRESENTATION
         }
         #endregion
 
-        void btnAddXXX_Click(object sender, EventArgs e)
+        void btDirection_Click(object sender, EventArgs e)
         {
             // Subscribers are notified before the name check, so they still receive a click whose
             // sender is not one of the six buttons, and only then does the exception follow.
@@ -193,12 +193,12 @@ namespace PRESENTATION
         }
 
         /// <summary>
-        /// Передает MouseClick в btnAddXXX_Click. Ни к одной кнопке не подключен: bt_ApX, как и
+        /// Передает MouseClick в btDirection_Click. Ни к одной кнопке не подключен: bt_ApX, как и
         /// остальные пять, идет через Click, который дает и мышь, и клавиатура (Enter).
         /// </summary>
         private void bt_ApX_MouseClick(object sender, MouseEventArgs e)
         {
-            btnAddXXX_Click(sender, e);
+            btDirection_Click(sender, e);
         }
     }
 }
