@@ -456,7 +456,7 @@ namespace PRESENTATION
 			Application.AddMessageFilter(this);
 		}
 
-		private void menuItem1_Click(object sender, EventArgs e)
+		private void subCutOutItem_Click(object sender, EventArgs e)
 		{
 			MenuItem oMenu = sender as MenuItem;
 			// The menu was filled in the same order as SubCutOutList, so the item's index selects
@@ -493,7 +493,7 @@ namespace PRESENTATION
 					// selected, q stays empty and only the sizes are listed.
 					q = (oSeg.q / (3600f * c.Area)).ToString("0.0", CommonUse.MyConfig.numberFormatInfo);
 				}
-				mItem = new MenuItem(string.Format(CommonUse.MyConfig.numberFormatInfo, c.isCircle ? "{0} / {1}" : "{0} / {2}x{3}", q, c.D, c.B, c.H), menuItem1_Click);
+				mItem = new MenuItem(string.Format(CommonUse.MyConfig.numberFormatInfo, c.isCircle ? "{0} / {1}" : "{0} / {2}x{3}", q, c.D, c.B, c.H), subCutOutItem_Click);
 				contextMenu2.MenuItems.Add(mItem);
 			}
 		}
