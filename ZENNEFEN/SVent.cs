@@ -1749,8 +1749,8 @@ namespace ZENNEFEN
 				// FindSegment can hit-test it later.
 				if (graphics != null && listDictionary!=null)
 				{
-					PointF[] sid= new PointF[]{ConvertPointF3DTo2D(startPointF3D), ConvertPointF3DTo2D(tPointF3D)};
-					listDictionary.Add(sid, rays[iy]);	
+					PointF[] raySegment= new PointF[]{ConvertPointF3DTo2D(startPointF3D), ConvertPointF3DTo2D(tPointF3D)};
+					listDictionary.Add(raySegment, rays[iy]);	
 				}
 
 
@@ -2779,9 +2779,9 @@ namespace ZENNEFEN
                     CtrlUser.Instance.RaiseStatusMessageOccur(MyConfig.message ?? "Расчет с увязкой прерван ...");
                     MyConfig.message = null;
                     MyConfig.clearStatusFlag(StatusFlagType.IsBreaking);
-                    TwoBindPointElement t = MyConfig.data as TwoBindPointElement;
-                    if( t!=null){
-                        SelectSegmentAndFresh(t);
+                    TwoBindPointElement breakElement = MyConfig.data as TwoBindPointElement;
+                    if( breakElement!=null){
+                        SelectSegmentAndFresh(breakElement);
                     }
                 }
                 catch (ExCalculation ex)
@@ -3342,8 +3342,7 @@ namespace ZENNEFEN
 		{
 			// The reader is left positioned on the attribute it read last.
 			uint d, b, h;
-			string localname;
-			switch (localname = xmlReader.Name)
+			switch (xmlReader.Name)
 			{
 				case "CutOutD":
 					xmlReader.MoveToAttribute("D");
@@ -3767,9 +3766,9 @@ namespace ZENNEFEN
 			}
 			catch(System.Exception){}
 
-			object oout = cutOut;
-			segment.DoUntilEndOfCutOut(true, "AffectCutOut", AffectElement2ArraySegment[0], ref oout);
-			segment.pathP.DoUntilEndOfCutOut(false, "AffectCutOut", AffectElement2ArraySegment[0], ref oout);
+			object originalCutOut = cutOut;
+			segment.DoUntilEndOfCutOut(true, "AffectCutOut", AffectElement2ArraySegment[0], ref originalCutOut);
+			segment.pathP.DoUntilEndOfCutOut(false, "AffectCutOut", AffectElement2ArraySegment[0], ref originalCutOut);
 
 			arrayListResult.Sort(new Compare2CutOut(1) );
 
