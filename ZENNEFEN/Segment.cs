@@ -1406,8 +1406,8 @@ namespace ZENNEFEN
 
             _Pfull = P + forthP;
             _RLfull = RL + forthRL;
-            forthP = (float)_Pfull;
-            forthRL = (float)_RLfull;
+            forthP = _Pfull;
+            forthRL = _RLfull;
 
             CtrlUser.Instance.RaiseInnerCurrentChanged(this);
         }
@@ -1422,7 +1422,7 @@ namespace ZENNEFEN
             float fMin = float.MinValue;
 
             Dir3D[] directions = new Dir3D[] { new Dir3D(PoluOs.pX), dir3D, new Dir3D(PoluOs.pY) };
-            bool flag = Direction.Complanar(directions);
+            bool isHorizontal = Direction.Complanar(directions);
 
             // A zero-length segment is handled as a side opening: every standard size is accepted,
             // but only for materials whose asperity is 0, meaning the grille or nozzle type-size
