@@ -272,13 +272,13 @@ namespace ZENNEFEN
             {
                 if (a.B + a.H > b.B + b.H) return true;
                 if (a.B + a.H < b.B + b.H) return false;
-                uint H1 = Math.Max(a.B, a.H);
-                uint H2 = Math.Max(b.B, b.H);
-                if (H1 > H2) return true;
-                if (H1 < H2) return false;
-                H1 = Math.Min(a.B, a.H);
-                H2 = Math.Min(b.B, b.H);
-                return H1 > H2;
+                uint sideA = Math.Max(a.B, a.H);
+                uint sideB = Math.Max(b.B, b.H);
+                if (sideA > sideB) return true;
+                if (sideA < sideB) return false;
+                sideA = Math.Min(a.B, a.H);
+                sideB = Math.Min(b.B, b.H);
+                return sideA > sideB;
             }
         }
         /// <summary>
