@@ -86,7 +86,7 @@ namespace PRESENTATION
 		}
 		private System.Windows.Forms.MenuItem miQuit;
 		private System.Windows.Forms.MenuItem menuItem3;
-		private Settings setttings;
+		private Settings settings;
 		private Filter filter;
 		private System.Windows.Forms.MenuItem mnLSPGen;
 		private System.Windows.Forms.MenuItem mnLSPPlanGen;
@@ -325,7 +325,7 @@ namespace PRESENTATION
 			this.Location = CommonUse.MyConfig.Instance._MainFormLocation;
 			this.Text = PrgName;
 
-			this.setttings = new Settings();
+			this.settings = new Settings();
 			this.filter = new Filter();
 
 			// The editor radio pair starts with exactly one item checked, restored from config.
@@ -1751,7 +1751,7 @@ namespace PRESENTATION
         #region Расчеты
 		private void miCalc_Click(object sender, System.EventArgs e)
 		{
-			setttings.ShowSettings(1);
+			settings.ShowSettings(1);
 		}
 		private void mnFilter_Click(object sender, System.EventArgs e)
 		{
@@ -1760,7 +1760,7 @@ namespace PRESENTATION
 
 		private void mnBalanceFromCur_Click(object sender, System.EventArgs e)
 		{
-			setttings.ShowSettings(2);
+			settings.ShowSettings(2);
 		}
 
         private void miSimpleCalc_Click(object sender, System.EventArgs e)

@@ -65,7 +65,7 @@ namespace SVent.Tests
 		void Balance(string menuHandler)
 		{
 			App.Call(form, menuHandler);
-			Settings st = App.Field<Settings>(form, "setttings");
+			Settings st = App.Field<Settings>(form, "settings");
 			App.Field<RadioButton>(st, "rbOther").Checked = true;
 			string[] fields = { "snGateFrom", "2", "snGateTo", "8", "snVentilatorFrom", "4", "snVentilatorTo", "14" };
 			for (int i = 0; i < fields.Length; i += 2)
@@ -131,7 +131,7 @@ namespace SVent.Tests
 
 			Assert.Contains("Условная общая невязка: 8, оценочная невязка: 7, количество неувязанных тройников: 0", status);
 			Assert.Equal("Расчет закончен успешно", status[status.Count - 1]);
-			Assert.False(App.Field<Settings>(form, "setttings").Visible);
+			Assert.False(App.Field<Settings>(form, "settings").Visible);
 			Assert.Equal(new uint[] { 315, 200, 200, 160, 160 }, new[] { Seg(1, 1).cutOut.D, Seg(2, 1).cutOut.D, Seg(3, 1).cutOut.D, Seg(4, 1).cutOut.D, Seg(5, 1).cutOut.D });
 			Assert.Equal(143.6, s.ventilator.Pfull, 1);
 			// невязка тройников не больше 15 %, как считает статистика
@@ -173,7 +173,7 @@ namespace SVent.Tests
 		[Fact]
 		public void WithBalancing_WindowKeptOpen_StillCalculates()
 		{
-			Settings st = App.Field<Settings>(form, "setttings");
+			Settings st = App.Field<Settings>(form, "settings");
 			CheckBox close = App.Field<CheckBox>(st, "cbClose");
 			close.Checked = false;
 			try

@@ -22,7 +22,7 @@ namespace SVent.Tests
 			App.NewSystem(form);
 			App.Direction(panel, "bt_ApX");
 			App.Call(form, "miCalc_Click");
-			Settings st = App.Field<Settings>(form, "setttings");
+			Settings st = App.Field<Settings>(form, "settings");
 			// настройки до теста возвращаются в конце: их читают и другие тесты, и следующий запуск
 			string ini = MyConfig.Instance.configFilename;
 			Chief.SaveIni();
