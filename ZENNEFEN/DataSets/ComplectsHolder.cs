@@ -119,7 +119,7 @@ namespace ZENNEFEN.DataSets
               if (localParam.TestSuccess())
               { //определение max разрядности для Single
                 float ValueOfKeySnum = Math.Abs(System.Convert.ToSingle(localParam.Value, MyConfig.numberFormatInfo));
-                int r = 0;
+                int decimals = 0;
                 if (!FSingle.F1EqualF2(ValueOfKeySnum, 0))
                 {
                   // Scales the magnitude up until it reaches 100, counting decimal places: 0.0345
@@ -128,10 +128,10 @@ namespace ZENNEFEN.DataSets
                   while (ValueOfKeySnum < 100)
                   {
                     ValueOfKeySnum = ValueOfKeySnum * 10;
-                    r++;
+                    decimals++;
                   }
                 }
-                ValueOfKey = string.Format(MyConfig.numberFormatInfo, "{0:F" + r + "}", localParam.Value);
+                ValueOfKey = string.Format(MyConfig.numberFormatInfo, "{0:F" + decimals + "}", localParam.Value);
               }
               else
                 ValueOfKey = "Nan";
@@ -747,10 +747,10 @@ namespace ZENNEFEN.DataSets
                 default:
                   if (!listDic.Contains(strToken))
                   { //добавляем неизвестный параметр в список для запроса
-                    ParamForKmc param1 = new ParamForKmc();
-                    param1.flagParam = FlagParam.Intra;
-                    param1.typeParam = TypeParam.TSingle;
-                    listDic.Add(strToken, param1);
+                    ParamForKmc intraParam = new ParamForKmc();
+                    intraParam.flagParam = FlagParam.Intra;
+                    intraParam.typeParam = TypeParam.TSingle;
+                    listDic.Add(strToken, intraParam);
                   }
                   strToken = "D2IE(\"" + strToken + "\")"; //переделки
                   break;

@@ -527,39 +527,40 @@ namespace ZENNEFEN.DataSets
                         }
                         return param.SendFail();
                     }
-                // Interpolation(table, x1, a1, acc1, x2, a2, acc2, ...) looks up column table of
-                // the Tables parameter. Row 0 holds values and row 1 holds names. The remaining
-                // arguments are read in triples. Example: 7 arguments give (7-1)/3 = 2 triples.
+                // Interpolation(table, lp1, rp1, x1, lp2, rp2, x2, ...) looks up column table of
+                // the Tables parameter. Row 0 holds the InSet grids and row 1 the OutSet table. The
+                // remaining arguments are read in triples. Example: 7 arguments give (7-1)/3 = 2
+                // triples.
                 case "Interpolation":
                     {
                         typeParam = TypeParam.TSingle;
                         object ret = null;
                         ParamForKmc TablesParam = (ParamForKmc)((ComplectsHolder)xsltContext).currentListDic["Tables"];
                         object[,] pair = (object[,])TablesParam.Value;
-                        Array values = (Array)pair[0, Convert.ToInt16(args[0])];
-                        Array names = (Array)pair[1, Convert.ToInt16(args[0])];
-                        object[] arg = (object[])Array.CreateInstance(typeof(object), (args.Length - 1) / 3);
-                        object[] auarg = (object[])Array.CreateInstance(typeof(object), (args.Length - 1) / 3);
-                        object[] accuarg = (object[])Array.CreateInstance(typeof(object), (args.Length - 1) / 3);
+                        Array grids = (Array)pair[0, Convert.ToInt16(args[0])];
+                        Array table = (Array)pair[1, Convert.ToInt16(args[0])];
+                        object[] leftPrecisions = (object[])Array.CreateInstance(typeof(object), (args.Length - 1) / 3);
+                        object[] rightPrecisions = (object[])Array.CreateInstance(typeof(object), (args.Length - 1) / 3);
+                        object[] xValues = (object[])Array.CreateInstance(typeof(object), (args.Length - 1) / 3);
                         {
                             int pos = 0;
                             for (int i = 0; pos < args.Length - 1; i++)
                             {
-                                arg[i] = Convert.ToDouble(args[pos + 1], CommonUse.MyConfig.numberFormatInfo);
-                                auarg[i] = Convert.ToDouble(args[pos + 2], CommonUse.MyConfig.numberFormatInfo);
-                                double acc = Convert.ToDouble(args[pos + 3], CommonUse.MyConfig.numberFormatInfo);
-                                // A NaN or infinite accuracy fails the call before MSeeker is
+                                leftPrecisions[i] = Convert.ToDouble(args[pos + 1], CommonUse.MyConfig.numberFormatInfo);
+                                rightPrecisions[i] = Convert.ToDouble(args[pos + 2], CommonUse.MyConfig.numberFormatInfo);
+                                double x = Convert.ToDouble(args[pos + 3], CommonUse.MyConfig.numberFormatInfo);
+                                // A NaN or infinite x fails the call before MSeeker is
                                 // reached.
-                                if (double.IsNaN(acc) || double.IsInfinity(acc))
+                                if (double.IsNaN(x) || double.IsInfinity(x))
                                 {
                                     return param.SendFail(FunctionName);
                                 }
-                                accuarg[i] = acc;
+                                xValues[i] = x;
                                 pos += 3;
                             }
                         }
 
-                        ret = MSeeker.CalcDzeta(ProviderFlag.Single, arg, auarg, accuarg, ref values, ref names, 0);
+                        ret = MSeeker.CalcDzeta(ProviderFlag.Single, leftPrecisions, rightPrecisions, xValues, ref grids, ref table, 0);
                         // A null result from MSeeker is reported as failure of this function.
                         if (ret != null)
                             return param.SendSuccess(ret);
