@@ -620,31 +620,31 @@ namespace TableSeeker
                 tBuildInArray.SetValue(System.Array.CreateInstance(_TypeMatr, LenTBIA, LBoundTBIA), i);
             }
 
-            object mx_temp, mx_tempIteration;
+            object mappedNode, mappedValue;
 
             for (int t = 0; t <= Xsmall_ub - Xsmall_lb; t++)
             {
                 // Each Xsmall node is mapped linearly onto the Xbig span between Ychange's first
                 // and last positions. For example, Xsmall 0..10 onto Xbig 100..200 sends 5 to 150.
-                mx_temp = ((double)Xsmall.GetValue(t + Xsmall_lb) - (double)Xsmall.GetValue(Xsmall_lb)) *
+                mappedNode = ((double)Xsmall.GetValue(t + Xsmall_lb) - (double)Xsmall.GetValue(Xsmall_lb)) *
                         ((double)Xbig.GetValue(Ychange_ub) - (double)Xbig.GetValue(Ychange_lb)) /
                             ((double)Xsmall.GetValue(Xsmall_ub) - (double)Xsmall.GetValue(Xsmall_lb)) +
                         (double)Xbig.GetValue(Ychange_lb);
 
-                ((System.Array)AMatrix.GetValue(0)).SetValue(mx_temp, t + Xsmall_lb);
+                ((System.Array)AMatrix.GetValue(0)).SetValue(mappedNode, t + Xsmall_lb);
             }
 
-            System.Array tmpOA = new object[] { Xbig };
+            System.Array xbigIndex = new object[] { Xbig };
 
             // Ychange is looked up at each mapped node with the same extrapolation limits. A
             // lookup that fails leaves a null there.
             for (int i = 0; i <= Xsmall_ub - Xsmall_lb; i++)
             {
-                mx_tempIteration = CalcDzeta(ProviderFlag.Single, new object[] { LP }, new object[] { RP }, new object[] {
+                mappedValue = CalcDzeta(ProviderFlag.Single, new object[] { LP }, new object[] { RP }, new object[] {
                                              ((System.Array)AMatrix.GetValue(0)).GetValue(i + Xsmall_lb) },
-                                             ref tmpOA, ref Ychange, 0);
+                                             ref xbigIndex, ref Ychange, 0);
 
-                ((System.Array)AMatrix.GetValue(1)).SetValue(mx_tempIteration, i + Xsmall_lb);
+                ((System.Array)AMatrix.GetValue(1)).SetValue(mappedValue, i + Xsmall_lb);
             }
 
             // интерполируем баланс оставляем матр на этот раз узлы и значение

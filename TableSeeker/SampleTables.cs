@@ -251,18 +251,18 @@ namespace TableSeeker
         }
 
         /// <summary>
-        /// Walks down the nested arrays, taking indexes[regular] at each level. It stops when
-        /// regular reaches the last position of indexes, so the final index is never applied. For
+        /// Walks down the nested arrays, taking indexes[level] at each level. It stops when
+        /// level reaches the last position of indexes, so the final index is never applied. For
         /// example, indexes {2, 0, 5} descends through element 2 and then element 0 before
         /// returning. Nothing is returned or printed, so the only observable effects are the
         /// exceptions listed below.
         /// </summary>
-        public static void DescendByIndexes(ref Array myArr, ref int[] indexes, int regular)
+        public static void DescendByIndexes(ref Array myArr, ref int[] indexes, int level)
         {
-            // Precondition: regular must start at or below the upper bound. Starting above it
+            // Precondition: level must start at or below the upper bound. Starting above it
             // skips this exit, and the recursion continues until an indexes access falls out of
             // range.
-            if (regular == indexes.GetUpperBound(0))
+            if (level == indexes.GetUpperBound(0))
             {
                 return;
             }
@@ -270,10 +270,10 @@ namespace TableSeeker
             {
                 // Throws InvalidCastException if the element at this level is not itself an Array,
                 // so every level visited must be nested.
-                Array subArray = (Array)myArr.GetValue(indexes[regular]);
+                Array subArray = (Array)myArr.GetValue(indexes[level]);
                 // The pre-increment passes the next level down. A post-increment would pass the
                 // same value and never reach the exit.
-                TableSeeker.SampleTables.DescendByIndexes(ref subArray, ref indexes, ++regular);
+                TableSeeker.SampleTables.DescendByIndexes(ref subArray, ref indexes, ++level);
             }
         }
 
