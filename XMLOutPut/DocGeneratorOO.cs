@@ -112,12 +112,12 @@ namespace XMLOutPut
 						case "ServiceManager":
 							if (objServiceManager == null)
 							{
-								Type sm;
+								Type serviceManagerType;
 								// This ProgID has to be registered by an installed office suite.
 								// If it is not, the creation fails and the error message below
 								// reports it.
-								sm = Type.GetTypeFromProgID("com.sun.star.ServiceManager");
-								objServiceManager = Activator.CreateInstance(sm);
+								serviceManagerType = Type.GetTypeFromProgID("com.sun.star.ServiceManager");
+								objServiceManager = Activator.CreateInstance(serviceManagerType);
 							}
 							ServiceManager = objServiceManager;
 							break;
@@ -157,12 +157,12 @@ namespace XMLOutPut
 				{
 					// Bridge_GetStruct returns an empty UNO struct of the named type. Name and
 					// Value are then set through dispatch property puts.
-					object oStruct = Invoke(xServiceManager, "Bridge_GetStruct", BindingFlags.InvokeMethod, oServiceName);
+					object propertyValue = Invoke(xServiceManager, "Bridge_GetStruct", BindingFlags.InvokeMethod, oServiceName);
 
-					oStruct.GetType().InvokeMember("Name", BindingFlags.PutDispProperty, null, oStruct, new Object[] { names[i]});
-					oStruct.GetType().InvokeMember("Value", BindingFlags.PutDispProperty, null, oStruct, new Object[] { values[i]});
+					propertyValue.GetType().InvokeMember("Name", BindingFlags.PutDispProperty, null, propertyValue, new Object[] { names[i]});
+					propertyValue.GetType().InvokeMember("Value", BindingFlags.PutDispProperty, null, propertyValue, new Object[] { values[i]});
 
-					result[i] = oStruct;
+					result[i] = propertyValue;
 				}//for
 			}//try
 			catch (Exception e)
@@ -371,8 +371,8 @@ namespace XMLOutPut
 					// Paragraph styles TitleCell and UsualCell must exist in the template. Family
 					// 2 is passed as the style family.
 					object styleApply = URLtransformer(".uno:StyleApply");
-					object propStyles = MakeProps(new object[] { "Template", "Family" }, new object[] { "TitleCell", 2 });
-					object propStyles2 = MakeProps(new object[] { "Template", "Family" }, new object[] { "UsualCell", 2 });
+					object titleStyleProps = MakeProps(new object[] { "Template", "Family" }, new object[] { "TitleCell", 2 });
+					object usualStyleProps = MakeProps(new object[] { "Template", "Family" }, new object[] { "UsualCell", 2 });
 					object dispStyleApply = Invoke(xframe, "queryDispatch", BindingFlags.InvokeMethod, new object[] { styleApply, "_self", 0 });
 
 					object insText = URLtransformer(".uno:InsertText");
@@ -442,7 +442,7 @@ namespace XMLOutPut
 
 										// Heading row: title style in column 2, then the text,
 										// then numbering off in column 1.
-										OOInsertTextOrStyle(firstTable, cur, dispStyleApply, new object[] { styleApply, propStyles }, OORow, 2);
+										OOInsertTextOrStyle(firstTable, cur, dispStyleApply, new object[] { styleApply, titleStyleProps }, OORow, 2);
 
 										object propText = MakeProps(new object[] { "Text" }, new object[] { xtable.GetAttribute("Tit", "") + " для " + groupName });
 										ZENNEFEN.CtrlUser.Instance.RaiseStatusMessageOccur(propText != null ? propText.ToString() : "propText не удалось");
@@ -465,7 +465,7 @@ namespace XMLOutPut
 												Invoke(firstTableRows, "insertByIndex", BindingFlags.InvokeMethod, new Object[] { OORow, 1 });
 												
 												//двойной курсор вставка стиля
-												OOInsertTextOrStyle(firstTable, cur, dispStyleApply, new object[] { styleApply, propStyles2 }, OORow, 2);
+												OOInsertTextOrStyle(firstTable, cur, dispStyleApply, new object[] { styleApply, usualStyleProps }, OORow, 2);
 
 												//см. по колонкам
 												string ssPositions = "";
@@ -477,15 +477,14 @@ namespace XMLOutPut
 													// because the cursor goes to the end of the line
 													// each time.
 													int cPos = Convert.ToInt32(tdNodes.Current.GetAttribute("Pos", ""));
-													string spliter = tdNodes.Current.GetAttribute("Spliter", "");
 													string text = tdNodes.Current.Value;
 
 													// The separator is typed before the cell text.
-													object propS = MakeProps(new object[] { "Text" }, new object[] { tdNodes.Current.GetAttribute("Spliter", "") });
-													OOInsertTextOrStyle(firstTable, cur, dispInsText, new object[] { insText, propS }, OORow, cPos);
+													object separatorProps = MakeProps(new object[] { "Text" }, new object[] { tdNodes.Current.GetAttribute("Spliter", "") });
+													OOInsertTextOrStyle(firstTable, cur, dispInsText, new object[] { insText, separatorProps }, OORow, cPos);
 
-													object propT = MakeProps(new object[] { "Text" }, new object[] { text});
-													OOInsertTextOrStyle(firstTable, cur, dispInsText, new object[] { insText, propT }, OORow, cPos);
+													object textProps = MakeProps(new object[] { "Text" }, new object[] { text});
+													OOInsertTextOrStyle(firstTable, cur, dispInsText, new object[] { insText, textProps }, OORow, cPos);
 
                                                     // A total row ("Итого ") gets numbering turned off
                                                     // in column 1.
@@ -502,13 +501,13 @@ namespace XMLOutPut
 													// Column 6 gets the concatenated countDescr of the
 													// row's cells, or the table-level countDescr when
 													// none of them has one.
-													object propT = MakeProps(new object[] { "Text" }, new object[] { ssPositions });
-													OOInsertTextOrStyle(firstTable, cur, dispInsText, new object[] { insText, propT }, OORow, 6);
+													object textProps = MakeProps(new object[] { "Text" }, new object[] { ssPositions });
+													OOInsertTextOrStyle(firstTable, cur, dispInsText, new object[] { insText, textProps }, OORow, 6);
 												}
 												else
 												{
-													object propT = MakeProps(new object[] { "Text" }, new object[] { countDescr });
-													OOInsertTextOrStyle(firstTable, cur, dispInsText, new object[] { insText, propT }, OORow, 6);
+													object textProps = MakeProps(new object[] { "Text" }, new object[] { countDescr });
+													OOInsertTextOrStyle(firstTable, cur, dispInsText, new object[] { insText, textProps }, OORow, 6);
 												}
 												OORow++;
 											}//if countItr
