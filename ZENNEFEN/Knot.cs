@@ -328,9 +328,9 @@ namespace ZENNEFEN
 		public void resetWhoIsID(string KnotID)
 		{
 			this.Valid=false;
-			string notNull=this._KnotID;
+			string oldKnotID=this._KnotID;
 			this._KnotID=KnotID;
-			if(notNull=="0" && KnotID!="0")
+			if(oldKnotID=="0" && KnotID!="0")
 				Kmc=new ListDictionary();
 			else if(KnotID=="0")
 				Kmc=null;
@@ -1129,7 +1129,7 @@ namespace ZENNEFEN
 		#endregion
 	}
 
-	#region class CompareCutOut : IComparer
+	#region class Compare2CutOut : IComparer
 	public class Compare2CutOut : IComparer
 	{
 		private delegate int dgCompare(CutOut cutOutX, CutOut cutOutY);
