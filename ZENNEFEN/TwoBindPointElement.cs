@@ -723,7 +723,7 @@ namespace ZENNEFEN
         }
         #endregion
 
-        #region Remove-Add Móra Twobind's From Knot
+        #region Remove-Add More Twobind's From Knot
         /// <summary>
         /// Удаление участка соединённого узлом
         /// </summary>
@@ -1027,8 +1027,8 @@ namespace ZENNEFEN
                     }
                     if (controls[cb].ToString() != varies)
                     {
-                        bool inPFK = (bool)controls[cb];
-                        if (inPFK != cbInSeg)
+                        bool cbInPFK = (bool)controls[cb];
+                        if (cbInPFK != cbInSeg)
                             controls[cb] = varies;
                     }
                 }
