@@ -71,21 +71,21 @@ namespace ZENNEFEN
                 // Reports the result of the last balancing pass. The "Main" outlet is 2 when its
                 // pressure is higher and 1 otherwise, including a tie.
                 float delta = (PFull[SVent.BalancePassCount - 1][2] - PFull[SVent.BalancePassCount - 1][1]);
-                uint i = 0;
+                uint mainOutlet = 0;
                 if (delta > 0)
                 {
-                    i = 2;
+                    mainOutlet = 2;
                 }
                 else
                 {
-                    i = 1;
+                    mainOutlet = 1;
                 }
                 // Stays "?" when the outlet or the pass entry is missing. The attribute is still
                 // written in that case, so the element keeps a fixed shape.
                 string disb = "?";
                 try
                 {
-                    xmlWriter.WriteAttributeString("Main", this.paths[i].forthTwoBind.number.ToString());
+                    xmlWriter.WriteAttributeString("Main", this.paths[mainOutlet].forthTwoBind.number.ToString());
                     xmlWriter.WriteAttributeString("Delta", Math.Abs(delta).ToString(Chief.numberFormatInfo));
                     disb = (Math.Abs(PFull[SVent.BalancePassCount - 1][2] - PFull[SVent.BalancePassCount - 1][1]) * 100f / Math.Max(PFull[SVent.BalancePassCount - 1][2], PFull[SVent.BalancePassCount - 1][1])).ToString("0");
                 }
@@ -260,8 +260,8 @@ namespace ZENNEFEN
                 this.pass = pass;
                 // Picks the outlet with the lower pressure after pass 0 as the key for re-sorting.
                 // A tie selects outlet 2.
-                int delta = PFull[0][1] < PFull[0][2] ? 1 : 2;
-                this.CutOutCombination.Sort(new CompareCutOutComb(1, delta, null));
+                int lowerOutlet = PFull[0][1] < PFull[0][2] ? 1 : 2;
+                this.CutOutCombination.Sort(new CompareCutOutComb(1, lowerOutlet, null));
             }
             else if (this.pass != pass)
             {
@@ -293,8 +293,7 @@ namespace ZENNEFEN
             // cross-sections face the same way and are compared side by side.
             bool isStraight = this.backTwoBind.dir3D == segmentdir3D;
 
-            CutOut trunkCut = this.backTwoBind.cutOut;
-            bool trunkIsCircle = trunkCut.isCircle;
+            bool trunkIsCircle = this.backTwoBind.cutOut.isCircle;
             bool result = true;
             bool segmentIsCircle = segmentcutOut.isCircle;
             // A round section fits a round trunk when its diameter is no larger.
