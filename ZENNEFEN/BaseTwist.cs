@@ -99,9 +99,9 @@ namespace ZENNEFEN
 			//нормальный для attStack
 			((Knot)newKnot).resetWhoIsID(((ComplectsHolder)Chief.Instance.knotsHolder).getDefaultID(((Knot)newKnot).knotConvention().ToString()));
 			//обновим ближние голубые отвода.
-			Object Succes=null;
+			Object chgQ=null;
 			// Recomputes the flow starting from the new branch, so nearby bends see the updated Q.
-			newSegment.setQ(false,ref SVent.conventionQ, ref Succes);
+			newSegment.setQ(false,ref SVent.conventionQ, ref chgQ);
 			return true;
 		}
 
